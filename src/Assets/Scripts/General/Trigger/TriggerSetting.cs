@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class TriggerSetting : MonoBehaviour {
+	
+	void Start () {
+	
+	}
+	
+	void Update () {
+	
+	}
+}

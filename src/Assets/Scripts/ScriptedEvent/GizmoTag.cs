@@ -1,0 +1,12 @@
+using UnityEngine;
+public class GizmoTag : MonoBehaviour {
+
+    void Start() {
+        Destroy( this );
+    }
+
+    protected void OnDrawGizmos() {
+
+    }
+
+}

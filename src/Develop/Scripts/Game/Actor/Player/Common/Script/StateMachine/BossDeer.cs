@@ -1,0 +1,24 @@
+using UnityEngine;
+
+public class BossDeer : Enemy
+{
+    protected override void Start()
+    {
+        base.Start();
+    }
+
+    private void AttackTargetPlayer()
+    {
+    }
+
+    protected override void OnIdleEnter()
+    {
+        base.OnIdleEnter();
+    }
+
+    protected override void OnIdleExecute()
+    {
+        AttackTargetPlayer();
+        base.OnIdleExecute();
+    }
+}

@@ -1,0 +1,10 @@
+public class EnemyEventMoveByDistance : EnemyEvent 
+{
+	public EnemyEventMoveByDistance()
+	{
+	}
+	
+	void Start()
+	{
+	}
+}

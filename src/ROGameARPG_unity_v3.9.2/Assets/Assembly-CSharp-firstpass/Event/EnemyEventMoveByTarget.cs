@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class EnemyEventMoveByTarget : EnemyEvent 
+{	
+	public EnemyEventMoveByTarget()
+	{
+	}
+	
+	void Start()
+	{
+	}
+}
