@@ -1348,7 +1348,7 @@ public class SwfexPlayer : MonoBehaviour
 	}
 
 	//クリップの再生開始（開始時点の指定）
-	public void PlayFrom (string frameLabel, float clipStartTime)
+	public void PlayFrom (string frameLabel, float clipStartTime = 0.0f)
 	{
 		gotoAndPlay (frameLabel);
 	}

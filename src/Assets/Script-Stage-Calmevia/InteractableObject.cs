@@ -17,7 +17,8 @@ public class InteractableObject : MonoBehaviour {
 	
 	public enum AttackSlotEnum
     {
-		None, MeleeL, MeleeR
+		None, MeleeL, MeleeR,
+		AttackSlotLeft = MeleeL, AttackSlotRight = MeleeR, Left = MeleeL, Right = MeleeR, LEFT_IDLE_SLOT = MeleeL, RIGHT_IDLE_SLOT = MeleeR, MELEELEFT = MeleeL, MELEERIGHT = MeleeR
 	};
 	
 	public float healthPoint = 100;

@@ -127,7 +127,7 @@ public class CheckPointTrigger : MonoBehaviour, IComparable
                         && playerData.playerObject.IsDead() == true
                         && playerData.playerObject.isSupporterLane == this.isSupporterLane)
                 {
-                    playerData.playerObject.Revive();
+                    playerData.playerObject.Revive(-1.0f);
                     playerData.playerObject.transform.position = transform.position;
                     playerData.playerObject.isDead = false;
                 }

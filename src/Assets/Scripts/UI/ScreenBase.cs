@@ -241,7 +241,7 @@ public class ScreenBase : MonoBehaviour
 
         if (select != null)
         {
-            select.GoTo(tk2dBtnList[index]);
+            select.GoTo((tk2dUIToggleControl)tk2dBtnList[index]);
             return;
         }
 
@@ -266,7 +266,7 @@ public class ScreenBase : MonoBehaviour
 
         if (select != null)
         {
-            select.GoTo(tk2dBtnList[index]);
+            select.GoTo((tk2dUIToggleControl)tk2dBtnList[index]);
             return;
         }
 

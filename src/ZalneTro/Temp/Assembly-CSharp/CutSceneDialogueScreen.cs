@@ -343,7 +343,7 @@ public class CutSceneDialogueScreen : ScreenBase
 
         DialogueInfo dialogue = DialogueSource.GetCurrentDialogue();
         if (dialogue) {
-            if (dialogue.PositionInScreen == DialogueInfo.DialoguePosInScreen.Left) {
+            if (dialogue.PositionInScreen == DialogueInfo.DialoguePosition.Left) {
                 UpdateContextLeft(dialogue.Character.ToString(), packmessagesLeft[packmessageLeftIndex]);
             } else {
                 UpdateContextRight(dialogue.Character.ToString(), packmessagesRight[packmessageRightIndex]);
@@ -361,7 +361,7 @@ public class CutSceneDialogueScreen : ScreenBase
 
             DialogueInfo dialogue = DialogueSource.GetNextDialogue();
             if (dialogue) {
-                if (dialogue.PositionInScreen == DialogueInfo.DialoguePosInScreen.Left) {
+                if (dialogue.PositionInScreen == DialogueInfo.DialoguePosition.Left) {
                     SetPortraitOffset(dialogue.OffsetY, 0.0f);
                     DisplayPortrait(true, false);
                     PackMessage(dialogue.Text, string.Empty);

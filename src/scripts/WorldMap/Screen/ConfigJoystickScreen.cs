@@ -179,7 +179,7 @@ public class ConfigJoystickScreen : ScreenBase {
 			case 10:
 				if(Network.isServer || Network.peerType == NetworkPeerType.Disconnected) {
 					SaveConfig();
-					ScreenManager.GetInstance().ScreenActivate(activaterID, "JoystickScreen");
+					ScreenManager.GetInstance().ScreenActivate(activaterID, "JoystickScreen", false);
 				}
 				disableInput[activaterID] = false;
 				yield break;

@@ -206,7 +206,7 @@ public class ConfigKeyboardScreen : ScreenBase {
 			case 16:
 				if(Network.isServer || Network.peerType == NetworkPeerType.Disconnected) {
 					SaveConfig();
-					ScreenManager.GetInstance().ScreenActivate(activaterID, "KeyboardScreen");
+					ScreenManager.GetInstance().ScreenActivate(activaterID, "KeyboardScreen", false);
 				}
 				disableInput[activaterID] = false;
 				yield break;

@@ -43,7 +43,7 @@ public class CreditsScreen : ScreenBase {
 		switch(id) {
 			case -1:
 				if(Network.isServer || Network.peerType == NetworkPeerType.Disconnected) {
-					ScreenManager.GetInstance().ScreenActivate(activaterID, "CreditsScreen");
+					ScreenManager.GetInstance().ScreenActivate(activaterID, "CreditsScreen", false);
 				}
 				break;
 		}

@@ -116,7 +116,7 @@ public class MeleeBox : MonoBehaviour
     public void SetupElementEffect(ElementType type)
     {
         if (effectController != null)
-            effectController.InitElement(type);
+            effectController.InitElement(type, 5);
     }
 
     //setting for element on Melee is set during attack setup

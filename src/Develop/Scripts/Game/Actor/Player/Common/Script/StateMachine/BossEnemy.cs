@@ -150,7 +150,7 @@ public class BossEnemy<TComponent> : Enemy where TComponent : class
         SetNextState(state);
     }
 
-    protected void BossAttack(uint meleeBoxId, int attackId, bool activate)
+    protected void BossAttack(uint meleeBoxId, int attackId = 0, bool activate = true)
     {
         if(!Network.isServer)
             return;

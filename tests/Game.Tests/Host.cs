@@ -1,0 +1,38 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// Runs the host (the start) on a command script in its own process, with GAME_DATA in a temporary folder.
+public static class Host
+{
+	public static string NewDataFolder()
+	{
+		string dir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(dir);
+		return dir;
+	}
+
+	public static string Run(string script, string data = null)
+	{
+		string baseDir = AppContext.BaseDirectory;
+		string file = Path.Combine(baseDir, "scenes", "run-" + Guid.NewGuid().ToString("N") + ".txt");
+		Directory.CreateDirectory(Path.GetDirectoryName(file));
+		File.WriteAllText(file, script);
+		ProcessStartInfo start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(baseDir, "Host.dll") + "\" \"" + file + "\"")
+		{
+			RedirectStandardOutput = true, RedirectStandardInput = true, UseShellExecute = false, WorkingDirectory = baseDir
+		};
+		start.Environment["GAME_DATA"] = data ?? NewDataFolder();
+		using (Process p = Process.Start(start))
+		{
+			p.StandardInput.Close();
+			string output = p.StandardOutput.ReadToEnd();
+			p.WaitForExit();
+			File.Delete(file);
+			return output;
+		}
+	}
+}
