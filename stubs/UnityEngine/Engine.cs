@@ -596,7 +596,7 @@ namespace UnityEngine
 				frameDestroys.RemoveAt(0);
 				DestroyNow(o);
 			}
-			if (pendingLevel != null && (pendingOperation == null || pendingOperation.m_Progress >= 0.9f))
+			if (pendingLevel != null && (pendingOperation == null || pendingOperation.m_Progress >= 0.9f && pendingOperation.allowSceneActivation))
 			{
 				string level = pendingLevel;
 				AsyncOperation op = pendingOperation;

@@ -23,7 +23,7 @@ public class AnimationController : MonoBehaviour
 	{
 		if(!_initialised)
 		{
-			if(GetComponent<Actor>())
+			if(transform.parent && transform.parent.GetComponent<Actor>())
 			{
 				actor = transform.parent.GetComponent<Actor>();
 			}
