@@ -147,19 +147,33 @@ namespace UnityEngine
 			if (depth > 6) return;
 			foreach (FieldInfo f in SerializedFields(target.GetType()))
 			{
-				if (f.GetValue(target) != null) continue;
 				Type ft = f.FieldType;
+				IList items = f.GetValue(target) as IList;
+				if (items != null)
+				{
+					Type et = ft.IsArray ? ft.GetElementType() : ft.IsGenericType ? ft.GetGenericArguments()[0] : null;
+					if (et != null && IsSerializableClass(et))
+						for (int i = 0; i < items.Count; i++)
+							if (items[i] == null) { items[i] = NewSerializable(et); FillSerializedDefaults(items[i], depth + 1); }
+					continue;
+				}
+				if (f.GetValue(target) != null) continue;
 				if (ft == typeof(string)) f.SetValue(target, "");
 				else if (ft.IsArray) f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
 				else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(target, Activator.CreateInstance(ft));
 				else if (IsSerializableClass(ft) && depth < 6)
 				{
-					object v = ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
-						? Activator.CreateInstance(ft, true) : RuntimeHelpers.GetUninitializedObject(ft);
+					object v = NewSerializable(ft);
 					FillSerializedDefaults(v, depth + 1);
 					f.SetValue(target, v);
 				}
 			}
+		}
+
+		static object NewSerializable(Type t)
+		{
+			return t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+				? Activator.CreateInstance(t, true) : RuntimeHelpers.GetUninitializedObject(t);
 		}
 
 		static bool IsSerializableClass(Type t)
