@@ -366,6 +366,8 @@ namespace UnityEngine
 					o = new TextAsset { m_Bytes = File.ReadAllBytes(file) };
 				else if ((ext == ".png" || ext == ".jpg") && type.IsAssignableFrom(typeof(Texture2D)))
 					o = new Texture2D(1, 1);
+				else if ((ext == ".wav" || ext == ".ogg") && type.IsAssignableFrom(typeof(AudioClip)))
+					o = new AudioClip();
 				else if (ext == ".mat" && type.IsAssignableFrom(typeof(Material)))
 					o = new Material(Shader.Find(File.ReadAllText(file).Trim()));
 				if (o != null) { o.name = name; return o; }

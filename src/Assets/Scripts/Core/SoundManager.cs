@@ -80,7 +80,6 @@ public class SoundManager : MonoBehaviour {
 
 		source.spatialBlend = is2D ? 0f : 1f;
 	    source.clip = sfx;
-	    source.volume = SoundManager.GetOtherVolume();
 		source.rolloffMode = bgmPlayer.rolloffMode;
 		source.maxDistance = bgmPlayer.maxDistance;
 		source.spread = bgmPlayer.spread;

@@ -489,7 +489,7 @@ public class InGameManager : MonoBehaviour
 				{
 					if(playerID < playerStartPosition.Length)
 					{
-						playerPos = playerStartPosition[data.charID] != null ? playerStartPosition[data.charID].transform.position : cam.transform.position;
+						playerPos = playerStartPosition[playerID] != null ? playerStartPosition[playerID].transform.position : cam.transform.position;
 					}else{
 						playerPos = cam.transform.position;
 					}
