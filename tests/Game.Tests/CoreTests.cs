@@ -33,4 +33,55 @@ public class CoreTests
 		Assert.Equal(5, s2.chestCollection);
 		Assert.Equal(1234, c.Clone().experiencePt);
 	}
+
+	[Fact]
+	public void C12_MenuPlayerRunsOnTheDefaultKeysAndTheCameraTracksIt()
+	{
+		string output = Host.Run(@"load menuplayer.txt
+run 30
+key down D
+run 60
+key up D
+print DustyMenu
+print DustyMenu.Player.currentState
+print MainCamera
+key press Space
+run 10
+print DustyMenu.Player.currentState");
+		Assert.Contains("DustyMenu: active=true pos=7.032,0,0", output);
+		Assert.Contains("DustyMenu.Player.currentState = Walk", output);
+		Assert.Contains("MainCamera: active=true pos=4.133,", output);
+		Assert.Contains("DustyMenu.Player.currentState = Jump", output);
+	}
+
+	[Fact]
+	public void C14_FakeLightsFlickerPulseAndTurnOffThenOnAfterTheDelay()
+	{
+		string output = Host.Run(@"load light.txt
+wait 0.5
+print Flicker.tk2dSprite.color
+print Pulse.tk2dSprite.color
+print Delayed.tk2dSprite.color
+wait 0.6
+print Delayed.tk2dSprite.color
+wait 1.5
+print Delayed.tk2dSprite.color");
+		float flicker = float.Parse(output.Split("Flicker.tk2dSprite.color = 1,1,1,")[1].Split('\n')[0], System.Globalization.CultureInfo.InvariantCulture);
+		Assert.InRange(flicker, 0.2f, 0.8f);
+		Assert.Contains("Pulse.tk2dSprite.color = 1,1,1,0.5", output);
+		Assert.Contains("Delayed.tk2dSprite.color = 1,1,1,0.517", output);
+		Assert.Contains("Delayed.tk2dSprite.color = 1,1,1,0\n", output);
+		Assert.EndsWith("Delayed.tk2dSprite.color = 1,1,1,0.55\n", output);
+	}
+
+	[Fact]
+	public void C15_GizmoTagRemovesItselfAndBlurByDepthKeepsItsStartDepth()
+	{
+		string output = Host.Run(@"load gizmo.txt
+run 1
+print Marker
+print Backdrop.BlurByDepth.startDepth");
+		Assert.Contains("Marker: active=true pos=0,0,0 tag=Untagged components=[Transform]", output);
+		Assert.Contains("startDepth = 30", output);
+	}
 }
