@@ -402,6 +402,9 @@ namespace UnityEngine
 			if (go != null)
 			{
 				List<GameObject> tree = Subtree(go);
+				// Like Unity, every component hears OnDisable/OnDestroy before any of them reads as destroyed.
+				foreach (GameObject g in tree)
+					foreach (Component c in g.m_Components.ToList()) NotifyDestroy(c);
 				foreach (GameObject g in tree)
 					foreach (Component c in g.m_Components.ToList()) DestroyComponent(c);
 				foreach (GameObject g in tree) { g.m_Destroyed = true; objects.Remove(g); }
@@ -419,15 +422,19 @@ namespace UnityEngine
 			obj.m_Destroyed = true;
 		}
 
+		static void NotifyDestroy(Component c)
+		{
+			Behaviour b = c as Behaviour;
+			if (c.m_Destroyed || b == null || !b.m_Awoken || b.m_DestroyNotified) return;
+			b.m_DestroyNotified = true;
+			if (b.m_Enabled && c.gameObject.activeInHierarchy) Message(b, "OnDisable");
+			Message(b, "OnDestroy");
+		}
+
 		static void DestroyComponent(Component c)
 		{
 			if (c.m_Destroyed) return;
-			Behaviour b = c as Behaviour;
-			if (b != null && b.m_Awoken)
-			{
-				if (b.m_Enabled && c.gameObject.activeInHierarchy) Message(b, "OnDisable");
-				Message(b, "OnDestroy");
-			}
+			NotifyDestroy(c);
 			if (c is MonoBehaviour)
 			{
 				StopCoroutines((MonoBehaviour)c, null, null);

@@ -128,6 +128,7 @@ namespace UnityEngine
 	{
 		[SerializeField] internal bool m_Enabled = true;
 		internal bool m_Awoken;
+		internal bool m_DestroyNotified;
 		public bool enabled
 		{
 			get { return m_Enabled; }
