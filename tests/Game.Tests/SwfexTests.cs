@@ -108,3 +108,136 @@ print Imp");
 		Assert.Contains("components=[Transform, SwfexImporter, SwfexPlayer, MeshRenderer, MeshFilter]", output);
 	}
 }
+
+// The Swfex readers and the mesh build on data written here in the readers' layout
+// (little-endian int/float, one-byte bool, int-counted UTF-8 string).
+public class SwfexReaderTests
+{
+	System.IO.MemoryStream ms;
+	System.IO.BinaryWriter w;
+	void Begin() { ms = new System.IO.MemoryStream(); w = new System.IO.BinaryWriter(ms); }
+	void Str(string s) { byte[] b = System.Text.Encoding.UTF8.GetBytes(s); w.Write(b.Length); w.Write(b); }
+	void Mark(char c) { w.Write(new byte[] { 169, 115, (byte)c, 42 }); }
+	void Floats(int n, float v) { for (int i = 0; i < n; i++) w.Write(v); }
+	void Save(string name, string part) { System.IO.File.WriteAllBytes(System.IO.Path.Combine(root, name, name + part), ms.ToArray()); }
+	void Labels(string name, params object[] items) { Begin(); Floats(3, 30f); foreach (object o in items) { if (o is int) w.Write((int)o); else Str((string)o); } Save(name, "_label.bytes"); }
+	string root = System.IO.Path.Combine(UnityEngine.Resources.Root, "Swfex");
+
+	[Fact]
+	public void ReadsMarkersLabelRenamesEOFAndBuildsTheMesh()
+	{
+		string folder = "T" + System.Guid.NewGuid().ToString("N"), other = folder + "b";
+		System.IO.Directory.CreateDirectory(System.IO.Path.Combine(root, folder));
+		System.IO.Directory.CreateDirectory(System.IO.Path.Combine(root, other));
+		try
+		{
+			// renames, "…Loop", and the name after the last end never stored
+			Labels(folder, 1, "MoveLoop", 2, "StunDie", 3, "Die", 4, "Light hit Recover", 5, "HeavyDamageExit", 7, "never");
+			Begin(); w.Write(1); Str("tex"); w.Write(0); Floats(4, 0.5f);
+			Save(folder, "_cluster.bytes");
+			Begin(); Save(folder, "_atlas_0.png");
+			Begin(); Mark('v'); w.Write(8); Floats(8, 1f);
+			Save(folder, "_mesh.bytes");
+			Begin(); Mark('f'); w.Write(1); Mark('s'); w.Write(7); w.Write(new byte[3]); Floats(6, 1f);
+			Mark('m'); w.Write(0); Str("tex"); w.Write(0); Floats(8, 1f); Floats(6, 0.5f);
+			for (int f = 2; f <= 6; f++) { Mark('f'); w.Write(f); }
+			Save(folder, "_anim.bytes");
+
+			UnityEngine.GameObject go = new UnityEngine.GameObject("P");
+			UnityEngine.Engine.DeferAwake = true;
+			SwfexPlayer player = go.AddComponent<SwfexPlayer>();
+			player.swfexName = folder;
+			UnityEngine.Engine.FlushAwake();
+			UnityEngine.Engine.DeferAwake = false;
+			Assert.Equal("Walk HeavyDamageDie HeavyDamageLand Damage HeavyDamageRecover",
+				string.Join(" ", player.labelList.ConvertAll(l => l.label)));
+			Assert.True(player.labelList[0].isLoop);
+			Assert.Equal(6, player.labelList[4].frameEnd);
+			Assert.Equal(6, player.frameTotal);
+			Assert.Equal(8, player.mMesh.vertexCount);
+			Assert.Equal(2, player.mMesh.subMeshCount);
+			Assert.Equal("SwfexMatEnd SwfexMatCPU", string.Join(" ", System.Array.ConvertAll(go.GetComponent<UnityEngine.MeshRenderer>().materials, m => m.name)));
+
+			// one label then EOF: frames 1..start-1; an element outside a shape aborts
+			Labels(other, 5, "Only");
+			Begin(); Save(other, "_mesh.bytes");
+			Mark('m'); Save(other, "_anim.bytes");
+			SwfexAsset asset = new SwfexAsset(2048);
+			UnityEngine.Engine.Log.Clear();
+			Assert.False(asset.LoadBinary(other));
+			Assert.Equal("Only 1-4", asset.labelList[0].label + " " + asset.labelList[0].frameStart + "-" + asset.labelList[0].frameEnd);
+			Assert.Contains("Error: " + other + "'s FOUND HANGING ELEMENT WITHOUT SHAPE! ABORT", UnityEngine.Engine.Log);
+		}
+		finally
+		{
+			System.IO.Directory.Delete(System.IO.Path.Combine(root, folder), true);
+			System.IO.Directory.Delete(System.IO.Path.Combine(root, other), true);
+		}
+	}
+}
+
+// The element effect controllers have no caller but Player.Init/ElementUnlock and MeleeBox (no Player rig in the
+// host yet): the test makes their calls in the host's process, on the engine stand-in.
+public class SwfexEffectControllerTests
+{
+	static T Make<T>(string name) where T : UnityEngine.Component
+	{
+		UnityEngine.GameObject go = new UnityEngine.GameObject(name);
+		T c = go.AddComponent<T>();
+		go.AddComponent<UnityEngine.NetworkView>();
+		return c;
+	}
+
+	[Fact]
+	public void S5_ElementEffectPlaysFromItsPoolAndFades()
+	{
+		UnityEngine.Engine.Reset();
+		Make<PoolManager>("Pool");
+		UnityEngine.GameObject fx = new UnityEngine.GameObject("FireFx");
+		UnityEngine.Engine.DeferAwake = true;
+		SwfexPlayer prefab = fx.AddComponent<SwfexPlayer>();
+		prefab.swfexName = "Blank";
+		SwfEffectAnimation anim = fx.AddComponent<SwfEffectAnimation>();
+		anim.swfex = prefab;
+		anim.poolKeyword = "FireFx";
+		UnityEngine.Engine.FlushAwake();
+		UnityEngine.Engine.DeferAwake = false;
+		fx.SetActive(false);
+		UnityEngine.Engine.MakeAsset(fx);
+
+		ElementSwfexEffectController ctrl = Make<ElementSwfexEffectController>("Effects");
+		ctrl.effectPrefabFire = prefab;
+		UnityEngine.Transform target = new UnityEngine.GameObject("Target").transform;
+		target.localScale = new UnityEngine.Vector3(2, 2, 2);
+		ctrl.InitElement(ElementType.Fire, 5);
+		ctrl.SetTarget(target);
+		int Active() { return System.Array.FindAll(UnityEngine.Object.FindObjectsOfType<SwfexPlayer>(), p => p.gameObject.activeInHierarchy).Length; }
+
+		Assert.Equal(0.2f, ctrl.GetAnimationDuration(ElementType.Fire, "Hit"), 3);
+		Assert.Equal(0, Active());
+		ctrl.PlayEffect(ElementType.Fire, "Hit", "", "", false, false, true);
+		SwfexPlayer played = System.Array.Find(UnityEngine.Object.FindObjectsOfType<SwfexPlayer>(), p => p.gameObject.activeInHierarchy);
+		Assert.Equal("Hit", played.currentLabel);
+		Assert.Equal(2f, played.transform.localScale.x);
+		ctrl.CancelEffect();
+		for (int i = 0; i < 15; i++) UnityEngine.Engine.Step();
+		Assert.Equal(UnityEngine.Color.clear, played.colorTransform);
+
+		// tk2d: own pools; a held effect is put away by StopEffect once its clip is done
+		tk2dSpriteAnimator sprite = new UnityEngine.GameObject("Ice").AddComponent<tk2dSpriteAnimator>();
+		sprite.gameObject.AddComponent<SwfEffectAnimation>().swf = sprite;
+		sprite.transform.parent = new UnityEngine.GameObject("IceRoot").transform;
+		UnityEngine.Engine.MakeAsset(sprite.transform.parent.gameObject);
+		ElementEffectController tk = Make<ElementEffectController>("Tk2dEffects");
+		tk.effectPrefabIce = sprite;
+		tk.InitElement(ElementType.Ice, 2);
+		tk.SetTarget(target);
+		tk.PlayEffect(ElementType.Ice, "Slash", "", "", false, true);
+		tk2dSpriteAnimator shown = System.Array.Find(UnityEngine.Object.FindObjectsOfType<tk2dSpriteAnimator>(), a => a.Playing);
+		Assert.Equal("Slash", shown.CurrentClip.name);
+		for (int i = 0; i < 20; i++) UnityEngine.Engine.Step();
+		tk.StopEffect();
+		Assert.False(shown.gameObject.activeSelf);
+		Assert.Empty(UnityEngine.Engine.Log);
+	}
+}

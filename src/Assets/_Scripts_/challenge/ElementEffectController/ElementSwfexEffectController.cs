@@ -374,7 +374,7 @@ public class ElementSwfexEffectController : ElementEffectControllerBase
         break;
     }
     if (keyword != string.Empty) {
-      SwfexPlayer swf = PoolManager.Retrieve(keyword).GetComponent<SwfexPlayer>();
+      SwfexPlayer swf = PoolManager.RetrievePrefab(keyword).GetComponent<SwfexPlayer>();
       return swf.getAnimationDuration(label);
     } else {
       return 0f;
