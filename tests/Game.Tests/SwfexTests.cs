@@ -56,14 +56,8 @@ print WaveLocal.BoxCollider.enabled");
 	[Fact]
 	public void S4_PooledEffectGoesBackToItsPoolAtItsEnd()
 	{
-		string output = Host.Run(@"object Dust SwfexPlayer SwfEffectAnimation
-set Dust.SwfexPlayer.swfexName Blank
-set Dust.SwfEffectAnimation.swfex @Dust
-set Dust.SwfEffectAnimation.poolKeyword SuperComboEffect
-prefab Dust
-object Pool PoolManager
-set Pool.PoolManager.prefabList[0].keyword SuperComboEffect
-set Pool.PoolManager.prefabList[0].poolObject @Dust
+		// an Actor lands: Actor.PlayLandEffect takes the dust from the pool and plays EFX_JUMP
+		string output = Host.Run(@"load swfex_pool.txt
 object Floor BoxCollider
 set Floor.BoxCollider.size 20,1,20
 pos Floor 0 -0.5 0
