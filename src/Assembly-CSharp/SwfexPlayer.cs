@@ -592,7 +592,9 @@ public class SwfexPlayer : MonoBehaviour
 		colorAdd = new Color ();
 
 		Init (false);
-		DrawFrame (currentFrame);
+		if (labelList != null) {
+			setFrameAndDraw (currentFrame);
+		}
 	}
 
 	private void OnDestroy ()
