@@ -33,7 +33,7 @@ public class ForegroundModelFade : MonoBehaviour
 
     private void OnTriggerExit(Collider other)
     {
-        StartCoroutine(StopFade());
+        StartCoroutine("StopFade");
     }
 
     private IEnumerator StartFade()
