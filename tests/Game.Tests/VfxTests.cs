@@ -25,6 +25,22 @@ print WaveA(Clone)Local");
 	}
 
 	[Fact]
+	public void V1_ShockwaveOnFrameEnterSpawnsAtItsFrameAndTurnsItsColliderOff()
+	{
+		string output = Host.Run(@"load shockwave.txt
+set Wave.Shockwave.CreateShockWaveOnFrameEnter true
+set Wave.Shockwave.frame 3
+run 5
+print WaveLocal.BoxCollider.enabled
+run 3
+print WaveLocal.BoxCollider.enabled
+print WaveA(Clone)Local");
+		Assert.Contains("WaveLocal.BoxCollider.enabled = true", output);
+		Assert.Contains("WaveLocal.BoxCollider.enabled = false", output);
+		Assert.Contains("WaveA(Clone)Local: active=true pos=2,0,0", output);
+	}
+
+	[Fact]
 	public void V1_StompChainMirroredAfterItsDelay()
 	{
 		string output = Host.Run(@"load stomp.txt
