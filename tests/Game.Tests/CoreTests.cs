@@ -84,4 +84,32 @@ print Backdrop.BlurByDepth.startDepth");
 		Assert.Contains("Marker: active=true pos=0,0,0 tag=Untagged components=[Transform]", output);
 		Assert.Contains("startDepth = 30", output);
 	}
+
+	[Fact]
+	public void C8_LevelMusicAndTheGlobalHitSoundOfAStruckEnemy()
+	{
+		string output = Host.Run(@"load sound.txt
+run 3
+print Network.AudioSource.clip
+print Network.AudioSource.isPlaying
+object Blast Explosion BoxCollider
+pos Blast 12 0 0
+set Blast.BoxCollider.isTrigger true
+set Blast.BoxCollider.size 4,4,4
+set Blast.Explosion.attackableTypes [EnemyBodyBox]
+set Blast.Explosion.damage 5
+run 3
+print Grunt.EnemyLite.healthPoint
+print Network/CustomOneShotAudio
+print Network/CustomOneShotAudio.AudioSource.clip
+wait 1.1
+print Network/CustomOneShotAudio");
+		Assert.Contains("PLAY MUSIC", output);
+		Assert.Contains("Network.AudioSource.clip = Blank", output);
+		Assert.Contains("Network.AudioSource.isPlaying = true", output);
+		Assert.Contains("Grunt.EnemyLite.healthPoint = 25", output);
+		Assert.Contains("Network/CustomOneShotAudio: active=true pos=12,10,-40", output);
+		Assert.Contains("CustomOneShotAudio.AudioSource.clip = Blank", output);
+		Assert.EndsWith("host: print Network/CustomOneShotAudio: no object in Network/CustomOneShotAudio\n", output);
+	}
 }
