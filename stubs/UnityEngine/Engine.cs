@@ -52,6 +52,8 @@ namespace UnityEngine
 			foreach (GameObject go in objects.ToList())
 				if (!go.m_Destroyed && !go.m_IsAsset && !IsAssetChild(go)) yield return go;
 		}
+		// A prefab or Resources template kept out of the scene (or a child of one).
+		public static bool IsAsset(GameObject go) { return IsAssetChild(go); }
 		static bool IsAssetChild(GameObject go)
 		{
 			for (Transform t = go.transform; t != null; t = t.m_Parent) if (t.m_GameObject.m_IsAsset) return true;
