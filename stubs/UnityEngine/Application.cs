@@ -97,7 +97,7 @@ namespace UnityEngine
 			down = pendingDown; up = pendingUp;
 			pendingDown = new HashSet<KeyCode>(); pendingUp = new HashSet<KeyCode>();
 			guiKeys = pendingGuiKeys; pendingGuiKeys = new List<KeyCode>();
-			inputString = string.Concat(down.Where(k => k >= KeyCode.A && k <= KeyCode.Z || k >= KeyCode.Alpha0 && k <= KeyCode.Alpha9).Select(k => (char)k));
+			inputString = string.Concat(down.Where(k => k >= KeyCode.Space && k < KeyCode.Delete).Select(k => (char)k));
 			foreach (KeyCode k in releaseNext.ToList())
 				if (down.Contains(k)) continue;
 				else { releaseNext.Remove(k); ReleaseKey(k); }

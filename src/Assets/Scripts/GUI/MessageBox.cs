@@ -31,8 +31,7 @@ public class MessageBox : ScreenBase
 		OkButton.SetActive(true);
 		
 		//put all selector to Cancel since messageBox does not need default selection
-		for(int i = 0; i < GlobalVar.MAX_PLAYER; ++i)
-			selector[i].GoTo((int)MessageBoxOptions.MessageBox_Cancel);
+		selector[activaterID].GoTo((int)MessageBoxOptions.MessageBox_Cancel);
 	}
 
 	public string description

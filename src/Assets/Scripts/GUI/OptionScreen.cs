@@ -401,6 +401,7 @@ public class OptionScreen : ScreenBase
 		
 		txtResolution.text = "["+(int)resX+":"+(int)resY+ "]";
 		txtResolution.Commit();
+		resID = Mathf.Max(0, System.Array.FindIndex(resList, r => r.width == (int)resX && r.height == (int)resY));
 		
 		fullScreenCBox.SelectedIndex = (fullScreen) ? (0) : (1);
 	}
