@@ -186,12 +186,14 @@ namespace UnityEngine
 	public class MovieTexture : Texture
 	{
 		bool playing;
+		float playStart;
 		public AudioClip audioClip { get; set; } = new AudioClip();
-		public bool isPlaying { get { return playing; } }
+		// A movie plays for duration seconds of real time, then stops unless it loops.
+		public bool isPlaying { get { return playing && (loop || Time.realtimeSinceStartup - playStart < duration); } }
 		public bool isReadyToPlay { get { return true; } }
 		public bool loop { get; set; }
 		public float duration { get; set; } = 1f;
-		public void Play() { playing = true; }
+		public void Play() { playing = true; playStart = Time.realtimeSinceStartup; }
 		public void Stop() { playing = false; }
 		public void Pause() { playing = false; }
 	}

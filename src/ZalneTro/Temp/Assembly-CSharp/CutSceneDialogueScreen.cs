@@ -112,6 +112,7 @@ public class CutSceneDialogueScreen : ScreenBase
 
         StopDialogueSpeech();
 
+        StopAllCoroutines();
         StartCoroutine(ManageBGMVolume(originalBgmVolume, true));
 
         if (InGameManager.GetInstance()) {

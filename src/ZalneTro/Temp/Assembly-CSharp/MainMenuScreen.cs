@@ -107,7 +107,7 @@ public class MainMenuScreen : ScreenBase
                 case ActorInputEnum.Input_Menu:
                 case ActorInputEnum.Input_Cancel:
                     if(isQuitKeypressed == true)
-                        this.HandleSelected(5);
+                        this.HandleSelected(4);
                     break;
             }
         }

@@ -7,7 +7,7 @@ public class CharacterSelectScreen : ScreenBase
 	const int PlayerCount = 2;
 	private int[] selectionMode = new int[PlayerCount];
 	private int[] playerSelectedChar = new int[PlayerCount] { -1, -1};
-	private int[] charTaken = new int[PlayerCount];
+	private int[] charTaken = new int[3];
 	public tk2dUIToggleControl[] charIcons;
 	public tk2dSprite[] protraits;
 	public tk2dTextMesh[] txtDescriptions; 	
