@@ -156,4 +156,179 @@ print UI.ScreenManager.screenStack", data);
 		Assert.Contains("resolution\tvector2\t1920%3B1080", saved);
 		Assert.Contains("fullScreen\tbool\ttrue", saved);
 	}
+
+	[Fact]
+	public void M5_MainMenuSocialLinkAndQuitThroughTheMessageBox()
+	{
+		string output = Host.Run(@"load menu.txt
+run 5
+click UI/MainMenuScreen/Facebook
+key press Escape
+run 3
+print UI.ScreenManager.screenStack
+print UI/MessageBox/TitleExitGame
+key press Left
+run 2
+key press Return
+wait 1
+print UI.ScreenManager.screenStack");
+		Assert.Contains("Application.OpenURL https://www.facebook.com/examplegamespage", output);
+		Assert.Contains("screenStack = [MainMenuScreen; MessageBox]", output);
+		Assert.Contains("TitleExitGame: active=true", output);
+		Assert.EndsWith("Application.Quit\n", output);
+	}
+
+	[Fact]
+	public void M6_CreditsOpenAndCloseOnCancel()
+	{
+		string output = Host.Run(@"load menu.txt
+run 5
+click UI/MainMenuScreen/Credits
+run 2
+print UI.ScreenManager.screenStack
+key press Escape
+wait 1
+print UI.ScreenManager.screenStack");
+		Assert.Contains("screenStack = [MainMenuScreen; CreditsScreen]", output);
+		Assert.EndsWith("screenStack = [MainMenuScreen]\n", output);
+	}
+
+	[Fact]
+	public void M7_IdleMainMenuPlaysTheVideoUntilCancel()
+	{
+		string output = Host.Run(@"load menu.txt
+run 5
+wait 16
+print UI.ScreenManager.screenStack
+print Network.AudioSource.volume
+key press Escape
+run 3
+print UI.ScreenManager.screenStack
+print Network.AudioSource.volume");
+		Assert.Contains("screenStack = [MainMenuScreen; VideoScreen]\nNetwork.AudioSource.volume = 0\n", output);
+		Assert.EndsWith("screenStack = [MainMenuScreen]\nNetwork.AudioSource.volume = 1\n", output);
+	}
+
+	[Fact]
+	public void M9_CharacterSelectTwoPlayersThenStageSelect()
+	{
+		string output = Host.Run(@"load menu.txt
+run 5
+key press Return
+wait 2
+button 1 BUTTON_O down
+run 1
+button 1 BUTTON_O up
+wait 1
+key press Right
+run 2
+key press Right
+run 2
+key press Return
+wait 1
+button 1 BUTTON_DPAD_RIGHT down
+run 1
+button 1 BUTTON_DPAD_RIGHT up
+run 2
+button 1 BUTTON_DPAD_RIGHT down
+run 1
+button 1 BUTTON_DPAD_RIGHT up
+run 2
+button 1 BUTTON_O down
+run 1
+button 1 BUTTON_O up
+wait 2
+print UI.ScreenManager.screenStack
+print Network.PlayerManager.playerDataList");
+		Assert.Contains("Network ? True Server CharacterSelectScreen activate? True", output);
+		Assert.Contains("screenStack = [CharacterSelectScreen; StageSelectScreen]", output);
+		Assert.Contains("{controlType=Control_Keyboard playerID=0 charID=2 joystickID=-1 networkPlayer=0 playerObject=null profileName=ffseven isOccupied=true", output);
+		Assert.Contains("{controlType=Control_Joystick playerID=1 charID=0 joystickID=1 networkPlayer=0 playerObject=null profileName=ffseven isOccupied=true", output);
+	}
+
+	[Fact]
+	public void M10_StageMovieThenTheStageLoads()
+	{
+		string data = Host.NewDataFolder();
+		string movies = System.IO.Path.Combine(data, "Data", "Streaming Assets", "Movies");
+		System.IO.Directory.CreateDirectory(movies);
+		System.IO.File.WriteAllText(System.IO.Path.Combine(movies, "mylevel.ogv"), "");
+		string output = Host.Run(@"load menu.txt
+run 5
+key press Return
+wait 2
+key press Return
+wait 2
+print UI/StageSelectScreen/Stage0/Text.tk2dTextMesh.text
+key press Return
+run 30
+print UI.ScreenManager.screenStack
+wait 2
+print UI.ScreenManager.screenStack
+print Game", data);
+		Assert.Contains("Stage0/Text.tk2dTextMesh.text = mylevel", output);
+		Assert.Contains("screenStack = [CharacterSelectScreen; StageSelectScreen; VideoScreen]", output);
+		Assert.Contains("on level was loaded 3 mylevel", output);
+		Assert.Contains("screenStack = []\nGame: active=true", output);
+	}
+
+	[Fact]
+	public void M11_DialoguePagesAndEndsOnTheTrigger()
+	{
+		string output = Host.Run(@"load menu_tolevel.txt
+pos Walker 10 0 0
+run 5
+print UI.ScreenManager.screenStack
+print UI/CutSceneDialogueScreen/Left.tk2dSprite.CurrentSprite.name
+print UI/CutSceneDialogueScreen/LeftText/Text.tk2dTextMesh.text
+key press Down
+run 2
+print UI/CutSceneDialogueScreen/LeftText/Text.tk2dTextMesh.text
+key press Return
+run 30
+print UI.ScreenManager.screenStack
+print Network.AudioSource.volume");
+		Assert.Contains("screenStack = [CutSceneDialogueScreen]", output);
+		Assert.Contains("CurrentSprite.name = dusty", output);
+		Assert.Contains("Text.tk2dTextMesh.text = Welcome to the f\n", output);
+		Assert.Contains("Text.tk2dTextMesh.text = orest, traveller\n", output);
+		Assert.EndsWith("screenStack = []\nNetwork.AudioSource.volume = 1\n", output);
+	}
+
+	[Fact]
+	public void M12_LevelCompleteShowsTheInformationScreenThenTheMainMenu()
+	{
+		string output = Host.Run(@"load menu_tolevel.txt
+pos Walker 20 0 0
+run 5
+print UI.ScreenManager.screenStack
+print UI/InformationScreen/Sprite.tk2dSprite.CurrentSprite.name
+print UI/InformationScreen/Sprite.tk2dSprite.scale
+wait 3
+print UI.ScreenManager.screenStack");
+		Assert.Contains("screenStack = [InformationScreen]", output);
+		Assert.Contains("CurrentSprite.name = lvl complete", output);
+		Assert.Contains("tk2dSprite.scale = 10.01,10.01,1", output);
+		Assert.EndsWith("screenStack = [MainMenuScreen]\n", output);
+	}
+
+	[Fact]
+	public void M18_LoadingBarFillsWhileTheStageLoads()
+	{
+		string output = Host.Run(@"load menu.txt
+run 5
+key press Return
+wait 2
+key press Return
+wait 2
+key press Return
+run 19
+" + string.Concat(System.Linq.Enumerable.Repeat(@"run 1
+print Network/Loading/Bar.MeshRenderer.material.props
+", 8)) + @"wait 1
+print Network/Loading/Bar.MeshRenderer.material.props
+print Network/Loading/BarEnd.SpriteRenderer.enabled");
+		Assert.Contains("props = [[_Cutoff, 1]]\nNetwork/Loading/Bar.MeshRenderer.material.props = [[_Cutoff, 0.39999998]]", output);
+		Assert.EndsWith("props = [[_Cutoff, 0]]\nNetwork/Loading/BarEnd.SpriteRenderer.enabled = true\n", output);
+	}
 }
