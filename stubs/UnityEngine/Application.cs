@@ -225,7 +225,7 @@ namespace UnityEngine
 		}
 		public static int levelCount { get { return Engine.Levels.Count; } }
 		public static bool quitRequested { get; private set; }
-		internal static void Reset() { loadedLevel = -1; loadedLevelName = ""; isLoadingLevel = false; quitRequested = false; }
+		internal static void Reset() { loadedLevel = -1; loadedLevelName = ""; isLoadingLevel = false; quitRequested = false; PlayerPrefs.Forget(); }
 
 		public static void LoadLevel(string name) { Load(name, null); }
 		public static void LoadLevel(int index) { Load(LevelName(index), null); }

@@ -1,8 +1,36 @@
+using System;
+using System.IO;
 using Xunit;
 
 // Menus and screens (M1-M19) on the menu rig (host/scenes/menu.txt): the main menu comes up in "loader".
 public class MenuTests
 {
+	// The host's commands run in this process, with calls between them for what no command or scene reaches:
+	// opening the screens nothing in the code opens, and what a Player would send the in-game screens.
+	static string RunHere(params object[] steps)
+	{
+		Environment.SetEnvironmentVariable("GAME_DATA", Host.NewDataFolder());
+		UnityEngine.Engine.Reset();
+		StringWriter output = new StringWriter();
+		TextWriter console = Console.Out;
+		Console.SetOut(output);
+		try
+		{
+			Commands commands = new Commands();
+			string dir = Path.Combine(AppContext.BaseDirectory, "scenes");
+			foreach (object step in steps)
+				if (step is System.Action) ((System.Action)step)();
+				else foreach (string line in ((string)step).Split('\n')) commands.Execute(line, dir);
+		}
+		finally { Console.SetOut(console); }
+		return output.ToString();
+	}
+
+	static void Open(int playerID, string screen)
+	{
+		ScreenManager.GetInstance().ScreenActivate(playerID, screen, true);
+	}
+
 	// Right x2 (arrow, then WASD) selects "Profiles" on the main menu; with a fresh save folder ProfileScreen has
 	// created and loaded "ffseven" by itself.
 	const string ToProfiles = @"load menu.txt
@@ -330,5 +358,40 @@ print Network/Loading/Bar.MeshRenderer.material.props
 print Network/Loading/BarEnd.SpriteRenderer.enabled");
 		Assert.Contains("props = [[_Cutoff, 1]]\nNetwork/Loading/Bar.MeshRenderer.material.props = [[_Cutoff, 0.39999998]]", output);
 		Assert.EndsWith("props = [[_Cutoff, 0]]\nNetwork/Loading/BarEnd.SpriteRenderer.enabled = true\n", output);
+	}
+
+	[Fact]
+	public void M15_KeyboardRebindCapturedAndSaved()
+	{
+		string output = RunHere(@"load menu.txt
+run 5", (System.Action)(() => Open(0, "KeyboardScreen")), @"run 2
+print UI/KeyboardScreen/Left/Text.tk2dTextMesh.text
+key press Return
+wait 1
+key press J
+wait 1
+print UI/KeyboardScreen/Left/Text.tk2dTextMesh.text
+key press Escape
+wait 2
+print UI.ScreenManager.screenStack", (System.Action)(() => Open(0, "JoystickScreen")), @"run 2
+print UI/JoystickScreen/Attack0/Text.tk2dTextMesh.text
+key press Return
+wait 1
+button 1 BUTTON_Y down
+run 1
+button 1 BUTTON_Y up
+wait 1
+print UI/JoystickScreen/Attack0/Text.tk2dTextMesh.text
+key press Escape
+wait 2
+print UI.ScreenManager.screenStack");
+		Assert.Contains("Left/Text.tk2dTextMesh.text = A\n", output);
+		Assert.Contains("Left/Text.tk2dTextMesh.text = J\n", output);
+		Assert.Contains("Attack0/Text.tk2dTextMesh.text = U\n", output);
+		Assert.Contains("Attack0/Text.tk2dTextMesh.text = Y\n", output);
+		Assert.EndsWith("screenStack = [MainMenuScreen]\n", output);
+		string saved = File.ReadAllText(Path.Combine(Environment.GetEnvironmentVariable("GAME_DATA"), "profiles", "ffseven.txt"));
+		Assert.Contains("keyLeft\tint\t106", saved);
+		Assert.Contains("joyAttack0\tint\t100", saved);
 	}
 }
