@@ -31,6 +31,11 @@ public class MenuTests
 		ScreenManager.GetInstance().ScreenActivate(playerID, screen, true);
 	}
 
+	static void Log(string text)
+	{
+		UnityEngine.Debug.Log(text);
+	}
+
 	// Right x2 (arrow, then WASD) selects "Profiles" on the main menu; with a fresh save folder ProfileScreen has
 	// created and loaded "ffseven" by itself.
 	const string ToProfiles = @"load menu.txt
@@ -92,8 +97,7 @@ print UI.ScreenManager.screenStack");
 	[Fact]
 	public void M3_ProfileCreatedWithNameChecksSelectedAndDeleted()
 	{
-		string data = Host.NewDataFolder();
-		string output = Host.Run(ToProfiles + @"key press Return
+		string output = RunHere(ToProfiles + @"key press Return
 run 5
 key press A
 run 2
@@ -138,14 +142,26 @@ key press Left
 run 2
 key press Return
 wait 1
-print UI/ProfileScreen.tk2dUIToggleButtonGroup.toggleBtns", data);
+print UI/ProfileScreen.tk2dUIToggleButtonGroup.toggleBtns
+key press Escape
+wait 1", (System.Action)(() => Open(0, "ProfileCreateScreen")), @"run 2
+key press B
+run 2
+key press O
+run 2
+key press Return
+run 5
+print UI.ScreenManager.screenStack");
 		Assert.Contains("toggleBtns[1].descriptionTextMesh.text = al", output);
 		Assert.Contains("Profile al already exist!", output);
 		Assert.Contains("Invalid character: -", output);
 		Assert.Contains("Current Profile: al", output);
 		Assert.Contains("Deleting al...", output);
-		Assert.EndsWith("toggleBtns = [Create; Create(Clone)]\n", output);
-		Assert.Equal(new[] { "ffseven.txt" }, System.Array.ConvertAll(System.IO.Directory.GetFiles(System.IO.Path.Combine(data, "profiles")), System.IO.Path.GetFileName));
+		Assert.Contains("toggleBtns = [Create; Create(Clone)]\n", output);
+		Assert.Contains("profilename : bo\n", output);
+		Assert.EndsWith("screenStack = [MainMenuScreen]\n", output);
+		string profiles = Path.Combine(Environment.GetEnvironmentVariable("GAME_DATA"), "profiles");
+		Assert.True(File.Exists(Path.Combine(profiles, "bo.txt")) && !File.Exists(Path.Combine(profiles, "al.txt")));
 	}
 
 	[Fact]
@@ -393,5 +409,108 @@ print UI.ScreenManager.screenStack");
 		string saved = File.ReadAllText(Path.Combine(Environment.GetEnvironmentVariable("GAME_DATA"), "profiles", "ffseven.txt"));
 		Assert.Contains("keyLeft\tint\t106", saved);
 		Assert.Contains("joyAttack0\tint\t100", saved);
+	}
+
+	[Fact]
+	public void M16_LobbyListsNoHostsAndCannotConnect()
+	{
+		string output = RunHere(@"load menu.txt
+run 5", (System.Action)(() => Open(0, "LobbyScreen")), @"wait 1.5
+print UI/LobbyScreen/Host0/Text.tk2dTextMesh.text
+print UI/LobbyScreen/Host7/Text.tk2dTextMesh.text
+key press Return
+run 3
+key press Escape
+run 5
+print UI.ScreenManager.screenStack");
+		Assert.Contains("Host0/Text.tk2dTextMesh.text = --Empty--", output);
+		Assert.Contains("Host7/Text.tk2dTextMesh.text = --Empty--", output);
+		Assert.Contains("Warning: No connection for room 0", output);
+		Assert.EndsWith("screenStack = [MainMenuScreen]\n", output);
+	}
+
+	[Fact]
+	public void M8_PauseStopsTimeOpensOptionsAndExitsToTheMenu()
+	{
+		string output = RunHere(@"load menu_tolevel.txt", (System.Action)(() =>
+		{
+			// what Player.Start and Player.PauseGame do
+			ScreenManager.GetInstance().OnPause += () => Log("OnPause");
+			ScreenManager.GetInstance().OnResume += () => Log("OnResume");
+			Open(0, "PauseScreen");
+			Log("timeScale " + UnityEngine.Time.timeScale);
+		}), @"key press Down
+run 3
+key press Return
+wait 1
+print UI.ScreenManager.screenStack
+key press Escape
+wait 1
+key press Escape
+wait 1
+print UI.ScreenManager.screenStack", (System.Action)(() =>
+		{
+			Log("timeScale " + UnityEngine.Time.timeScale);
+			Open(0, "PauseScreen");
+		}), @"key press Down
+run 3
+key press Down
+run 3
+key press Return
+wait 1
+print UI/MessageBox/TitleExitStage
+key press Left
+run 3
+key press Return
+wait 2
+print UI.ScreenManager.screenStack");
+		Assert.Contains("OnPause\ntimeScale 0\n", output);
+		Assert.Contains("screenStack = [PauseScreen; OptionScreen]", output);
+		Assert.Contains("OnResume\nUI.ScreenManager.screenStack = []\ntimeScale 1\n", output);
+		Assert.Contains("TitleExitStage: active=true", output);
+		Assert.Contains("NetworkLevelLoad: Disconnected from server!", output);
+		Assert.EndsWith("screenStack = [MainMenuScreen]\n", output);
+	}
+
+	[Fact]
+	public void M13_TreasureNoticeClosesOnAccept()
+	{
+		string output = RunHere(@"load menu_tolevel.txt", (System.Action)(() => Open(0, "TreasureNotice")), @"run 2
+print UI.ScreenManager.screenStack
+key press Return
+run 3
+print UI.ScreenManager.screenStack");
+		Assert.Contains("screenStack = [TreasureNotice]\n", output);
+		Assert.EndsWith("screenStack = []\n", output);
+	}
+
+	[Fact]
+	public void M17_HudShowsWhatTheInGameManagerIsSent()
+	{
+		const string Hud = "_PlayerHudGroup/HudPrefab(Clone)/";
+		string output = RunHere(@"load menu_tolevel.txt", (System.Action)(() =>
+		{
+			// the RPCs a Player sends the InGameManager (InGameManager.CreatePlayer, Player.Start/UpdateHealth/...)
+			UnityEngine.NetworkView view = InGameManager.GetInstance().GetComponent<UnityEngine.NetworkView>();
+			view.RPC("AssignToHUD", UnityEngine.RPCMode.All, 0, true, 2);
+			view.RPC("UpdateMaxHealthBar", UnityEngine.RPCMode.All, 0, 0.8f);
+			view.RPC("UpdateHealthBar", UnityEngine.RPCMode.All, 0, 0.5f);
+			view.RPC("SetSpecialGaugeMax", UnityEngine.RPCMode.All, 0, 2);
+			view.RPC("UpdateSpecialGauge", UnityEngine.RPCMode.All, 0, 1.5f);
+			view.RPC("UpdateSupportGauge", UnityEngine.RPCMode.All, 0, 1f);
+			view.RPC("SetHUDElement", UnityEngine.RPCMode.All, 0, (int)ElementType.Ice);
+		}), "run 2\n" + string.Join("\n", Array.ConvertAll(new[] { "Portrait.tk2dSprite.CurrentSprite.name", "ProfileText.tk2dTextMesh.text",
+			"Health.tk2dSlicedSprite.dimensions", "Health/Fill.tk2dSlicedSprite.dimensions", "Gem0.tk2dUIProgressBar.Value", "Gem1.tk2dUIProgressBar.Value",
+			"Gem2", "Support0.tk2dUIProgressBar.Value", "Support1.tk2dUIProgressBar.Value", "ElementFrameSwf.SwfexPlayer.currentLabel" }, f => "print " + Hud + f)));
+		Assert.Contains("Portrait.tk2dSprite.CurrentSprite.name = hud_portraitDusty", output);
+		Assert.Contains("ProfileText.tk2dTextMesh.text = Profile:\nffseven", output);
+		Assert.Contains("Health.tk2dSlicedSprite.dimensions = 40,50\n", output);
+		Assert.Contains("Health/Fill.tk2dSlicedSprite.dimensions = 25,50\n", output);
+		Assert.Contains("Gem0.tk2dUIProgressBar.Value = 1\n", output);
+		Assert.Contains("Gem1.tk2dUIProgressBar.Value = 0.5\n", output);
+		Assert.Contains("Gem2: active=false", output);
+		Assert.Contains("Support0.tk2dUIProgressBar.Value = 1\n", output);
+		Assert.Contains("Support1.tk2dUIProgressBar.Value = 0\n", output);
+		Assert.Contains("ElementFrameSwf.SwfexPlayer.currentLabel = ice\n", output);
 	}
 }
