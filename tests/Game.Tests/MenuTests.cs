@@ -513,4 +513,44 @@ print UI.ScreenManager.screenStack");
 		Assert.Contains("Support1.tk2dUIProgressBar.Value = 0\n", output);
 		Assert.Contains("ElementFrameSwf.SwfexPlayer.currentLabel = ice\n", output);
 	}
+
+	[Fact]
+	public void M14_UpgradeSpendsTheXpPoolIntoLevels()
+	{
+		string output = RunHere(@"load menu_tolevel.txt", (System.Action)(() =>
+		{
+			// what InGameManager.CreatePlayer and Player.Init leave: the player object with its character's save data
+			UnityEngine.GameObject go = new UnityEngine.GameObject("DustyPlayer0");
+			go.SetActive(false);
+			Player player = go.AddComponent<Player>();
+			player.testSdCharacter = GameSaveManager.GetInstance().GetProfile(0).character[0].Clone();
+			PlayerManager.GetInstance().GetPlayerData(0).playerObject = player;
+			Open(0, "UpgradeScreen");
+		}), @"run 2
+print UI/UpgradeScreen/Char0/LvlTxtMesh.tk2dTextMesh.text
+print UI/UpgradeScreen/Ice/lock
+key down Return
+run 70
+key up Return
+run 2
+print UI/UpgradeScreen/Char0/LvlTxtMesh.tk2dTextMesh.text
+print UI/UpgradeScreen/XpText.tk2dTextMesh.text
+key press Left
+wait 1
+key down Return
+run 30
+key up Return
+run 2
+print Network.PlayerManager.playerDataList[0].playerObject.testSdCharacter
+key press Escape
+run 3
+print UI.ScreenManager.screenStack");
+		Assert.Contains("Char0/LvlTxtMesh.tk2dTextMesh.text = level 1\n", output);
+		Assert.Contains("Ice/lock: active=true", output);
+		Assert.Contains("Char0/LvlTxtMesh.tk2dTextMesh.text = level 2\n", output);
+		Assert.Contains("XpText.tk2dTextMesh.text = Current Level 8992\n", output);
+		Assert.Contains("testSdCharacter = {characterlevel=2 experiencePt=0 ", output);
+		Assert.Contains("supporterExp=[481; 1]", output);
+		Assert.EndsWith("screenStack = []\n", output);
+	}
 }
