@@ -97,7 +97,7 @@ namespace UnityEngine
 			down = pendingDown; up = pendingUp;
 			pendingDown = new HashSet<KeyCode>(); pendingUp = new HashSet<KeyCode>();
 			guiKeys = pendingGuiKeys; pendingGuiKeys = new List<KeyCode>();
-			inputString = string.Concat(down.Where(k => k >= KeyCode.A && k <= KeyCode.Z || k >= KeyCode.Alpha0 && k <= KeyCode.Alpha9).Select(k => (char)k));
+			inputString = string.Concat(down.Where(k => k >= KeyCode.Space && k < KeyCode.Delete).Select(k => (char)k));
 			foreach (KeyCode k in releaseNext.ToList())
 				if (down.Contains(k)) continue;
 				else { releaseNext.Remove(k); ReleaseKey(k); }
@@ -225,7 +225,7 @@ namespace UnityEngine
 		}
 		public static int levelCount { get { return Engine.Levels.Count; } }
 		public static bool quitRequested { get; private set; }
-		internal static void Reset() { loadedLevel = -1; loadedLevelName = ""; isLoadingLevel = false; quitRequested = false; }
+		internal static void Reset() { loadedLevel = -1; loadedLevelName = ""; isLoadingLevel = false; quitRequested = false; PlayerPrefs.Forget(); }
 
 		public static void LoadLevel(string name) { Load(name, null); }
 		public static void LoadLevel(int index) { Load(LevelName(index), null); }
