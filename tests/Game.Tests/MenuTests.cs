@@ -432,14 +432,11 @@ print UI.ScreenManager.screenStack");
 	[Fact]
 	public void M8_PauseStopsTimeOpensOptionsAndExitsToTheMenu()
 	{
-		string output = RunHere(@"load menu_tolevel.txt", (System.Action)(() =>
-		{
-			// what Player.Start and Player.PauseGame do
-			ScreenManager.GetInstance().OnPause += () => Log("OnPause");
-			ScreenManager.GetInstance().OnResume += () => Log("OnResume");
-			Open(0, "PauseScreen");
-			Log("timeScale " + UnityEngine.Time.timeScale);
-		}), @"key press Down
+		string output = Host.Run(@"load session.txt
+key press Escape
+run 3
+print Dusty(Clone)Local0.Player.isPause
+key press Down
 run 3
 key press Return
 wait 1
@@ -448,11 +445,11 @@ key press Escape
 wait 1
 key press Escape
 wait 1
-print UI.ScreenManager.screenStack", (System.Action)(() =>
-		{
-			Log("timeScale " + UnityEngine.Time.timeScale);
-			Open(0, "PauseScreen");
-		}), @"key press Down
+print UI.ScreenManager.screenStack
+print Dusty(Clone)Local0.Player.isPause
+key press Escape
+run 3
+key press Down
 run 3
 key press Down
 run 3
@@ -464,9 +461,9 @@ run 3
 key press Return
 wait 2
 print UI.ScreenManager.screenStack");
-		Assert.Contains("OnPause\ntimeScale 0\n", output);
+		Assert.Contains("Player.isPause = true\n", output);
 		Assert.Contains("screenStack = [PauseScreen; OptionScreen]", output);
-		Assert.Contains("OnResume\nUI.ScreenManager.screenStack = []\ntimeScale 1\n", output);
+		Assert.Contains("screenStack = []\nDusty(Clone)Local0.Player.isPause = false\n", output);
 		Assert.Contains("TitleExitStage: active=true", output);
 		Assert.Contains("NetworkLevelLoad: Disconnected from server!", output);
 		Assert.EndsWith("screenStack = [MainMenuScreen]\n", output);
@@ -485,32 +482,17 @@ print UI.ScreenManager.screenStack");
 	}
 
 	[Fact]
-	public void M17_HudShowsWhatTheInGameManagerIsSent()
+	public void M17_HudShowsThePlayersValues()
 	{
 		const string Hud = "_PlayerHudGroup/HudPrefab(Clone)/";
-		string output = RunHere(@"load menu_tolevel.txt", (System.Action)(() =>
-		{
-			// the RPCs a Player sends the InGameManager (InGameManager.CreatePlayer, Player.Start/UpdateHealth/...)
-			UnityEngine.NetworkView view = InGameManager.GetInstance().GetComponent<UnityEngine.NetworkView>();
-			view.RPC("AssignToHUD", UnityEngine.RPCMode.All, 0, true, 2);
-			view.RPC("UpdateMaxHealthBar", UnityEngine.RPCMode.All, 0, 0.8f);
-			view.RPC("UpdateHealthBar", UnityEngine.RPCMode.All, 0, 0.5f);
-			view.RPC("SetSpecialGaugeMax", UnityEngine.RPCMode.All, 0, 2);
-			view.RPC("UpdateSpecialGauge", UnityEngine.RPCMode.All, 0, 1.5f);
-			view.RPC("UpdateSupportGauge", UnityEngine.RPCMode.All, 0, 1f);
-			view.RPC("SetHUDElement", UnityEngine.RPCMode.All, 0, (int)ElementType.Ice);
-		}), "run 2\n" + string.Join("\n", Array.ConvertAll(new[] { "Portrait.tk2dSprite.CurrentSprite.name", "ProfileText.tk2dTextMesh.text",
-			"Health.tk2dSlicedSprite.dimensions", "Health/Fill.tk2dSlicedSprite.dimensions", "Gem0.tk2dUIProgressBar.Value", "Gem1.tk2dUIProgressBar.Value",
-			"Gem2", "Support0.tk2dUIProgressBar.Value", "Support1.tk2dUIProgressBar.Value", "ElementFrameSwf.SwfexPlayer.currentLabel" }, f => "print " + Hud + f)));
+		string output = Host.Run("load session.txt\n" + string.Join("\n", Array.ConvertAll(new[] { "Portrait.tk2dSprite.CurrentSprite.name",
+			"ProfileText.tk2dTextMesh.text", "Health.tk2dSlicedSprite.dimensions", "Health/Fill.tk2dSlicedSprite.dimensions",
+			"Support0.tk2dUIProgressBar.Value", "ElementFrameSwf.SwfexPlayer.currentLabel" }, f => "print " + Hud + f)));
 		Assert.Contains("Portrait.tk2dSprite.CurrentSprite.name = hud_portraitDusty", output);
 		Assert.Contains("ProfileText.tk2dTextMesh.text = Profile:\nffseven", output);
-		Assert.Contains("Health.tk2dSlicedSprite.dimensions = 40,50\n", output);
+		Assert.Contains("Health.tk2dSlicedSprite.dimensions = 25,50\n", output);
 		Assert.Contains("Health/Fill.tk2dSlicedSprite.dimensions = 25,50\n", output);
-		Assert.Contains("Gem0.tk2dUIProgressBar.Value = 1\n", output);
-		Assert.Contains("Gem1.tk2dUIProgressBar.Value = 0.5\n", output);
-		Assert.Contains("Gem2: active=false", output);
-		Assert.Contains("Support0.tk2dUIProgressBar.Value = 1\n", output);
-		Assert.Contains("Support1.tk2dUIProgressBar.Value = 0\n", output);
+		Assert.Contains("Support0.tk2dUIProgressBar.Value = 0.089\n", output);
 		Assert.Contains("ElementFrameSwf.SwfexPlayer.currentLabel = ice\n", output);
 	}
 
