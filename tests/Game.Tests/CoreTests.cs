@@ -112,4 +112,281 @@ print Network/CustomOneShotAudio");
 		Assert.Contains("CustomOneShotAudio.AudioSource.clip = Blank", output);
 		Assert.EndsWith("host: print Network/CustomOneShotAudio: no object in Network/CustomOneShotAudio\n", output);
 	}
+
+	[Fact]
+	public void C2_ProfileSavedByOneRunIsLoggedInAndReadByTheNext()
+	{
+		string data = Host.NewDataFolder();
+		Host.Run(@"load menu.txt
+run 5
+key press Right
+run 2
+key press Return
+run 5
+key press Left
+run 2
+key press Escape
+wait 1", data);
+		string output = Host.Run(@"load menu.txt
+run 30
+print UI/MainMenuScreen/ProfileName.tk2dTextMesh.text
+print Network.GameSaveManager.profileList[0].system.sfxVol", data);
+		Assert.DoesNotContain("creating profile", output);
+		Assert.Contains("ProfileName.tk2dTextMesh.text = Current Profile: ffseven", output);
+		Assert.Contains("profileList[0].system.sfxVol = 0.9", output);
+	}
+
+	[Fact]
+	public void C3_SlotsFilledByTheSessionAndResetWhenThePlayerLeaves()
+	{
+		string output = Host.Run(@"load session.txt
+print Network.PlayerManager.playerDataList[0]
+print Network.PlayerManager.playerAliveList
+key press Escape
+run 5
+key press Down
+run 2
+key press Down
+run 2
+key press Return
+run 30
+key press Left
+run 2
+key press Return
+wait 2
+print UI.ScreenManager.screenStack
+print Network.PlayerManager.playerDataList[0]
+print Network.PlayerManager.playerAliveList");
+		Assert.Contains("playerDataList[0] = {controlType=Control_Keyboard playerID=0 charID=0 joystickID=-1 networkPlayer=0 playerObject=Dusty(Clone)Local0 profileName=ffseven isOccupied=true", output);
+		Assert.Contains("playerAliveList = [Dusty(Clone)Local0]", output);
+		Assert.Contains("on level was loaded 0 loader", output);
+		Assert.Contains("screenStack = [MainMenuScreen]", output);
+		Assert.Contains("playerDataList[0] = {controlType=Control_None playerID=-1 charID=-1 joystickID=-1 networkPlayer=0 playerObject=null profileName= isOccupied=false", output);
+		Assert.EndsWith("playerAliveList = []\n", output);
+	}
+
+	[Fact]
+	public void C4_KeysAndOuyaControlsReachThePlayer()
+	{
+		string output = Host.Run(@"load session.txt
+key down D
+run 30
+key up D
+run 2
+print Dusty(Clone)Local0
+key press Space
+run 3
+print Dusty(Clone)Local0.Player.currentState
+run 60
+key press LeftArrow
+run 3
+print Dusty(Clone)Local0.Player.currentState");
+		Assert.Contains("Dusty(Clone)Local0: active=true pos=3.4", output);
+		Assert.Contains("currentState = Jump", output);
+		Assert.Contains("currentState = MeleeAttack", output);
+		string ouya = Host.Run(@"load prefabs.txt
+load menu.txt
+level mylevel session_stage.txt
+run 5
+button 1 BUTTON_O down
+run 1
+button 1 BUTTON_O up
+wait 2
+button 1 BUTTON_O down
+run 1
+button 1 BUTTON_O up
+wait 2
+button 1 BUTTON_O down
+run 1
+button 1 BUTTON_O up
+wait 2
+print Network.PlayerManager.playerDataList[0]
+axis 1 LX 1
+run 30
+axis 1 LX 0
+run 2
+print Dusty(Clone)Local0
+button 1 BUTTON_O down
+run 3
+print Dusty(Clone)Local0.Player.currentState");
+		Assert.Contains("{controlType=Control_Joystick playerID=0 charID=0 joystickID=1", ouya);
+		Assert.Contains("Dusty(Clone)Local0: active=true pos=3.6", ouya);
+		Assert.EndsWith("currentState = Jump\n", ouya);
+	}
+
+	[Fact]
+	public void C5_AllPlayersDeadIsGameOverThenTheLevelRestartsWithThePlayer()
+	{
+		string output = Host.Run(@"load session.txt
+load hack.txt
+run 2
+key press J
+run 70
+print UI.ScreenManager.screenStack
+wait 1
+print UI/InformationScreen/Sprite.tk2dSprite.CurrentSprite.name
+wait 4
+print Dusty(Clone)Local0
+print Dusty(Clone)Local0.Player.currentState");
+		Assert.Contains("~~~~~~~~ create player True Dusty(Clone)Local0 (0.0, 1.0, 0.0)", output);
+		Assert.Contains("Game Over!!", output);
+		Assert.Contains("screenStack = [InformationScreen]", output);
+		Assert.Contains("CurrentSprite.name = game over", output);
+		Assert.Contains("on level was loaded 3 mylevel True", output);
+		Assert.Equal(2, output.Split("create player True Dusty(Clone)Local0 (0.0, 1.0, 0.0)").Length - 1);
+		Assert.EndsWith("Dusty(Clone)Local0.Player.currentState = Idle\n", output);
+	}
+
+	[Fact]
+	public void C6_MenusLoadByNameAndTheStageByIndexBehindTheLoadingScreen()
+	{
+		string output = Host.Run(@"load session.txt
+print Network/Loading");
+		Assert.Contains("on level was loaded 2 SelectionScreen", output);
+		Assert.Contains("Waiting .... Loading level mylevel with prefix 2", output);
+		int loaded = output.IndexOf("Scene done loading!!!");
+		Assert.True(output.IndexOf("on level was loaded 3 mylevel False") < loaded);
+		Assert.True(loaded < output.IndexOf("create player True Dusty(Clone)Local0"));
+		Assert.Contains("Network/Loading: active=true pos=0,25,0", output);
+	}
+
+	[Fact]
+	public void C7_CameraFollowsZoomsLocksShakesAndFliesAPath()
+	{
+		string output = Host.Run(@"load session.txt
+load camera.txt
+key down D
+run 90
+key up D
+run 30
+print MainCamera
+print MainCamera.Camera.fieldOfView
+key down A
+run 60
+key up A
+run 30
+print Dusty(Clone)Local0
+print MainCamera
+key press LeftArrow
+run 9
+print MainCamera.CameraController.shakeOffset
+key down D
+run 170
+print MainCamera.CameraController.isEventControlled
+print Dusty(Clone)Local0
+print MainCamera
+wait 2
+print PathZone
+print MainCamera.CameraController.isEventControlled");
+		Assert.Contains("MainCamera: active=true pos=14.21,0,-40", output);
+		Assert.Contains("fieldOfView = 30", output);
+		Assert.Contains("Dusty(Clone)Local0: active=true pos=5,0,0", output);
+		Assert.Contains("MainCamera: active=true pos=14.936,0,-40", output);
+		Assert.DoesNotContain("shakeOffset = 0,0,0", output);
+		Assert.Contains("isEventControlled = true", output);
+		Assert.Contains("MainCamera: active=true pos=35.266,2.301", output);
+		Assert.Contains("PathZone: active=false", output);
+		Assert.EndsWith("isEventControlled = false\n", output);
+		string path = Host.Run(@"load waypoints.txt
+run 30
+key down D
+run 150
+print DustyMenu
+print MainCamera");
+		Assert.Contains("MainCamera: active=true pos=19.026,4.516,-30.969", path);
+	}
+
+	[Fact]
+	public void C9_ChestOrbsComeFromThePoolAndGoBackToIt()
+	{
+		string output = Host.Run(@"load session.txt
+load pool.txt
+run 1
+print PoolHolder/Orb(Clone)
+key down D
+run 30
+key up D
+run 5
+key press LeftArrow
+run 10
+print Orb(Clone)
+wait 3
+print Dusty(Clone)Local0.Player.testSdCharacter.experiencePt
+print PoolHolder/Orb(Clone)
+print Orb(Clone)");
+		Assert.Contains("PoolHolder/Orb(Clone): active=false pos=10000,10000,10000", output);
+		Assert.Contains("Orb(Clone): active=true", output);
+		Assert.Contains("experiencePt = 30", output);
+		Assert.EndsWith("host: print Orb(Clone): no object in Orb(Clone)\n", output);
+	}
+
+	[Fact]
+	public void C10_SummonFreezesTimeThenStrikesTheEnemiesInRange()
+	{
+		string output = Host.Run(@"load session.txt
+load enemy.txt
+load summon.txt
+run 2
+set Dusty(Clone)Local0.Player.specialAttackUnit 1
+key press RightArrow
+run 10
+print Summoner.Camera.enabled
+print Dusty(Clone)Local0.Player.specialAttackUnit
+print Grunt.EnemyLite.healthPoint
+wait 3
+print Grunt.EnemyLite.currentState
+print Summoner.Camera.enabled
+print Dusty(Clone)Local0.Player.currentState");
+		Assert.Contains("Summoner.Camera.enabled = true", output);
+		Assert.Contains("specialAttackUnit = 0", output);
+		Assert.Contains("Grunt.EnemyLite.healthPoint = 30", output);
+		Assert.Contains("Grunt.EnemyLite.currentState = Die", output);
+		Assert.Contains("Summoner.Camera.enabled = false", output);
+		Assert.EndsWith("Dusty(Clone)Local0.Player.currentState = Idle\n", output);
+	}
+
+	[Fact]
+	public void C11_PlayerEventsTakeTheControlWalkAndGiveItBack()
+	{
+		string output = Host.Run(@"load session.txt
+load playerevent.txt
+key down D
+run 40
+key up D
+run 5
+print Dusty(Clone)Local0.Player.currentState
+print Dusty(Clone)Local0.Player.isEventControlled
+print _PlayerHudGroup
+wait 3
+print Dusty(Clone)Local0
+print Dusty(Clone)Local0.Player.currentState
+print Dusty(Clone)Local0.Player.isEventControlled
+print _PlayerHudGroup");
+		Assert.Contains("Dusty(Clone)Local0.Player.currentState = Event", output);
+		Assert.Contains("isEventControlled = true", output);
+		Assert.Contains("_PlayerHudGroup: active=true pos=0,2,0", output);
+		Assert.Contains("Dusty(Clone)Local0: active=true pos=10.", output);
+		Assert.Contains("Dusty(Clone)Local0.Player.currentState = Idle", output);
+		Assert.Contains("isEventControlled = false", output);
+		Assert.EndsWith("_PlayerHudGroup: active=true pos=0,0,0 tag=Untagged components=[Transform]\n", output);
+	}
+
+	[Fact]
+	public void C13_CheatsRaiseThePlayersHealthAndKillTheVisibleEnemies()
+	{
+		string output = Host.Run(@"load session.txt
+load enemy.txt
+load hack.txt
+run 2
+key press H
+run 2
+print Dusty(Clone)Local0.Player.healthPoint
+key press K
+run 60
+print Grunt.EnemyLite.currentState");
+		Assert.Contains("Attempt to set player health to : 99999", output);
+		Assert.Contains("Dusty(Clone)Local0.Player.healthPoint = 99999", output);
+		Assert.Contains("Grunt Die!", output);
+		Assert.EndsWith("Grunt.EnemyLite.currentState = Die\n", output);
+	}
 }
