@@ -389,4 +389,57 @@ print Grunt.EnemyLite.currentState");
 		Assert.Contains("Grunt Die!", output);
 		Assert.EndsWith("Grunt.EnemyLite.currentState = Die\n", output);
 	}
+
+	[Fact]
+	public void C5_PlayerStartsAtItsSlotsStartPositionWhateverItsCharacter()
+	{
+		// player 0 takes the third character (Deer, charID 2): it starts at Start0, not Start2 (-4,1,0)
+		string output = Host.Run(@"load prefabs.txt
+load menu.txt
+level mylevel session_stage.txt
+run 5
+key press Return
+wait 2
+key press Right
+run 2
+key press Right
+run 2
+key press Return
+wait 2
+key press Return
+wait 2
+print Network.PlayerManager.playerDataList[0].charID
+print Dusty(Clone)Local0");
+		Assert.Contains("playerDataList[0].charID = 2", output);
+		Assert.Contains("Dusty(Clone)Local0: active=true pos=0,0,0", output);
+	}
+
+	[Fact]
+	public void C8_OneShotLeavesTheProfilesEffectsVolumeToTheListener()
+	{
+		// the profile's effects volume (0.9) goes to AudioListener.volume at login; the one-shot itself plays at 1
+		string data = Host.NewDataFolder();
+		Host.Run(@"load menu.txt
+run 5
+key press Right
+run 2
+key press Return
+run 5
+key press Left
+run 2
+key press Escape
+wait 1", data);
+		string output = Host.Run(@"load sound.txt
+run 30
+object Blast Explosion BoxCollider
+pos Blast 12 0 0
+set Blast.BoxCollider.isTrigger true
+set Blast.BoxCollider.size 4,4,4
+set Blast.Explosion.attackableTypes [EnemyBodyBox]
+run 3
+print Network.GameSaveManager.profileList[0].system.sfxVol
+print Network/CustomOneShotAudio.AudioSource.volume", data);
+		Assert.Contains("sfxVol = 0.9", output);
+		Assert.EndsWith("CustomOneShotAudio.AudioSource.volume = 1\n", output);
+	}
 }
