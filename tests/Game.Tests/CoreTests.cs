@@ -442,4 +442,50 @@ print Network/CustomOneShotAudio.AudioSource.volume", data);
 		Assert.Contains("sfxVol = 0.9", output);
 		Assert.EndsWith("CustomOneShotAudio.AudioSource.volume = 1\n", output);
 	}
+
+	[Fact]
+	public void C2_DeletedProfileLeavesItsSlotAndIsNotWrittenBack()
+	{
+		// create "al" (logged in), delete it, then close the options, which save the logged-in profile
+		string data = Host.NewDataFolder();
+		string output = Host.Run(@"load menu.txt
+run 5
+key press Right
+run 2
+key press D
+run 2
+key press Return
+run 5
+key press Return
+run 5
+key press A
+run 2
+key press L
+run 2
+key press Return
+run 5
+key press Down
+run 2
+key press Return
+run 5
+key press Right
+run 2
+key press Return
+run 5
+key press Left
+run 2
+key press Return
+wait 1
+key press Escape
+wait 1
+print UI/MainMenuScreen/ProfileName.tk2dTextMesh.text
+key press Left
+run 2
+key press Return
+run 5
+key press Escape
+wait 1", data);
+		Assert.Contains("ProfileName.tk2dTextMesh.text = Current Profile: \n", output);
+		Assert.Equal(new[] { "ffseven.txt" }, System.Array.ConvertAll(System.IO.Directory.GetFiles(System.IO.Path.Combine(data, "profiles")), System.IO.Path.GetFileName));
+	}
 }

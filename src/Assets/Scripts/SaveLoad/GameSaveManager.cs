@@ -148,6 +148,9 @@ public class GameSaveManager : MonoBehaviour
 	{
 		profileNames = PlayerPrefs.GetProfileNames ();
 		PlayerPrefs.DeleteProfile (profileNames [profileID]);
+		for (int i = 0; i < 3; i++) //a slot holding it has no profile any more
+			if (profileList [i] != null && profileList [i].profileName == profileNames [profileID])
+				profileList [i].profileName = string.Empty;
 	}
 
 	public SaveDataProfile GetProfile (int playerID)
