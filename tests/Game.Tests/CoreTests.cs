@@ -35,85 +35,6 @@ public class CoreTests
 	}
 
 	[Fact]
-	public void C12_MenuPlayerRunsOnTheDefaultKeysAndTheCameraTracksIt()
-	{
-		string output = Host.Run(@"load menuplayer.txt
-run 30
-key down D
-run 60
-key up D
-print DustyMenu
-print DustyMenu.Player.currentState
-print MainCamera
-key press Space
-run 10
-print DustyMenu.Player.currentState");
-		Assert.Contains("DustyMenu: active=true pos=7.032,0,0", output);
-		Assert.Contains("DustyMenu.Player.currentState = Walk", output);
-		Assert.Contains("MainCamera: active=true pos=4.133,", output);
-		Assert.Contains("DustyMenu.Player.currentState = Jump", output);
-	}
-
-	[Fact]
-	public void C14_FakeLightsFlickerPulseAndTurnOffThenOnAfterTheDelay()
-	{
-		string output = Host.Run(@"load light.txt
-wait 0.5
-print Flicker.tk2dSprite.color
-print Pulse.tk2dSprite.color
-print Delayed.tk2dSprite.color
-wait 0.6
-print Delayed.tk2dSprite.color
-wait 1.5
-print Delayed.tk2dSprite.color");
-		float flicker = float.Parse(output.Split("Flicker.tk2dSprite.color = 1,1,1,")[1].Split('\n')[0], System.Globalization.CultureInfo.InvariantCulture);
-		Assert.InRange(flicker, 0.2f, 0.8f);
-		Assert.Contains("Pulse.tk2dSprite.color = 1,1,1,0.5", output);
-		Assert.Contains("Delayed.tk2dSprite.color = 1,1,1,0.517", output);
-		Assert.Contains("Delayed.tk2dSprite.color = 1,1,1,0\n", output);
-		Assert.EndsWith("Delayed.tk2dSprite.color = 1,1,1,0.55\n", output);
-	}
-
-	[Fact]
-	public void C15_GizmoTagRemovesItselfAndBlurByDepthKeepsItsStartDepth()
-	{
-		string output = Host.Run(@"load gizmo.txt
-run 1
-print Marker
-print Backdrop.BlurByDepth.startDepth");
-		Assert.Contains("Marker: active=true pos=0,0,0 tag=Untagged components=[Transform]", output);
-		Assert.Contains("startDepth = 30", output);
-	}
-
-	[Fact]
-	public void C8_LevelMusicAndTheGlobalHitSoundOfAStruckEnemy()
-	{
-		string output = Host.Run(@"load sound.txt
-run 3
-print Network.AudioSource.clip
-print Network.AudioSource.isPlaying
-object Blast Explosion BoxCollider
-pos Blast 12 0 0
-set Blast.BoxCollider.isTrigger true
-set Blast.BoxCollider.size 4,4,4
-set Blast.Explosion.attackableTypes [EnemyBodyBox]
-set Blast.Explosion.damage 5
-run 3
-print Grunt.EnemyLite.healthPoint
-print Network/CustomOneShotAudio
-print Network/CustomOneShotAudio.AudioSource.clip
-wait 1.1
-print Network/CustomOneShotAudio");
-		Assert.Contains("PLAY MUSIC", output);
-		Assert.Contains("Network.AudioSource.clip = Blank", output);
-		Assert.Contains("Network.AudioSource.isPlaying = true", output);
-		Assert.Contains("Grunt.EnemyLite.healthPoint = 25", output);
-		Assert.Contains("Network/CustomOneShotAudio: active=true pos=12,10,-40", output);
-		Assert.Contains("CustomOneShotAudio.AudioSource.clip = Blank", output);
-		Assert.EndsWith("host: print Network/CustomOneShotAudio: no object in Network/CustomOneShotAudio\n", output);
-	}
-
-	[Fact]
 	public void C2_ProfileSavedByOneRunIsLoggedInAndReadByTheNext()
 	{
 		string data = Host.NewDataFolder();
@@ -134,6 +55,52 @@ print Network.GameSaveManager.profileList[0].system.sfxVol", data);
 		Assert.DoesNotContain("creating profile", output);
 		Assert.Contains("ProfileName.tk2dTextMesh.text = Current Profile: ffseven", output);
 		Assert.Contains("profileList[0].system.sfxVol = 0.9", output);
+	}
+
+	[Fact]
+	public void C2_DeletedProfileLeavesItsSlotAndIsNotWrittenBack()
+	{
+		// create "al" (logged in), delete it, then close the options, which save the logged-in profile
+		string data = Host.NewDataFolder();
+		string output = Host.Run(@"load menu.txt
+run 5
+key press Right
+run 2
+key press D
+run 2
+key press Return
+run 5
+key press Return
+run 5
+key press A
+run 2
+key press L
+run 2
+key press Return
+run 5
+key press Down
+run 2
+key press Return
+run 5
+key press Right
+run 2
+key press Return
+run 5
+key press Left
+run 2
+key press Return
+wait 1
+key press Escape
+wait 1
+print UI/MainMenuScreen/ProfileName.tk2dTextMesh.text
+key press Left
+run 2
+key press Return
+run 5
+key press Escape
+wait 1", data);
+		Assert.Contains("ProfileName.tk2dTextMesh.text = Current Profile: \n", output);
+		Assert.Equal(new[] { "ffseven.txt" }, System.Array.ConvertAll(System.IO.Directory.GetFiles(System.IO.Path.Combine(data, "profiles")), System.IO.Path.GetFileName));
 	}
 
 	[Fact]
@@ -238,6 +205,30 @@ print Dusty(Clone)Local0.Player.currentState");
 	}
 
 	[Fact]
+	public void C5_PlayerStartsAtItsSlotsStartPositionWhateverItsCharacter()
+	{
+		// player 0 takes the third character (Deer, charID 2): it starts at Start0, not Start2 (-4,1,0)
+		string output = Host.Run(@"load prefabs.txt
+load menu.txt
+level mylevel session_stage.txt
+run 5
+key press Return
+wait 2
+key press Right
+run 2
+key press Right
+run 2
+key press Return
+wait 2
+key press Return
+wait 2
+print Network.PlayerManager.playerDataList[0].charID
+print Dusty(Clone)Local0");
+		Assert.Contains("playerDataList[0].charID = 2", output);
+		Assert.Contains("Dusty(Clone)Local0: active=true pos=0,0,0", output);
+	}
+
+	[Fact]
 	public void C6_MenusLoadByNameAndTheStageByIndexBehindTheLoadingScreen()
 	{
 		string output = Host.Run(@"load session.txt
@@ -294,6 +285,63 @@ run 150
 print DustyMenu
 print MainCamera");
 		Assert.Contains("MainCamera: active=true pos=19.026,4.516,-30.969", path);
+	}
+
+	[Fact]
+	public void C8_LevelMusicAndTheGlobalHitSoundOfAStruckEnemy()
+	{
+		string output = Host.Run(@"load sound.txt
+run 3
+print Network.AudioSource.clip
+print Network.AudioSource.isPlaying
+object Blast Explosion BoxCollider
+pos Blast 12 0 0
+set Blast.BoxCollider.isTrigger true
+set Blast.BoxCollider.size 4,4,4
+set Blast.Explosion.attackableTypes [EnemyBodyBox]
+set Blast.Explosion.damage 5
+run 3
+print Grunt.EnemyLite.healthPoint
+print Network/CustomOneShotAudio
+print Network/CustomOneShotAudio.AudioSource.clip
+wait 1.1
+print Network/CustomOneShotAudio");
+		Assert.Contains("PLAY MUSIC", output);
+		Assert.Contains("Network.AudioSource.clip = Blank", output);
+		Assert.Contains("Network.AudioSource.isPlaying = true", output);
+		Assert.Contains("Grunt.EnemyLite.healthPoint = 25", output);
+		Assert.Contains("Network/CustomOneShotAudio: active=true pos=12,10,-40", output);
+		Assert.Contains("CustomOneShotAudio.AudioSource.clip = Blank", output);
+		Assert.EndsWith("host: print Network/CustomOneShotAudio: no object in Network/CustomOneShotAudio\n", output);
+	}
+
+	[Fact]
+	public void C8_OneShotLeavesTheProfilesEffectsVolumeToTheListener()
+	{
+		// the profile's effects volume (0.9) goes to AudioListener.volume at login; the one-shot itself plays at 1
+		string data = Host.NewDataFolder();
+		Host.Run(@"load menu.txt
+run 5
+key press Right
+run 2
+key press Return
+run 5
+key press Left
+run 2
+key press Escape
+wait 1", data);
+		string output = Host.Run(@"load sound.txt
+run 30
+object Blast Explosion BoxCollider
+pos Blast 12 0 0
+set Blast.BoxCollider.isTrigger true
+set Blast.BoxCollider.size 4,4,4
+set Blast.Explosion.attackableTypes [EnemyBodyBox]
+run 3
+print Network.GameSaveManager.profileList[0].system.sfxVol
+print Network/CustomOneShotAudio.AudioSource.volume", data);
+		Assert.Contains("sfxVol = 0.9", output);
+		Assert.EndsWith("CustomOneShotAudio.AudioSource.volume = 1\n", output);
 	}
 
 	[Fact]
@@ -372,6 +420,26 @@ print _PlayerHudGroup");
 	}
 
 	[Fact]
+	public void C12_MenuPlayerRunsOnTheDefaultKeysAndTheCameraTracksIt()
+	{
+		string output = Host.Run(@"load menuplayer.txt
+run 30
+key down D
+run 60
+key up D
+print DustyMenu
+print DustyMenu.Player.currentState
+print MainCamera
+key press Space
+run 10
+print DustyMenu.Player.currentState");
+		Assert.Contains("DustyMenu: active=true pos=7.032,0,0", output);
+		Assert.Contains("DustyMenu.Player.currentState = Walk", output);
+		Assert.Contains("MainCamera: active=true pos=4.133,", output);
+		Assert.Contains("DustyMenu.Player.currentState = Jump", output);
+	}
+
+	[Fact]
 	public void C13_CheatsRaiseThePlayersHealthAndKillTheVisibleEnemies()
 	{
 		string output = Host.Run(@"load session.txt
@@ -391,101 +459,33 @@ print Grunt.EnemyLite.currentState");
 	}
 
 	[Fact]
-	public void C5_PlayerStartsAtItsSlotsStartPositionWhateverItsCharacter()
+	public void C14_FakeLightsFlickerPulseAndTurnOffThenOnAfterTheDelay()
 	{
-		// player 0 takes the third character (Deer, charID 2): it starts at Start0, not Start2 (-4,1,0)
-		string output = Host.Run(@"load prefabs.txt
-load menu.txt
-level mylevel session_stage.txt
-run 5
-key press Return
-wait 2
-key press Right
-run 2
-key press Right
-run 2
-key press Return
-wait 2
-key press Return
-wait 2
-print Network.PlayerManager.playerDataList[0].charID
-print Dusty(Clone)Local0");
-		Assert.Contains("playerDataList[0].charID = 2", output);
-		Assert.Contains("Dusty(Clone)Local0: active=true pos=0,0,0", output);
+		string output = Host.Run(@"load light.txt
+wait 0.5
+print Flicker.tk2dSprite.color
+print Pulse.tk2dSprite.color
+print Delayed.tk2dSprite.color
+wait 0.6
+print Delayed.tk2dSprite.color
+wait 1.5
+print Delayed.tk2dSprite.color");
+		float flicker = float.Parse(output.Split("Flicker.tk2dSprite.color = 1,1,1,")[1].Split('\n')[0], System.Globalization.CultureInfo.InvariantCulture);
+		Assert.InRange(flicker, 0.2f, 0.8f);
+		Assert.Contains("Pulse.tk2dSprite.color = 1,1,1,0.5", output);
+		Assert.Contains("Delayed.tk2dSprite.color = 1,1,1,0.517", output);
+		Assert.Contains("Delayed.tk2dSprite.color = 1,1,1,0\n", output);
+		Assert.EndsWith("Delayed.tk2dSprite.color = 1,1,1,0.55\n", output);
 	}
 
 	[Fact]
-	public void C8_OneShotLeavesTheProfilesEffectsVolumeToTheListener()
+	public void C15_GizmoTagRemovesItselfAndBlurByDepthKeepsItsStartDepth()
 	{
-		// the profile's effects volume (0.9) goes to AudioListener.volume at login; the one-shot itself plays at 1
-		string data = Host.NewDataFolder();
-		Host.Run(@"load menu.txt
-run 5
-key press Right
-run 2
-key press Return
-run 5
-key press Left
-run 2
-key press Escape
-wait 1", data);
-		string output = Host.Run(@"load sound.txt
-run 30
-object Blast Explosion BoxCollider
-pos Blast 12 0 0
-set Blast.BoxCollider.isTrigger true
-set Blast.BoxCollider.size 4,4,4
-set Blast.Explosion.attackableTypes [EnemyBodyBox]
-run 3
-print Network.GameSaveManager.profileList[0].system.sfxVol
-print Network/CustomOneShotAudio.AudioSource.volume", data);
-		Assert.Contains("sfxVol = 0.9", output);
-		Assert.EndsWith("CustomOneShotAudio.AudioSource.volume = 1\n", output);
-	}
-
-	[Fact]
-	public void C2_DeletedProfileLeavesItsSlotAndIsNotWrittenBack()
-	{
-		// create "al" (logged in), delete it, then close the options, which save the logged-in profile
-		string data = Host.NewDataFolder();
-		string output = Host.Run(@"load menu.txt
-run 5
-key press Right
-run 2
-key press D
-run 2
-key press Return
-run 5
-key press Return
-run 5
-key press A
-run 2
-key press L
-run 2
-key press Return
-run 5
-key press Down
-run 2
-key press Return
-run 5
-key press Right
-run 2
-key press Return
-run 5
-key press Left
-run 2
-key press Return
-wait 1
-key press Escape
-wait 1
-print UI/MainMenuScreen/ProfileName.tk2dTextMesh.text
-key press Left
-run 2
-key press Return
-run 5
-key press Escape
-wait 1", data);
-		Assert.Contains("ProfileName.tk2dTextMesh.text = Current Profile: \n", output);
-		Assert.Equal(new[] { "ffseven.txt" }, System.Array.ConvertAll(System.IO.Directory.GetFiles(System.IO.Path.Combine(data, "profiles")), System.IO.Path.GetFileName));
+		string output = Host.Run(@"load gizmo.txt
+run 1
+print Marker
+print Backdrop.BlurByDepth.startDepth");
+		Assert.Contains("Marker: active=true pos=0,0,0 tag=Untagged components=[Transform]", output);
+		Assert.Contains("startDepth = 30", output);
 	}
 }
