@@ -101,6 +101,7 @@ public class EnemyLite : Actor
 	private float destroyTime = 0f;
 	private bool gettingUp = false;
 	private float stateTimer = 0f;
+	private float idleSince = 0f;
 
 	private const float edgeMargin = 0.5f;
 	private const float defaultFreezeDuration = 2.0f;
@@ -336,12 +337,15 @@ public class EnemyLite : Actor
 			SetFlip(flip);
 	}
 
+	// an action the target is in range of holds the enemy where it is, for as long as that action takes to recharge
 	protected bool IsTargetInAnyActionRange()
 	{
+		float waited = Time.time - idleSince;
 		for (int i = 0; i < actionList.Count; i++)
 		{
 			Action action = actionList[i];
-			if (action && action.enabled && action.CheckInActionRange(distanceFromTargetXAxis, distanceFromTargetZAxis) && action.CheckHPCondition())
+			if (action && action.enabled && action.CheckInActionRange(distanceFromTargetXAxis, distanceFromTargetZAxis) && action.CheckHPCondition()
+				&& waited <= action.RechargeTime + action.RechargeTimeVariance)
 				return true;
 		}
 		return false;
@@ -487,12 +491,12 @@ public class EnemyLite : Actor
 			motor.SetVelocity(velocity);
 	}
 
-	// the ground move of this frame; the fall speed stays the motor's
+	// the move of this frame, on the ground or in the air (callers that keep falling pass GetVelocity().y)
 	public void SetVelocityMove(Vector3 velocity)
 	{
 		if (!motor)
 			return;
-		motor.movement.velocity = new Vector3(velocity.x, motor.movement.velocity.y, velocity.z);
+		motor.movement.velocity = velocity;
 	}
 
 	public Vector3 GetVelocity()
@@ -1050,6 +1054,7 @@ public class EnemyLite : Actor
 			return;
 
 		currentAction = null;
+		idleSince = Time.time;
 		SetInterruptableAttack(true);
 		isDamaged = false;
 		SetInvincible(false);
