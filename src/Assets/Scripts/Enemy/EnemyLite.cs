@@ -102,6 +102,7 @@ public class EnemyLite : Actor
 	private bool gettingUp = false;
 	private float stateTimer = 0f;
 	private float idleSince = 0f;
+	private string labelBeforeAction = null;
 
 	private const float edgeMargin = 0.5f;
 	private const float defaultFreezeDuration = 2.0f;
@@ -992,7 +993,8 @@ public class EnemyLite : Actor
 				events[i].OnAnimationEnd(label, gameObject);
 		}
 
-		if (currentAction)
+		// the label that was playing when the action began is not one of the action's
+		if (currentAction && label != labelBeforeAction)
 			currentAction.ActionAnimationEnd(label, frame);
 	}
 
@@ -1000,6 +1002,9 @@ public class EnemyLite : Actor
 	{
 		if (Network.isClient)
 			return;
+
+		if (labelBeforeAction != null && label != labelBeforeAction)
+			labelBeforeAction = null;
 
 		if (currentAction)
 			currentAction.ActionFrameEnter(label, frame);
@@ -1212,6 +1217,7 @@ public class EnemyLite : Actor
 
 		OnMove(0, 0);
 		SetVelocityMove(Vector3.zero);
+		labelBeforeAction = swfAnimation ? swfAnimation.GetCurrentLabel() : null;
 		currentAction.Execute();
 	}
 

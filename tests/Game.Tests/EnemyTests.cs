@@ -1,0 +1,240 @@
+using System.Text.RegularExpressions;
+using Xunit;
+
+// Enemies (EnemyLite) and their actions against the player the menus put in the level; each enemy is switched on in turn.
+public class EnemyTests
+{
+	[Fact]
+	public void E1_MeleeComboAndAkiraAttacksHitThenIdle()
+	{
+		string output = Host.Run(@"load session.txt
+load enemy_melee.txt
+active Brawler true
+run 100
+print Brawler.EnemyLite.currentState
+print Dusty(Clone)Local0.Player.healthPoint
+active Brawler false
+active Akira true
+run 180
+print Akira.EnemyLite.currentState
+print Akira/AnimatedSprite.SwfexPlayer.colorTransform
+print Dusty(Clone)Local0.Player.healthPoint");
+		// combo 2+3; then heavy counter 4, vanishing stab 3 (alpha 0.1), crouch attack 2
+		Assert.Contains("Brawler.EnemyLite.currentState = Idle", output);
+		Assert.Contains("Player.healthPoint = 45", output);
+		Assert.Contains("Akira.EnemyLite.currentState = Idle", output);
+		Assert.Contains("colorTransform = 1,1,1,0.1", output);
+		Assert.Contains("Player.healthPoint = 36", output);
+	}
+
+	[Fact]
+	public void E1_BlocksHalveTheHitAndCounter()
+	{
+		string output = Host.Run(@"load session.txt
+load enemy_melee.txt
+active Guard true
+run 75
+print Guard/Animation.SwfexPlayer.currentLabel
+key press LeftArrow
+run 30
+print Guard.EnemyLite.healthPoint
+print Dusty(Clone)Local0.Player.healthPoint
+run 30
+print Guard.EnemyLite.currentState
+active Guard false
+active Boar true
+run 150
+print Boar.EnemyLite.currentState
+print Dusty(Clone)Local0.Player.healthPoint");
+		// the punch (10) on the guard is halved and answered by the counter (6); the boar strikes from its guard (7)
+		Assert.Contains("currentLabel = Block", output);
+		Assert.Contains("Guard.EnemyLite.healthPoint = 25", output);
+		Assert.Contains("Player.healthPoint = 44", output);
+		Assert.Contains("Guard.EnemyLite.currentState = Idle", output);
+		Assert.Contains("Boar.EnemyLite.currentState = Idle", output);
+		Assert.Contains("Player.healthPoint = 37", output);
+	}
+
+	[Fact]
+	public void E1_JumpAttacksLandOnThePlayer()
+	{
+		string output = Host.Run(@"load session.txt
+load enemy_jump.txt
+active Jumper true
+run 190
+print Jumper.EnemyLite.currentState
+print Dusty(Clone)Local0.Player.healthPoint
+active Jumper false
+active Kangaroo true
+run 200
+print Kangaroo.EnemyLite.currentState
+print Dusty(Clone)Local0.Player.healthPoint
+active Kangaroo false
+active Beast true
+run 220
+print Beast.EnemyLite.currentState
+print Dusty(Clone)Local0.Player.healthPoint
+active Beast false
+active Chameleon true
+run 260
+print Chameleon.EnemyLite.currentState
+print Dusty(Clone)Local0.Player.healthPoint
+active Chameleon false
+active Bomber true
+run 180
+print Bomber.EnemyLite.currentState
+print Rock(Clone)
+run 10
+print Rock(Clone)");
+		// jump strike 5, kangaroo landing slam 5, pounce slam 6, chameleon dive 5 and burst, bomber's throw in the air
+		Assert.Contains("Jumper.EnemyLite.currentState = Idle", output);
+		Assert.Contains("Player.healthPoint = 45", output);
+		Assert.Contains("Kangaroo.EnemyLite.currentState = Idle", output);
+		Assert.Contains("Player.healthPoint = 40", output);
+		Assert.Contains("Beast.EnemyLite.currentState = Idle", output);
+		Assert.Contains("Player.healthPoint = 34", output);
+		Assert.Contains("Display explode", output);
+		Assert.Contains("Chameleon.EnemyLite.currentState = Idle", output);
+		Assert.Contains("Player.healthPoint = 29", output);
+		Assert.Contains("throw de bomb", output);
+		Assert.Contains("Bomber.EnemyLite.currentState = Idle", output);
+		Assert.Matches(@"Rock\(Clone\): active=true pos=(-?[\d.]+),.*\n(.*\n)*Rock\(Clone\): active=true pos=(?!\1,)", output);
+	}
+
+	[Fact]
+	public void E1_JumpBacksAndJumpCounterChainTheirNextMove()
+	{
+		string output = Host.Run(@"load session.txt
+load enemy_jump.txt
+active Rat true
+run 260
+print Rat.EnemyLite.currentState
+print Dusty(Clone)Local0.Player.healthPoint
+active Rat false
+active Hopper true
+run 230
+print Hopper.EnemyLite.currentState
+print Dusty(Clone)Local0.Player.healthPoint
+active Hopper false
+active Tusker true
+run 250
+print Tusker.EnemyLite.currentState
+print Dusty(Clone)Local0.Player.healthPoint");
+		// rat: jump back, then the armadillo charge rams (4); hopper: jump back, then a shot (3); tusker: from its guard
+		// a jump that stomps where it lands (6)
+		Assert.Contains("Rat.EnemyLite.currentState = Idle", output);
+		Assert.Contains("Player.healthPoint = 46", output);
+		Assert.Contains("Hopper.EnemyLite.currentState = Idle", output);
+		Assert.Contains("Player.healthPoint = 43", output);
+		Assert.Contains("Tusker.EnemyLite.currentState = Idle", output);
+		Assert.Contains("Player.healthPoint = 37", output);
+	}
+
+	[Fact]
+	public void E1_ChargesRamThePlayer()
+	{
+		string output = Host.Run(@"load session.txt
+load enemy_charge.txt
+active Rhino true
+run 120
+print Rhino.EnemyLite.currentState
+print Dusty(Clone)Local0.Player.healthPoint
+active Rhino false
+active Bull true
+run 160
+print Bull.EnemyLite.currentState
+print Dusty(Clone)Local0.Player.healthPoint
+active Bull false
+active Roo true
+run 170
+print Roo.EnemyLite.currentState
+print Dusty(Clone)Local0.Player.healthPoint");
+		Assert.Contains("Rhino.EnemyLite.currentState = Idle", output);
+		Assert.Contains("Player.healthPoint = 45", output);
+		Assert.Contains("Bull.EnemyLite.currentState = Idle", output);
+		Assert.Contains("Player.healthPoint = 40", output);
+		Assert.Contains("Roo.EnemyLite.currentState = Idle", output);
+		Assert.Contains("Player.healthPoint = 35", output);
+	}
+
+	[Fact]
+	public void E1_RangedActionsSpawnProjectilesThatFly()
+	{
+		string output = Host.Run(@"load session.txt
+load enemy_ranged.txt
+active Shooter true
+run 90
+print Bullet(Clone)Local
+run 5
+print Bullet(Clone)Local
+run 25
+print Shooter.EnemyLite.currentState
+print Dusty(Clone)Local0.Player.healthPoint
+active Shooter false
+active Thrower true
+run 75
+print Bomb(Clone)Local
+run 5
+print Bomb(Clone)Local
+run 40
+print Thrower.EnemyLite.currentState
+active Thrower false
+active Hyena true
+run 100
+print Star(Clone)Local
+run 5
+print Star(Clone)Local
+run 195
+print Hyena.EnemyLite.currentState
+print Dusty(Clone)Local0.Player.healthPoint
+active Hyena false
+active Chef true
+run 80
+print Blade(Clone)Local
+run 5
+print Blade(Clone)Local
+run 35
+print Chef.EnemyLite.currentState
+print Dusty(Clone)Local0.Player.healthPoint
+active Chef false
+active Mortar true
+run 85
+print Shell(Clone)Local
+run 5
+print Shell(Clone)Local
+run 40
+print Mortar.EnemyLite.currentState
+active Mortar false
+active Laserer true
+run 80
+print Laser(Clone)Local
+run 5
+print Laser(Clone)Local
+run 80
+print Laserer.EnemyLite.currentState
+print Dusty(Clone)Local0.Player.healthPoint
+active Laserer false
+active Lobber true
+run 80
+print Arc(Clone)Local
+run 5
+print Arc(Clone)Local
+run 40
+print Lobber.EnemyLite.currentState
+print Dusty(Clone)Local0.Player.healthPoint");
+		// bullets 3x3, shuriken out and back 3+3, chain blade 4, laser 4, lobbed bomb 3
+		foreach (string p in new[] { "Bullet", "Bomb", "Star", "Blade", "Shell", "Laser", "Arc" })
+			Assert.True(Flies(output, p + "(Clone)Local"), p + " did not fly");
+		foreach (string e in new[] { "Shooter", "Thrower", "Hyena", "Chef", "Mortar", "Laserer", "Lobber" })
+			Assert.Contains(e + ".EnemyLite.currentState = Idle", output);
+		foreach (string hp in new[] { "41", "35", "31", "27", "24" })
+			Assert.Contains("Player.healthPoint = " + hp, output);
+	}
+
+	// the first two prints of an object show it at two places
+	static bool Flies(string output, string name)
+	{
+		MatchCollection m = Regex.Matches(output, Regex.Escape(name) + @": active=true pos=(\S+)");
+		return m.Count >= 2 && m[0].Groups[1].Value != m[1].Groups[1].Value;
+	}
+}
