@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -236,5 +237,122 @@ print Dusty(Clone)Local0.Player.healthPoint");
 	{
 		MatchCollection m = Regex.Matches(output, Regex.Escape(name) + @": active=true pos=(\S+)");
 		return m.Count >= 2 && m[0].Groups[1].Value != m[1].Groups[1].Value;
+	}
+
+	[Fact]
+	public void E1_StompAndGroundHitSendWavesAlongTheGround()
+	{
+		string output = Host.Run(@"load session.txt
+load enemy_misc.txt
+active Stomper true
+run 76
+print Stomp(Clone)Local
+run 24
+print Stomper.EnemyLite.currentState
+print Dusty(Clone)Local0.Player.healthPoint
+active Stomper false
+active Pounder true
+run 76
+print Wave(Clone)Local
+run 14
+print Pounder.EnemyLite.currentState
+print Dusty(Clone)Local0.Player.healthPoint");
+		Assert.Contains("Stomp(Clone)Local: active=true pos=10,0,0", output);
+		Assert.Contains("Stomper.EnemyLite.currentState = Idle", output);
+		Assert.Contains("Player.healthPoint = 45", output);
+		Assert.Contains("Wave(Clone)Local: active=true", output);
+		Assert.Contains("Pounder.EnemyLite.currentState = Idle", output);
+		Assert.Contains("Player.healthPoint = 40", output);
+	}
+
+	[Fact]
+	public void E1_TauntOnceThenFight()
+	{
+		string output = Host.Run(@"load session.txt
+load enemy_misc.txt
+active Taunter true
+run 75
+print Taunter/Animation.SwfexPlayer.currentLabel
+run 225
+print Taunter.EnemyLite.currentState
+print Dusty(Clone)Local0.Player.healthPoint");
+		Assert.Contains("currentLabel = Taunt", output);
+		Assert.Contains("Taunter.EnemyLite.currentState = Idle", output);
+		Assert.Contains("Player.healthPoint = 45", output);
+	}
+
+	[Fact]
+	public void E1_TeleportVanishesAndDropsOnThePlayer()
+	{
+		string output = Host.Run(@"load session.txt
+load enemy_misc.txt
+active Ninja true
+run 90
+print Ninja.EnemyLite.isInvincible
+run 25
+print Ninja
+run 85
+print Ninja.EnemyLite.currentState
+print Ninja");
+		Assert.Contains("Ninja.EnemyLite.isInvincible = true", output);
+		Assert.Contains("Ninja: active=true pos=0,5.856,0", output);
+		Assert.Contains("Ninja.EnemyLite.currentState = Idle", output);
+		Assert.Contains("Ninja: active=true pos=0,0,0", output);
+	}
+
+	[Fact]
+	public void E1_MultiSlashHoldsAndCutsAPlayerInTheAir()
+	{
+		string output = Host.Run(@"load session.txt
+load enemy_misc.txt
+active Slasher true
+run 60
+pos Dusty(Clone)Local0 0 16 0
+run 30
+print Dusty(Clone)Local0.Player.disableMove
+run 30
+print Dusty(Clone)Local0.Player.disableMove
+print Dusty(Clone)Local0.Player.healthPoint
+run 60
+print Slasher.EnemyLite.currentState");
+		Assert.Contains("Play Multislash", output);
+		Assert.Contains("Player.disableMove = true", output);
+		Assert.Contains("Player.disableMove = false", output);
+		Assert.Contains("Player.healthPoint = 46", output);
+		Assert.Contains("Slasher.EnemyLite.currentState = Land", output);
+	}
+
+	[Fact]
+	public void E1_ActionRulesHealthWindowCooldownAndDepthRange()
+	{
+		string output = Host.Run(@"load session.txt
+load enemy.txt
+set Grunt.ActionMelee.MaxHealthCondition 0.5
+set Grunt.ActionMelee.RechargeTime 3
+set Grunt.ActionMelee.RechargeTimeVariance 0
+set Grunt.EnemyLite.ZaxisMovement false
+run 150
+print Dusty(Clone)Local0.Player.healthPoint
+key press LeftArrow
+run 30
+key press LeftArrow
+run 60
+print Grunt.EnemyLite.healthPoint
+print Dusty(Clone)Local0.Player.healthPoint
+run 150
+print Dusty(Clone)Local0.Player.healthPoint
+run 60
+print Dusty(Clone)Local0.Player.healthPoint
+pos Dusty(Clone)Local0 0 0 5
+run 300
+print Dusty(Clone)Local0.Player.healthPoint
+pos Dusty(Clone)Local0 0 0 0
+run 60
+print Dusty(Clone)Local0.Player.healthPoint");
+		// no punch above half health; two hits (30 -> 10) open it; the next punch waits out its 3 s recharge;
+		// a player 5 deep (rangeZ 4) is out of reach until it steps back
+		string[] hp = Regex.Matches(output, @"Player.healthPoint = (\d+)").Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
+		Assert.Equal(new[] { "50", "45", "45", "40", "40", "35" }, hp);
+		Assert.Contains("Grunt.EnemyLite.healthPoint = 10", output);
 	}
 }
