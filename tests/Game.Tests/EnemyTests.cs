@@ -355,4 +355,33 @@ print Dusty(Clone)Local0.Player.healthPoint");
 		Assert.Equal(new[] { "50", "45", "45", "40", "40", "35" }, hp);
 		Assert.Contains("Grunt.EnemyLite.healthPoint = 10", output);
 	}
+
+	[Fact]
+	public void E1_SpawnedEnemyIsHurtStunnedDiesAndTellsItsArena()
+	{
+		string output = Host.Run(@"load session.txt
+load enemy_arena.txt
+run 100
+print Imp(Clone).EnemyLite.containment
+print Dusty(Clone)Local0.Player.healthPoint
+key press LeftArrow
+run 20
+print Imp(Clone).EnemyLite.healthPoint
+print Imp(Clone).EnemyLite.currentState
+run 40
+key press LeftArrow
+run 60
+key press LeftArrow
+run 20
+print Imp(Clone).EnemyLite.currentState
+run 200
+print Imp(Clone)");
+		Assert.Contains("Imp(Clone).EnemyLite.containment = Arena", output);
+		Assert.Contains("Player.healthPoint = 45", output);
+		Assert.Contains("Imp(Clone).EnemyLite.healthPoint = 20", output);
+		Assert.Contains("Imp(Clone).EnemyLite.currentState = Stun", output);
+		Assert.Contains("ENTER ENEMY DEAD", output);
+		Assert.Contains("Imp(Clone).EnemyLite.currentState = Die", output);
+		Assert.Contains("no object in Imp(Clone)", output);
+	}
 }
