@@ -384,4 +384,85 @@ print Imp(Clone)");
 		Assert.Contains("Imp(Clone).EnemyLite.currentState = Die", output);
 		Assert.Contains("no object in Imp(Clone)", output);
 	}
+
+	[Fact]
+	public void E2_PlainEnemyIsHurtDiesAndIsRemoved()
+	{
+		string output = Host.Run(@"load session.txt
+load enemy_kinds.txt
+active Dummy true
+run 30
+key press LeftArrow
+run 40
+print DummyLocal.Enemy.healthPoint
+print DummyLocal.Enemy.currentState
+key press LeftArrow
+run 40
+print DummyLocal.Enemy.currentState
+run 200
+print DummyLocal");
+		Assert.Contains("DummyLocal.Enemy.healthPoint = 10", output);
+		Assert.Contains("DummyLocal.Enemy.currentState = Die", output);
+		Assert.Contains("no object in DummyLocal", output);
+	}
+
+	[Fact]
+	public void E3_FlyingEnemyShootsFromAboveAndBlowsUp()
+	{
+		string output = Host.Run(@"load session.txt
+load enemy_kinds.txt
+active Bat true
+run 100
+print Bat
+print Dusty(Clone)Local0.Player.healthPoint
+active Swatter true
+run 20
+print Bat.FlyingEnemy.currentState
+print Bat/Animation.SwfexPlayer.currentLabel
+run 45
+print Bat/Animation.SwfexPlayer.currentLabel
+run 45
+print Bat");
+		Assert.Contains("Bat: active=true pos=12,10,0", output);
+		Assert.Contains("Player.healthPoint = 47", output);
+		Assert.Contains("Bat.FlyingEnemy.currentState = Die", output);
+		Assert.Contains("currentLabel = ExplodeReady", output);
+		Assert.Contains("currentLabel = Explode", output);
+		Assert.Contains("no object in Bat", output);
+	}
+
+	[Fact]
+	public void E3_HeavyEnemyStandsThroughAPunchAndFreezesOnIce()
+	{
+		string output = Host.Run(@"load session.txt
+load enemy_kinds.txt
+active Brute true
+run 75
+key press LeftArrow
+run 10
+print Brute.HeavyEnemy.healthPoint
+print Brute.HeavyEnemy.currentState
+run 10
+active IceTrap true
+run 10
+print Brute.HeavyEnemy.healthPoint
+print Brute.HeavyEnemy.isElementalHit
+print Brute/FreezePoint/IceCube(Clone)
+run 60
+print Brute.HeavyEnemy.currentState
+run 80
+print Brute.HeavyEnemy.isElementalHit
+print IceCube(Clone)
+run 20
+print IceCube(Clone)");
+		// the punch (10) does not stop it; the ice hit (5) breaks its attack and freezes it for 2 s in an ice cube
+		Assert.Contains("Brute.HeavyEnemy.healthPoint = 50", output);
+		Assert.Contains("Brute.HeavyEnemy.currentState = Idle", output);
+		Assert.Contains("Brute.HeavyEnemy.healthPoint = 45", output);
+		Assert.Contains("Brute.HeavyEnemy.isElementalHit = true", output);
+		Assert.Contains("Brute/FreezePoint/IceCube(Clone): active=true", output);
+		Assert.Contains("Brute.HeavyEnemy.currentState = Damaged", output);
+		Assert.Contains("Brute.HeavyEnemy.isElementalHit = false", output);
+		Assert.Contains("no object in IceCube(Clone)", output);
+	}
 }
