@@ -465,4 +465,34 @@ print IceCube(Clone)");
 		Assert.Contains("Brute.HeavyEnemy.isElementalHit = false", output);
 		Assert.Contains("no object in IceCube(Clone)", output);
 	}
+
+	[Fact]
+	public void E4_ShieldHolesBreakOnlyUnderSniperHits()
+	{
+		string output = Host.Run(@"load session.txt
+load enemy_shield.txt
+active ShieldHyena true
+run 120
+print ShieldHyena.EnemyLite.isInvincible
+print ShieldHyena/Shield.ShieldScript.noOfShieldHole
+print ShieldHyena/Shield/ShieldHole(Clone)
+active PlainShot true
+run 5
+print ShieldHyena/Shield.ShieldScript.noOfShieldHole
+active SniperShot true
+run 5
+print ShieldHyena/Shield.ShieldScript.noOfShieldHole
+print ShieldHyena/Shield/ShieldHole(Clone)
+print ShieldHyena/Shield/Art.SwfexPlayer.currentLabel
+print ShieldHyena.EnemyLite.healthPoint
+print ShieldHyena.EnemyLite.currentState");
+		// up while the shuriken is out: invincible, three holes; a plain hit leaves them; sniper hits break the shield (20)
+		Assert.Contains("ShieldHyena.EnemyLite.isInvincible = true", output);
+		Assert.Contains("ShieldHyena/Shield/ShieldHole(Clone): active=true", output);
+		Assert.Matches(@"noOfShieldHole = 3\n(.*\n)*.*noOfShieldHole = 3\n(.*\n)*.*noOfShieldHole = 0", output);
+		Assert.Contains("no object in ShieldHyena/Shield/ShieldHole(Clone)", output);
+		Assert.Contains("currentLabel = ShieldBreak", output);
+		Assert.Contains("ShieldHyena.EnemyLite.healthPoint = 10", output);
+		Assert.Contains("ShieldHyena.EnemyLite.currentState = Damaged", output);
+	}
 }
