@@ -495,4 +495,53 @@ print ShieldHyena.EnemyLite.currentState");
 		Assert.Contains("ShieldHyena.EnemyLite.healthPoint = 10", output);
 		Assert.Contains("ShieldHyena.EnemyLite.currentState = Damaged", output);
 	}
+
+	[Fact]
+	public void E5_CeilingDropsStalactitesOnAWalkingPlayer()
+	{
+		string output = Host.Run(@"load session.txt
+load enemy_hazards.txt
+key down D
+run 76
+key up D
+run 40
+print Stalactite(Clone)
+print Warning(Clone)
+run 40
+print Stalactite(Clone)/Animation.SwfexPlayer.currentLabel
+run 150
+print Dusty(Clone)Local0.Player.healthPoint
+print Stalactite(Clone)");
+		// two stalactites (5 each) fall where the warnings mark the ground and break there
+		Assert.Contains("Stalactite(Clone): active=true pos=13.293,11.643,1.345", output);
+		Assert.Contains("Warning(Clone): active=true pos=13.293,4,1.345", output);
+		Assert.Contains("currentLabel = StalatitieDropEnter", output);
+		Assert.Contains("Player.healthPoint = 40", output);
+		Assert.Contains("no object in Stalactite(Clone)", output);
+	}
+
+	[Fact]
+	public void E5_IceBlockHoldsItsFrozenPoseThenGoes()
+	{
+		string output = Host.Run(@"load session.txt
+load enemy_kinds.txt
+active Brute true
+run 75
+active IceTrap2 true
+run 10
+print Brute.HeavyEnemy.isElementalHit
+print Brute/FreezePoint/IceBlock(Clone)
+run 20
+print IceBlock(Clone).SwfexPlayer.currentLabel
+run 90
+print IceBlock(Clone).SwfexPlayer.currentLabel
+run 30
+print IceBlock(Clone)
+print Brute.HeavyEnemy.isElementalHit");
+		Assert.Contains("Brute.HeavyEnemy.isElementalHit = true", output);
+		Assert.Contains("Brute/FreezePoint/IceBlock(Clone): active=true", output);
+		Assert.Contains("IceBlock(Clone).SwfexPlayer.currentLabel = Frozen", output);
+		Assert.Contains("no object in IceBlock(Clone)", output);
+		Assert.Contains("Brute.HeavyEnemy.isElementalHit = false", output);
+	}
 }

@@ -79,10 +79,24 @@ public class EffectPlayer : MonoBehaviour
 		if (!animationController || string.IsNullOrEmpty(label))
 			return;
 
+		// a controller on a child may not have read its labels yet
+		if (!animationController._initialised)
+		{
+			StartCoroutine(PlayWhenReady(label));
+			return;
+		}
+
 		if (playLocally)
 			animationController.PlayAnimationLocal(label, loop, true, !loop, false, 0, 0);
 		else
 			animationController.PlayAnimation(label, loop, true, !loop, false, 0, 0);
+	}
+
+	private IEnumerator PlayWhenReady(string label)
+	{
+		while (animationController && !animationController._initialised)
+			yield return null;
+		PlayEffectAnimation(label);
 	}
 
 	protected void DestroyEffect()
