@@ -544,4 +544,23 @@ print Brute.HeavyEnemy.isElementalHit");
 		Assert.Contains("no object in IceBlock(Clone)", output);
 		Assert.Contains("Brute.HeavyEnemy.isElementalHit = false", output);
 	}
+
+	[Fact]
+	public void E1_InterruptedCrouchAttackRechargesAndComesBack()
+	{
+		string output = Host.Run(@"load session.txt
+load enemy_melee.txt
+set Akira.ActionHeavyCounter.enabled false
+set Akira.ActionInvis.enabled false
+active Akira true
+run 60
+key press LeftArrow
+run 10
+print Akira.EnemyLite.currentState
+run 120
+print Akira/AnimatedSprite.SwfexPlayer.currentLabel");
+		// hit during its crouch attack, it crouch-attacks again once recharged
+		Assert.Contains("Akira.EnemyLite.currentState = Damaged", output);
+		Assert.Contains("Akira/AnimatedSprite.SwfexPlayer.currentLabel = CrouchAttack", output);
+	}
 }

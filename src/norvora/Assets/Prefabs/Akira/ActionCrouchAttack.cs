@@ -35,6 +35,7 @@ public class ActionCrouchAttack : Action
 		enemy_.SetInvincible(false);
 		if(enemy_.meleeBox[0])
 			enemy_.meleeBox[0].GetComponent<Collider>().enabled = false;
+		base.ActionInterrupted();
 	}//fn
 	
 	public override bool CheckToExecute()
