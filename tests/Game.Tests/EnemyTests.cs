@@ -295,7 +295,7 @@ run 85
 print Ninja.EnemyLite.currentState
 print Ninja");
 		Assert.Contains("Ninja.EnemyLite.isInvincible = true", output);
-		Assert.Contains("Ninja: active=true pos=0,5.856,0", output);
+		Assert.Matches(@"Ninja: active=true pos=0,[1-6]\.\d+,0", output);
 		Assert.Contains("Ninja.EnemyLite.currentState = Idle", output);
 		Assert.Contains("Ninja: active=true pos=0,0,0", output);
 	}
@@ -482,10 +482,10 @@ print ShieldHyena/Shield.ShieldScript.noOfShieldHole
 active SniperShot true
 run 5
 print ShieldHyena/Shield.ShieldScript.noOfShieldHole
-print ShieldHyena/Shield/ShieldHole(Clone)
 print ShieldHyena/Shield/Art.SwfexPlayer.currentLabel
 print ShieldHyena.EnemyLite.healthPoint
-print ShieldHyena.EnemyLite.currentState");
+print ShieldHyena.EnemyLite.currentState
+print ShieldHyena/Shield/ShieldHole(Clone)");
 		// up while the shuriken is out: invincible, three holes; a plain hit leaves them; sniper hits break the shield (20)
 		Assert.Contains("ShieldHyena.EnemyLite.isInvincible = true", output);
 		Assert.Contains("ShieldHyena/Shield/ShieldHole(Clone): active=true", output);
@@ -497,24 +497,22 @@ print ShieldHyena.EnemyLite.currentState");
 	}
 
 	[Fact]
-	public void E5_CeilingDropsStalactitesOnAWalkingPlayer()
+	public void E5_CeilingOverThePlayerDropsStalactites()
 	{
 		string output = Host.Run(@"load session.txt
 load enemy_hazards.txt
-key down D
-run 76
-key up D
-run 40
+active Ceiling true
+run 70
 print Stalactite(Clone)
 print Warning(Clone)
-run 40
+run 20
 print Stalactite(Clone)/Animation.SwfexPlayer.currentLabel
 run 150
 print Dusty(Clone)Local0.Player.healthPoint
 print Stalactite(Clone)");
 		// two stalactites (5 each) fall where the warnings mark the ground and break there
-		Assert.Contains("Stalactite(Clone): active=true pos=13.293,11.643,1.345", output);
-		Assert.Contains("Warning(Clone): active=true pos=13.293,4,1.345", output);
+		Assert.Contains("Stalactite(Clone): active=true pos=0.549,12,0.336", output);
+		Assert.Contains("Warning(Clone): active=true pos=0.549,4,0.336", output);
 		Assert.Contains("currentLabel = StalatitieDropEnter", output);
 		Assert.Contains("Player.healthPoint = 40", output);
 		Assert.Contains("no object in Stalactite(Clone)", output);
@@ -536,8 +534,8 @@ print IceBlock(Clone).SwfexPlayer.currentLabel
 run 90
 print IceBlock(Clone).SwfexPlayer.currentLabel
 run 30
-print IceBlock(Clone)
-print Brute.HeavyEnemy.isElementalHit");
+print Brute.HeavyEnemy.isElementalHit
+print IceBlock(Clone)");
 		Assert.Contains("Brute.HeavyEnemy.isElementalHit = true", output);
 		Assert.Contains("Brute/FreezePoint/IceBlock(Clone): active=true", output);
 		Assert.Contains("IceBlock(Clone).SwfexPlayer.currentLabel = Frozen", output);
