@@ -561,4 +561,25 @@ print Akira/AnimatedSprite.SwfexPlayer.currentLabel");
 		Assert.Contains("Akira.EnemyLite.currentState = Damaged", output);
 		Assert.Contains("Akira/AnimatedSprite.SwfexPlayer.currentLabel = CrouchAttack", output);
 	}
+
+	[Fact]
+	public void E1_DelayedBeamJumpsBackHoldsThenFiresFromTheTail()
+	{
+		string output = Host.Run(@"load session.txt
+load enemy_scorpion.txt
+run 260
+print Scorpion/Animation.SwfexPlayer.currentLabel
+print BossHP(Clone).BossHPGUI.healthPercent
+run 280
+print Laser(Clone)Local
+run 100
+print Scorpion.scorpionboss.currentState
+print Dusty(Clone)Local0.Player.healthPoint");
+		// the scorpion boss jumps back, holds its beam 4.5 s, then sweeps a laser (15) from its tail and goes back to its AI
+		Assert.Contains("Scorpion/Animation.SwfexPlayer.currentLabel = BeamHold", output);
+		Assert.Contains("BossHP(Clone).BossHPGUI.healthPercent = 1", output);
+		Assert.Contains("Laser(Clone)Local: active=true", output);
+		Assert.Contains("END OF BEAMEXIT", output);
+		Assert.Contains("Player.healthPoint = 35", output);
+	}
 }
