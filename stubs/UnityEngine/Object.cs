@@ -75,7 +75,7 @@ namespace UnityEngine
 				foreach (Component c in go.m_Components)
 					if (type.IsInstanceOfType(c)) found.Add(c);
 			}
-			// like Unity, an array of the asked type, so `as T[]` works
+			// an array of the type asked for, as Unity gives (the game casts it)
 			Object[] result = (Object[])Array.CreateInstance(typeof(Object).IsAssignableFrom(type) ? type : typeof(Object), found.Count);
 			found.CopyTo(result);
 			return result;
