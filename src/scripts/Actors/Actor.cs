@@ -79,11 +79,6 @@ public class Actor : InteractableObject
 	protected virtual void Start()
 	{
 		FindParts();
-
-		if (swfAnimation)
-		{
-			swfAnimation.Initalise();
-		}
 		AddAnimationListener();
 
 		if (maxHealthPoint <= 0 || healthPoint > maxHealthPoint)
