@@ -733,6 +733,13 @@ public class Actor : InteractableObject
 		}
 	}
 
+	// Ends the light hit tint (the player invokes it after tinting).
+	private void SetToDefaultColor()
+	{
+		if (swfAnimation == null) return;
+		swfAnimation.GetComponent<NetworkView>().RPC("NetworkSetColor", RPCMode.All, 0f, 0f, 0f, 0f);
+	}
+
 	protected virtual IEnumerator OnDeath(float waitTime)
 	{
 		yield return new WaitForSeconds(waitTime);

@@ -207,7 +207,7 @@ public class PlayerSpecialAttackManager : MonoBehaviour
         PlayDustyMid(char1, efxBackEfxAnim, out efxFront, out efxFrontEfxAnim);
         yield return new WaitForSeconds(2);
         SendDamage(executers[0], dustySpecialDamage, char1.transform.position, dustySpecialRange, dustySpecialForce, dustySpecialAngle);
-        char1.SetNextState("default");
+        char1.SetNextState("Default");
         yield return new WaitForSeconds(PlayDustyEnd(efxBack, efxBackEfxAnim, efxFrontEfxAnim));
 		Reset();
     }
@@ -259,7 +259,7 @@ public class PlayerSpecialAttackManager : MonoBehaviour
 		swfEA.GetComponent<NetworkView>().RPC("SetPoolKeyword", RPCMode.All, specialEffectKeyword);
 		swfEA.GetComponent<NetworkView>().RPC("StopAnimation", RPCMode.All);
 		
-		char1.SetNextState("default");
+		char1.SetNextState("Default");
 		Reset();
 
 		yield break;
@@ -303,7 +303,7 @@ public class PlayerSpecialAttackManager : MonoBehaviour
 		
 		areaDamage.Deactivate();
 		areaDamage.gameObject.SetActive(false);
-		char1.SetNextState("default");
+		char1.SetNextState("Default");
 		Reset();
     }
 
@@ -349,8 +349,8 @@ public class PlayerSpecialAttackManager : MonoBehaviour
         for (int i = 0; i < dartCount; i++)
             Network.Destroy(darts[i]);
 
-        char1.SetNextState("default");
-        char2.SetNextState("default");
+        char1.SetNextState("Default");
+        char2.SetNextState("Default");
         yield return new WaitForSeconds(PlayDustyEnd(efxBack, efxBackEfxAnim, efxFrontEfxAnim));
 		Reset();
 	}
@@ -390,8 +390,8 @@ public class PlayerSpecialAttackManager : MonoBehaviour
         
         areaDamage.Deactivate();
 		areaDamage.gameObject.SetActive(false);
-        char1.SetNextState("default");
-        char2.SetNextState("default");
+        char1.SetNextState("Default");
+        char2.SetNextState("Default");
 
 		efxLeft.GetComponent<Rigidbody>().velocity = Vector3.zero;
 		efxRight.GetComponent<Rigidbody>().velocity = Vector3.zero;
@@ -459,8 +459,8 @@ public class PlayerSpecialAttackManager : MonoBehaviour
 		for (int i = 0; i < 32; i++)
 			Network.Destroy(darts[i]);
 
-        char1.SetNextState("default");
-        char2.SetNextState("default");
+        char1.SetNextState("Default");
+        char2.SetNextState("Default");
         Reset();
     }
 
@@ -501,7 +501,7 @@ public class PlayerSpecialAttackManager : MonoBehaviour
 		for (int i = 0; i < rockCount; i++)
 			Network.Destroy(rocks[i]);
 
-        char2.SetNextState("default");
+        char2.SetNextState("Default");
 		Reset();
     }
 
@@ -530,8 +530,8 @@ public class PlayerSpecialAttackManager : MonoBehaviour
         
         Network.Destroy(effect);
         
-		char1.SetNextState("default");
-        char2.SetNextState("default");
+		char1.SetNextState("Default");
+        char2.SetNextState("Default");
         Reset();
     }
     
@@ -560,8 +560,8 @@ public class PlayerSpecialAttackManager : MonoBehaviour
 		for (int i = 0; i < rockCount; i++)
 			Network.Destroy(rocks[i]);
 
-        char1.SetNextState("default");
-        char2.SetNextState("default");
+        char1.SetNextState("Default");
+        char2.SetNextState("Default");
         Reset();
     }
 

@@ -815,6 +815,8 @@ public class PlayerElementFinalAttack : MeleeAttackExtend
 				lastEffectGo = effectGo;
 				
 				swf = effectGo.GetComponent<SwfexPlayer>();
+				swf.RemoveOnLabelEndListener(OnEffectAnimationEnd);
+				swf.AddOnLabelEndListener(OnEffectAnimationEnd);
 				
 				if(!PlayEffect(swf, endEffect, skillAudioExit, currentColliderTransform[currentIndex].position))
 				{
@@ -844,6 +846,8 @@ public class PlayerElementFinalAttack : MeleeAttackExtend
 			effectGo.transform.localScale = Vector3.one;
 			
 			swf = effectGo.GetComponent<SwfexPlayer>();
+			swf.RemoveOnLabelEndListener(OnEffectAnimationEnd);
+			swf.AddOnLabelEndListener(OnEffectAnimationEnd);
 			
 			PlayEffect(swf, currentEffectPlaying[currentIndex], skillAudioMain, currentColliderTransform[currentIndex].position);
 			if(Network.peerType != NetworkPeerType.Disconnected)

@@ -512,6 +512,7 @@ public class Player : Actor
 					}
 					break;
 				case (ActorInputEnum.Input_Attack3):
+					OnSpecialAttack(true);
 					break;
 				case (ActorInputEnum.Input_Dash):
 					if (disableRunning == false &&
