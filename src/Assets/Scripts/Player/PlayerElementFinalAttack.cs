@@ -879,9 +879,9 @@ public class PlayerElementFinalAttack : MeleeAttackExtend
 			switch(damageData.elementType)
 			{
 				case ElementType.Ice: elementLevel = saveData.elementLevel[0]; break;
-				case ElementType.Wind: elementLevel = saveData.elementLevel[4]; break;
+				case ElementType.Wind: elementLevel = saveData.elementLevel[3]; break;
 				case ElementType.Fire: elementLevel = saveData.elementLevel[3]; break;
-				case ElementType.Earth: elementLevel = saveData.elementLevel[5]; break;
+				case ElementType.Earth: elementLevel = saveData.elementLevel[3]; break;
 				case ElementType.Blackhole: elementLevel = saveData.elementLevel[1]; break;
 				case ElementType.Lightning: elementLevel = saveData.elementLevel[2]; break;
 			}

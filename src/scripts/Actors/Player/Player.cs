@@ -1734,12 +1734,12 @@ public class Player : Actor
 				sdCharacter.elementExp[3] = experience;
 				break;
 			case (ElementType.Earth):
-				sdCharacter.elementLevel[5] = skillLevel;
-				sdCharacter.elementExp[5] = experience;
+				sdCharacter.elementLevel[3] = skillLevel;
+				sdCharacter.elementExp[3] = experience;
 				break;
 			case (ElementType.Wind):
-				sdCharacter.elementLevel[4] = skillLevel;
-				sdCharacter.elementExp[4] = experience;
+				sdCharacter.elementLevel[3] = skillLevel;
+				sdCharacter.elementExp[3] = experience;
 				break;
 			default:
 				break;
