@@ -570,7 +570,7 @@ public class MeleeBox : MonoBehaviour
         //force stop setting up this attack if get hit during above yield
         if (actor.GetAnimation().GetCurrentLabel() == "Damage" || actor.GetAnimation().GetNextLabel() == "Damage" ||
            actor.GetAnimation().GetCurrentLabel() == "HeavyDamage" || actor.GetAnimation().GetNextLabel() == "HeavyDamage" ||
-           actor.currentState == "Damage")
+           actor.currentState == "Damaged")
         {
             if (actor.currentState != "Action")
                 yield break;
