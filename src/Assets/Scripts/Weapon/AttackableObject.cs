@@ -55,7 +55,7 @@ public class AttackableObject : MonoBehaviour {
         if (spriteFrame != currentImageFrame && spriteFrame < frames.Length)
         {
             currentImageFrame = spriteFrame;
-            GetComponent<NetworkView>().RPC("UpdateImageFrame", RPCMode.Others, currentImageFrame);
+            GetComponent<NetworkView>().RPC("UpdateImageFrame", RPCMode.All, currentImageFrame);
         }
 
         if (isDestroyed)
@@ -72,10 +72,10 @@ public class AttackableObject : MonoBehaviour {
         }
         else
         {
-            GetComponent<NetworkView>().RPC("ShakeObject", RPCMode.Others);
+            GetComponent<NetworkView>().RPC("ShakeObject", RPCMode.All);
 
             if (damageData.damage > 0)
-                GetComponent<NetworkView>().RPC("NetworkFlickColor", RPCMode.Others);
+                GetComponent<NetworkView>().RPC("NetworkFlickColor", RPCMode.All);
 
                 
         }
