@@ -751,18 +751,24 @@ public class Actor : InteractableObject
 
 	public virtual void OnBodyBoxEnter(Collider collider)
 	{
-		Weapon weapon = collider.GetComponent<Weapon>();
-		if (weapon != null && !weapon.HasOwner() && weaponEquipped == null)
-		{
-			weaponDetected = weapon;
-		}
+		DetectWeapon(collider);
 	}
 
+	// Only the weapon is looked for again: subclasses' enter handlers run once per touch.
 	public virtual void OnBodyBoxStay(Collider collider)
 	{
 		if (weaponDetected == null)
 		{
-			OnBodyBoxEnter(collider);
+			DetectWeapon(collider);
+		}
+	}
+
+	private void DetectWeapon(Collider collider)
+	{
+		Weapon weapon = collider.GetComponent<Weapon>();
+		if (weapon != null && !weapon.HasOwner() && weaponEquipped == null)
+		{
+			weaponDetected = weapon;
 		}
 	}
 
