@@ -6,10 +6,10 @@ public class PlayerTests
 {
 	const string P = "Dusty(Clone)Local0";
 
-	static string Presses(string button, int count)
+	static string Presses(int count)
 	{
 		StringBuilder s = new StringBuilder();
-		for (int i = 0; i < count; i++) s.Append("button 1 " + button + " down\nrun 1\nbutton 1 " + button + " up\nrun 1\n");
+		for (int i = 0; i < count; i++) s.Append("key press LeftArrow\nrun 2\n");
 		return s.ToString();
 	}
 
@@ -41,7 +41,7 @@ key down LeftShift
 run 2
 print Dusty(Clone)Local0.Player.currentState
 print Dusty(Clone)Local0.Player.isInvincible");
-		Assert.Contains(P + ": active=true pos=4.08,0,0", output);
+		Assert.Contains(P + ": active=true pos=1.44,0,0", output);
 		Assert.Contains("currentState = Walk\n" + P + ".Player.currentState = Jump\n" + P + ".Player.currentState = Idle\n"
 			+ P + ".Player.currentState = Dash\n" + P + ".Player.currentState = Roll\n" + P + ".Player.isInvincible = true", output);
 	}
@@ -149,12 +149,12 @@ set Unlock.ElementUnlockTrigger.logo @Unlock/Logo
 set Unlock.ElementUnlockTrigger.noticeImage @Unlock/Notice
 set Unlock.ElementUnlockTrigger.sparkleLabel Element_Obtain
 set Unlock.ElementUnlockTrigger.logoLabel Element_Obtain
-pos Unlock 4 0 0
+pos Unlock 2.5 0 0
 object Save CheckPointTrigger BoxCollider
 set Save.BoxCollider.isTrigger true
 set Save.BoxCollider.size 2,6,10
 set Save.CheckPointTrigger.saveData true
-pos Save 12 0 0
+pos Save 7 0 0
 run 2
 key down D
 run 20
@@ -232,34 +232,39 @@ print Dusty(Clone)Local0");
 			+ P + ": active=true pos=0,0,0", output);
 	}
 
-	// Player 1 (pad) stands on player 0's body and presses attack ten times: player 0 gets 60% of player 1's health.
+	// Player 1 (pad) goes down; player 0 walks away and back onto the body and presses attack ten times: player 1
+	// gets 60% of player 0's health, and it is no game over while one stands.
 	[Fact]
 	public void P5_AnAllyRevivesTheDeadWithTenPresses()
 	{
 		string output = Host.Run(@"load session_pair.txt
 load enemy.txt
 set Grunt/MeleeBox/Punch.MeleeAttackDatablock.damage 60
-pos Grunt -8 0 0
+pos Grunt -6 0 0
 run 30
-print Dusty(Clone)Local0.Player.currentState
+print Dusty(Clone)Local1.Player.currentState
 active Grunt false
-axis 1 LX -1
-run 10
-axis 1 LX 0
-run 5
-" + Presses("BUTTON_U", 9) + @"print Dusty(Clone)Local0.Player.currentState
-" + Presses("BUTTON_U", 1) + @"run 30
-print Dusty(Clone)Local0.Player.currentState
-print Dusty(Clone)Local0.Player.healthPoint
-print Dusty(Clone)Local1.Player.healthPoint
-print UI.ScreenManager.screenStack
 key down D
 run 20
-print Dusty(Clone)Local0.Player.currentState");
+key up D
+run 10
+key down A
+run 45
+key up A
+run 5
+" + Presses(9) + @"print Dusty(Clone)Local1.Player.currentState
+" + Presses(1) + @"run 30
+print Dusty(Clone)Local1.Player.currentState
+print Dusty(Clone)Local1.Player.healthPoint
+print Dusty(Clone)Local0.Player.healthPoint
+print UI.ScreenManager.screenStack
+button 1 BUTTON_O down
+run 3
+print Dusty(Clone)Local1.Player.currentState");
 		Assert.DoesNotContain("Game Over", output);
-		Assert.Contains("Local0.Player.currentState = Die\n" + P + ".Player.currentState = Die\n" + P + ".Player.currentState = Idle\n"
-			+ P + ".Player.healthPoint = 30\nDusty(Clone)Local1.Player.healthPoint = 30\nUI.ScreenManager.screenStack = []\n"
-			+ P + ".Player.currentState = Walk", output);
+		Assert.Contains("Local1.Player.currentState = Die\nDusty(Clone)Local1.Player.currentState = Die\nDusty(Clone)Local1.Player.currentState = Idle\n"
+			+ "Dusty(Clone)Local1.Player.healthPoint = 30\n" + P + ".Player.healthPoint = 30\nUI.ScreenManager.screenStack = []\n"
+			+ "Dusty(Clone)Local1.Player.currentState = Jump", output);
 	}
 
 	[Fact]
@@ -272,13 +277,13 @@ set Potion.ConsumableItem.type Health
 set Potion.ConsumableItem.pickUpValue 20
 set Potion.ConsumableItem.image @Potion
 set Potion.BoxCollider.isTrigger true
-pos Potion 5 1 0
+pos Potion 2.5 1 0
 object Chest TreasureChest SwfexPlayer NetworkView BoxCollider
 set Chest.SwfexPlayer.swfexName Blank
 set Chest.TreasureChest.type Health
 set Chest.TreasureChest.charId 0
 set Chest.BoxCollider.isTrigger true
-pos Chest 12 1 0
+pos Chest 8.5 1 0
 run 2
 set Dusty(Clone)Local0.Player.healthPoint 20
 key down D
@@ -357,7 +362,7 @@ set Gun.Rigidbody.isKinematic true
 set Gun.BoxCollider.isTrigger true
 object Gun/Image MeshRenderer
 set Gun.Weapon.image @Gun/Image
-pos Gun 2 1 0
+pos Gun 1.2 1 0
 run 5
 key down D
 run 5
@@ -396,7 +401,7 @@ object Pit DamagingObject BoxCollider
 set Pit.BoxCollider.isTrigger true
 set Pit.DamagingObject.damagable [PlayerBodyBox]
 set Pit.DamagingObject.damageData.damage 7
-pos Pit 3 1 0
+pos Pit 1.8 1 0
 object Crate AttackableObject BoxCollider NetworkView Rigidbody MeshRenderer
 tag Crate Attackable
 set Crate.AttackableObject.maxHealthPoint 15
@@ -405,11 +410,11 @@ set Crate.AttackableObject.frames[0].tiling 1,1
 set Crate.AttackableObject.frames[1].tiling 1,1
 set Crate.AttackableObject.frames[1].offset 0.5,0
 set Crate.Rigidbody.isKinematic true
-pos Crate 6 1 0
+pos Crate 3.5 1 0
 object Vortex Suction
 set Vortex.Suction.strength 5
 set Vortex.Suction.range 3
-pos Vortex 16 1 0
+pos Vortex 11 1 0
 object Vortex/Range SuctionRange BoxCollider
 set Vortex/Range.BoxCollider.isTrigger true
 set Vortex/Range.BoxCollider.size 12,6,10
@@ -444,6 +449,20 @@ print Dusty(Clone)Local0.CharacterMotor.externalForce");
 	public void P10_AnimationSequencesFlipTintAndBodyBoxShapes()
 	{
 		string output = Host.Run(@"load session.txt
+object Pit DamagingObject BoxCollider
+set Pit.BoxCollider.isTrigger true
+set Pit.DamagingObject.damagable [PlayerBodyBox]
+run 30
+pos Pit 0 1 0
+run 1
+pos Pit 0 -50 0
+run 60
+pos Pit 0 1 0
+run 2
+print Dusty(Clone)Local0/Animation.SwfexPlayer.colorAdditive
+run 15
+print Dusty(Clone)Local0/Animation.SwfexPlayer.colorAdditive
+pos Pit 0 -50 0
 load enemy.txt
 set Grunt/MeleeBox/Punch.MeleeAttackDatablock.damage 0
 pos Grunt -3 0 0
@@ -474,23 +493,11 @@ key press Space
 run 3
 print Dusty(Clone)Local0/BodyBox.BoxCollider.size
 run 60
-print Dusty(Clone)Local0/BodyBox.BoxCollider.size
-object Pit DamagingObject BoxCollider
-set Pit.BoxCollider.isTrigger true
-set Pit.DamagingObject.damagable [PlayerBodyBox]
-pos Pit -9.5 1 0
-run 1
-pos Pit 0 -50 0
-run 60
-pos Pit -9.5 1 0
-run 2
-print Dusty(Clone)Local0/Animation.SwfexPlayer.colorAdditive
-run 15
-print Dusty(Clone)Local0/Animation.SwfexPlayer.colorAdditive");
-		Assert.Contains(".isFlipped = false\n" + P + ".Player.isFlipped = true\nGrunt.EnemyLite.healthPoint = 20\n"
+print Dusty(Clone)Local0/BodyBox.BoxCollider.size");
+		Assert.Contains("colorAdditive = 0,-0.3,-0.3,0\n" + P + "/Animation.SwfexPlayer.colorAdditive = 0,0,0,0\n", output);
+		Assert.Contains(P + ".Player.isFlipped = false\n" + P + ".Player.isFlipped = true\nGrunt.EnemyLite.healthPoint = 20\n"
 			+ P + "/Animation.SwfexPlayer.currentLabel = Dash\n" + P + "/Animation.SwfexPlayer.currentLabel = DashExit\n"
 			+ P + "/Animation.SwfexPlayer.currentLabel = Idle\n" + P + "/BodyBox.BoxCollider.size = 2,3,2\n"
-			+ P + "/BodyBox.BoxCollider.size = 2,4,2\n" + P + "/Animation.SwfexPlayer.colorAdditive = 0,-0.3,-0.3,0\n"
-			+ P + "/Animation.SwfexPlayer.colorAdditive = 0,0,0,0", output);
+			+ P + "/BodyBox.BoxCollider.size = 2,4,2", output);
 	}
 }
