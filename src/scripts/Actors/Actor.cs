@@ -79,11 +79,6 @@ public class Actor : InteractableObject
 	protected virtual void Start()
 	{
 		FindParts();
-
-		if (swfAnimation)
-		{
-			swfAnimation.Initalise();
-		}
 		AddAnimationListener();
 
 		if (maxHealthPoint <= 0 || healthPoint > maxHealthPoint)
@@ -738,6 +733,13 @@ public class Actor : InteractableObject
 		}
 	}
 
+	// Ends the light hit tint (the player invokes it after tinting).
+	private void SetToDefaultColor()
+	{
+		if (swfAnimation == null) return;
+		swfAnimation.GetComponent<NetworkView>().RPC("NetworkSetColor", RPCMode.All, 0f, 0f, 0f, 0f);
+	}
+
 	protected virtual IEnumerator OnDeath(float waitTime)
 	{
 		yield return new WaitForSeconds(waitTime);
@@ -749,18 +751,24 @@ public class Actor : InteractableObject
 
 	public virtual void OnBodyBoxEnter(Collider collider)
 	{
-		Weapon weapon = collider.GetComponent<Weapon>();
-		if (weapon != null && !weapon.HasOwner() && weaponEquipped == null)
-		{
-			weaponDetected = weapon;
-		}
+		DetectWeapon(collider);
 	}
 
+	// Only the weapon is looked for again: subclasses' enter handlers run once per touch.
 	public virtual void OnBodyBoxStay(Collider collider)
 	{
 		if (weaponDetected == null)
 		{
-			OnBodyBoxEnter(collider);
+			DetectWeapon(collider);
+		}
+	}
+
+	private void DetectWeapon(Collider collider)
+	{
+		Weapon weapon = collider.GetComponent<Weapon>();
+		if (weapon != null && !weapon.HasOwner() && weaponEquipped == null)
+		{
+			weaponDetected = weapon;
 		}
 	}
 
