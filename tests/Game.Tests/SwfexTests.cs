@@ -54,6 +54,26 @@ print WaveLocal.BoxCollider.enabled");
 	}
 
 	[Fact]
+	public void S2_HitFreezePausesThePlayersAnimationThenResumes()
+	{
+		string output = Host.Run(@"load session.txt
+load enemy.txt
+pos Grunt 3 0 0
+set Dusty(Clone)Local0/MeleeBox/Ground_L1.MeleeAttackDatablock.endDelayDuration 0.5
+run 2
+key press LeftArrow
+run 8
+print Dusty(Clone)Local0/Animation.SwfexPlayer.fps
+print Dusty(Clone)Local0/Animation.SwfexPlayer.currentFrameF
+wait 0.3
+print Dusty(Clone)Local0/Animation.SwfexPlayer.currentFrameF
+wait 0.5
+print Dusty(Clone)Local0/Animation.SwfexPlayer.fps");
+		Assert.Contains("SwfexPlayer.fps = 0\nDusty(Clone)Local0/Animation.SwfexPlayer.currentFrameF = 105\nDusty(Clone)Local0/Animation.SwfexPlayer.currentFrameF = 105\n", output);
+		Assert.EndsWith("SwfexPlayer.fps = 30\n", output);
+	}
+
+	[Fact]
 	public void S4_PooledEffectGoesBackToItsPoolAtItsEnd()
 	{
 		// an Actor lands: Actor.PlayLandEffect takes the dust from the pool and plays EFX_JUMP
