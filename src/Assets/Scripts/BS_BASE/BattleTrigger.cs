@@ -396,6 +396,12 @@ public class BattleTrigger : EventInterface
 					
 					currentIndex++;
 				}
+				
+				if (currentIndex >= spawners.Length)
+				{
+					currentWave++;
+					currentIndex = 0;
+				}
 			} else if (spawntype == SPAWNTYPE.CONTINUOUS) {
 				Debug.Log("ENTER CONTINUOUS SPAWN");
 				

@@ -102,7 +102,7 @@ public class Piston : Obstacle {
          yield return new WaitForEndOfFrame();
       }
       transform.position = this.endPos;
-      Camera.main.GetComponent<CameraController>().CameraShake(new Vector3(0.5f, 0.5f, 0.5f), 1);
+      StartCoroutine(Camera.main.GetComponent<CameraController>().CameraShake(new Vector3(0.5f, 0.5f, 0.5f), 1));
       this.isMoving[1] = false;
       this.hasReached[1] = true;
       this.hasReached[0] = false;
