@@ -127,17 +127,14 @@ public class TreasureChest : MonoBehaviour, System.IComparable {
 
         switch (type) {
             case PickupType.Health:
-                player.GetCharacterSaveData().healthCollectCount++;
                 numoforbs = player.GetCharacterSaveData().healthCollectCount;
                 desc = "Health Orb";
                 break;
             case PickupType.SpecialAttack:
-                player.GetCharacterSaveData().specialCollectCount++;
                 numoforbs = player.GetCharacterSaveData().specialCollectCount;
                 desc = "Special Orb";
                 break;
             case PickupType.Support:
-                player.GetCharacterSaveData().supportCollectCount++;
                 numoforbs = player.GetCharacterSaveData().supportCollectCount;
                 desc = "Support Orb";
                 break;
@@ -145,7 +142,7 @@ public class TreasureChest : MonoBehaviour, System.IComparable {
 
         tdesc.text = desc + " Obtained";
 
-        int orb_to_display = numoforbs % 3;
+        int orb_to_display = (numoforbs - 1) % 3 + 1;
 
         for (int i = 1; i < 4; i++ ) {
             GameObject orbobj = tinfo.transform.FindChild("orbui"+i).gameObject;
