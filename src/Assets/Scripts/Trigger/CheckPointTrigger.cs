@@ -129,7 +129,6 @@ public class CheckPointTrigger : MonoBehaviour, IComparable
                 {
                     playerData.playerObject.Revive(-1.0f);
                     playerData.playerObject.transform.position = transform.position;
-                    playerData.playerObject.isDead = false;
                 }
             }
 
