@@ -52,7 +52,7 @@ public class PickupOrb : MonoBehaviour {
             Vector3 currentPos = transform.position;
 
             if (playerID>-1) {
-                nearest = playerList[playerID];
+                nearest = PlayerManager.GetInstance().GetPlayerData(playerID).playerObject;
                 distNearest = 0;
             }
             else {
