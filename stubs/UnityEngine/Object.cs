@@ -75,11 +75,10 @@ namespace UnityEngine
 				foreach (Component c in go.m_Components)
 					if (type.IsInstanceOfType(c)) found.Add(c);
 			}
-			// like Unity, an array of the type asked for (so "as EnemyLite[]" works)
-			if (!typeof(Object).IsAssignableFrom(type)) return found.ToArray();
-			Object[] typed = (Object[])Array.CreateInstance(type, found.Count);
-			found.CopyTo(typed);
-			return typed;
+			// an array of the type asked for, as Unity gives (the game casts it)
+			Object[] result = (Object[])Array.CreateInstance(typeof(Object).IsAssignableFrom(type) ? type : typeof(Object), found.Count);
+			found.CopyTo(result);
+			return result;
 		}
 		public static T[] FindObjectsOfType<T>() where T : Object { return Array.ConvertAll(FindObjectsOfType(typeof(T)), o => (T)o); }
 	}
