@@ -172,8 +172,9 @@ print End");
 		string output = Host.Run(@"load session2.txt
 load checkpoint.txt
 object Blast Explosion BoxCollider
+pos Blast -2 0 0
 set Blast.BoxCollider.isTrigger true
-set Blast.BoxCollider.size 2,10,40
+set Blast.BoxCollider.size 1,10,40
 set Blast.Explosion.damage 1000
 set Blast.Explosion.attackableTypes [PlayerBodyBox]
 run 30
@@ -366,14 +367,16 @@ print UI/TreasureNotice/Info/orbdesc.tk2dTextMesh.text");
 		string output = Host.Run(@"load session2.txt
 load pools.txt
 load chest.txt
-pos Chest 0 0 0
+pos Chest -2 0 0
 object Blast Explosion BoxCollider
-pos Blast -4 0 0
+pos Blast 8 0 0
 set Blast.BoxCollider.isTrigger true
 set Blast.BoxCollider.size 2,10,40
 set Blast.Explosion.damage 1000
 set Blast.Explosion.attackableTypes [PlayerBodyBox]
-run 30
+key down D
+run 60
+key up D
 active Blast false
 button 1 BUTTON_U down
 run 2
