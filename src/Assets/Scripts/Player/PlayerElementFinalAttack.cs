@@ -815,6 +815,8 @@ public class PlayerElementFinalAttack : MeleeAttackExtend
 				lastEffectGo = effectGo;
 				
 				swf = effectGo.GetComponent<SwfexPlayer>();
+				swf.RemoveOnLabelEndListener(OnEffectAnimationEnd);
+				swf.AddOnLabelEndListener(OnEffectAnimationEnd);
 				
 				if(!PlayEffect(swf, endEffect, skillAudioExit, currentColliderTransform[currentIndex].position))
 				{
@@ -844,6 +846,8 @@ public class PlayerElementFinalAttack : MeleeAttackExtend
 			effectGo.transform.localScale = Vector3.one;
 			
 			swf = effectGo.GetComponent<SwfexPlayer>();
+			swf.RemoveOnLabelEndListener(OnEffectAnimationEnd);
+			swf.AddOnLabelEndListener(OnEffectAnimationEnd);
 			
 			PlayEffect(swf, currentEffectPlaying[currentIndex], skillAudioMain, currentColliderTransform[currentIndex].position);
 			if(Network.peerType != NetworkPeerType.Disconnected)
@@ -875,9 +879,9 @@ public class PlayerElementFinalAttack : MeleeAttackExtend
 			switch(damageData.elementType)
 			{
 				case ElementType.Ice: elementLevel = saveData.elementLevel[0]; break;
-				case ElementType.Wind: elementLevel = saveData.elementLevel[4]; break;
+				case ElementType.Wind: elementLevel = saveData.elementLevel[3]; break;
 				case ElementType.Fire: elementLevel = saveData.elementLevel[3]; break;
-				case ElementType.Earth: elementLevel = saveData.elementLevel[5]; break;
+				case ElementType.Earth: elementLevel = saveData.elementLevel[3]; break;
 				case ElementType.Blackhole: elementLevel = saveData.elementLevel[1]; break;
 				case ElementType.Lightning: elementLevel = saveData.elementLevel[2]; break;
 			}
