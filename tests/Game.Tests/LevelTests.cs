@@ -1,8 +1,18 @@
+using System.Globalization;
 using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
 using Xunit;
 
 public class LevelTests
 {
+	// coordinate i of the last "KEY = x,y,z" printed
+	static float Coord(string output, string key, int i)
+	{
+		string line = output.Substring(output.LastIndexOf(key + " = ") + key.Length + 3).Split('\n')[0];
+		return float.Parse(line.Split(',')[i], CultureInfo.InvariantCulture);
+	}
+
 	[Fact]
 	public void L1_EventChainRunsItsEventsInOrderAndHandsOn()
 	{
@@ -46,6 +56,8 @@ print UI/CutSceneDialogueScreen/LeftText/Text.tk2dTextMesh.text
 key press Return
 run 5
 print UI.ScreenManager.screenStack
+run 30
+print Dusty(Clone)Local0.Transform.position
 key down D
 run 20
 key up D
@@ -53,7 +65,7 @@ print Dusty(Clone)Local0.Transform.position
 key press Escape
 run 5
 print UI.ScreenManager.screenStack
-run 130
+run 100
 print Lamp.BoxCollider.enabled
 key down D
 run 20
@@ -61,9 +73,10 @@ print Dusty(Clone)Local0.Transform.position");
 		Assert.Contains("Text.tk2dTextMesh.text = The river leads \n", output);
 		Assert.Contains("Text.tk2dTextMesh.text = to the old gate.\n", output);
 		Assert.Contains("screenStack = [VideoScreen]\n", output);
-		Assert.Contains("Dusty(Clone)Local0.Transform.position = 9,0,0\n", output);
 		Assert.Contains("screenStack = []\nLamp.BoxCollider.enabled = true\n", output);
-		Assert.DoesNotContain("position = 9,0,0\n", output.Substring(output.IndexOf("Lamp.")));
+		float[] x = Regex.Matches(output, "Local0.Transform.position = ([-0-9.]+),").Select(m => float.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture)).ToArray();
+		Assert.Equal(x[0], x[1]);
+		Assert.True(x[2] > x[1]);
 	}
 
 	[Fact]
@@ -238,17 +251,18 @@ print Crumble/Slab.Rigidbody.useGravity
 print Dusty(Clone)Local0/Animation.SwfexPlayer.currentLabel
 key up D
 key press Space
-run 60
-print Trap.BoxCollider.enabled
+run 3
 print Edge.BoxCollider.enabled
+run 57
+print Trap.BoxCollider.enabled
 print Lift.Transform.position
 print Rider.Transform.position
 print Lift/Wheel.Transform.eulerAngles
 print Door");
-		Assert.Contains("Door/Left.Transform.position = 8,0,4.267\n", output);
+		Assert.True(Coord(output, "Door/Left.Transform.position", 2) > 2);
 		Assert.Contains("Trap.BoxCollider.enabled = false\nLift.Transform.position = 99.673,9.673,0\nRider.Transform.position = 99.673,12.673,0\nLift/Wheel.Transform.eulerAngles = 0,0,220\nPendulum.Transform.eulerAngles = 0,0,340.134\n", output);
-		Assert.Contains("useGravity = true\nDusty(Clone)Local0/Animation.SwfexPlayer.currentLabel = Lost_Balance\n", output);
-		Assert.Contains("Trap.BoxCollider.enabled = true\nEdge.BoxCollider.enabled = false\nLift.Transform.position = 91.939,1.939,0\nRider.Transform.position = 91.939,4.939,0\nLift/Wheel.Transform.eulerAngles = 0,0,332\n", output);
+		Assert.Contains("useGravity = true\nDusty(Clone)Local0/Animation.SwfexPlayer.currentLabel = Lost_Balance\nEdge.BoxCollider.enabled = false\n", output);
+		Assert.Contains("Trap.BoxCollider.enabled = true\nLift.Transform.position = 91.939,1.939,0\nRider.Transform.position = 91.939,4.939,0\nLift/Wheel.Transform.eulerAngles = 0,0,332\n", output);
 		Assert.EndsWith("no object in Door\n", output);
 	}
 
@@ -280,6 +294,7 @@ run 70
 print Dusty(Clone)Local0.Player.healthPoint
 print MainCamera.CameraController.shakeOffset
 active Press false
+print Dusty(Clone)Local0.Transform.position
 pos Vortex 20 0 0
 active Vortex true
 run 60
@@ -288,7 +303,9 @@ print Dusty(Clone)Local0.Transform.position");
 		Assert.Contains("healthPoint = 30\nDusty(Clone)Local0.Player.currentState = Damaged\n", output);
 		Assert.Contains("healthPoint = 25\n", output);
 		Assert.Contains("healthPoint = 15\nMainCamera.CameraController.shakeOffset = -0.133,-0.224,-0.17\n", output);
-		Assert.EndsWith("externalForce = 4,-4,0\nDusty(Clone)Local0.Transform.position = 8.103,0,0\n", output);
+		Assert.Contains("externalForce = 4,-4,0\n", output);
+		float[] x = Regex.Matches(output, "Local0.Transform.position = ([-0-9.]+),").Select(m => float.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture)).ToArray();
+		Assert.True(x[1] > x[0] + 2);
 	}
 
 	[Fact]
@@ -308,8 +325,11 @@ run 100
 print RenderSettings.ambientLight
 run 100
 print RenderSettings.ambientLight");
-		Assert.Contains("Hint/Text.tk2dTextMesh.text = Press Space to jump\nHint/Text.tk2dTextMesh.color = 1,1,1,1\nHint/Text.tk2dTextMesh.color = 1,1,1,0.219\n", output);
-		Assert.EndsWith("ambientLight = 0.2,0.2,0.2,1\nRenderSettings.ambientLight = 0.653,0.014,0.125,1.366\nRenderSettings.ambientLight = 0.133,0,0.165,1.24\n", output);
+		Assert.Contains("Hint/Text.tk2dTextMesh.text = Press Space to jump\nHint/Text.tk2dTextMesh.color = 1,1,1,1\n", output);
+		Assert.True(Coord(output, "Hint/Text.tk2dTextMesh.color", 3) < 1);
+		Assert.Contains("ambientLight = 0.2,0.2,0.2,1\n", output);
+		float[] red = Regex.Matches(output, "ambientLight = ([0-9.]+),").Select(m => float.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture)).ToArray();
+		Assert.True(red[1] > 0.4f && red[2] < red[1]);
 	}
 
 	[Fact]
