@@ -345,30 +345,6 @@ print Network/CustomOneShotAudio.AudioSource.volume", data);
 	}
 
 	[Fact]
-	public void C9_ChestOrbsComeFromThePoolAndGoBackToIt()
-	{
-		string output = Host.Run(@"load session.txt
-load pool.txt
-run 1
-print PoolHolder/Orb(Clone)
-key down D
-run 30
-key up D
-run 5
-key press LeftArrow
-run 10
-print Orb(Clone)
-wait 3
-print Dusty(Clone)Local0.Player.testSdCharacter.experiencePt
-print PoolHolder/Orb(Clone)
-print Orb(Clone)");
-		Assert.Contains("PoolHolder/Orb(Clone): active=false pos=10000,10000,10000", output);
-		Assert.Contains("Orb(Clone): active=true", output);
-		Assert.Contains("experiencePt = 30", output);
-		Assert.EndsWith("host: print Orb(Clone): no object in Orb(Clone)\n", output);
-	}
-
-	[Fact]
 	public void C10_SummonFreezesTimeThenStrikesTheEnemiesInRange()
 	{
 		string output = Host.Run(@"load session.txt

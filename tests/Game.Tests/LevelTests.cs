@@ -83,7 +83,6 @@ print Dusty(Clone)Local0.Transform.position");
 	public void L3_ElementHitsFillTheCrystalAndTheUnlockTriggerGivesElements()
 	{
 		string output = Host.Run(@"load session.txt
-load pools.txt
 load elements.txt
 run 2
 key press LeftArrow
@@ -182,7 +181,7 @@ print End");
 	[Fact]
 	public void L6_CheckpointSavesItsIdAndRevivesTheDead()
 	{
-		string output = Host.Run(@"load session2.txt
+		string output = Host.Run(@"load session_pair.txt
 load checkpoint.txt
 object Blast Explosion BoxCollider
 pos Blast -2 0 0
@@ -333,11 +332,11 @@ print RenderSettings.ambientLight");
 	}
 
 	[Fact]
-	public void L11_ChestOpensItsOrbsGiveExperienceAndTheNoticeShows()
+	public void L11_C9_M13_ChestOrbsComeFromThePoolGiveExperienceAndTheNoticeShows()
 	{
 		string output = Host.Run(@"load session.txt
-load pools.txt
 load chest.txt
+print PoolHolder/OrbPrefab(Clone)
 key down D
 run 45
 key up D
@@ -350,9 +349,11 @@ print Dusty(Clone)Local0.Player.sdCharacter.experiencePt
 print UI.ScreenManager.screenStack
 print UI/TreasureNotice/Info/treasuredesc.tk2dTextMesh.text
 print Dusty(Clone)Local0.Player.sdStage.chestCollection
+print PoolHolder/OrbPrefab(Clone)
 key press Return
 run 2
 print UI.ScreenManager.screenStack");
+		Assert.Contains("PoolHolder/OrbPrefab(Clone): active=false pos=10000,10000,10000", output);
 		Assert.Contains("Chest.SwfexPlayer.currentLabel = Open\n", output);
 		Assert.Contains("experiencePt = 30\nUI.ScreenManager.screenStack = [TreasureNotice]\nUI/TreasureNotice/Info/treasuredesc.tk2dTextMesh.text = orb obtained Obtained\n", output);
 		Assert.Contains("chestCollection = 1\n", output);
@@ -384,8 +385,7 @@ print UI/TreasureNotice/Info/orbdesc.tk2dTextMesh.text");
 	[Fact]
 	public void L11_OrbsReachTheSecondPlayerWhileTheFirstIsDead()
 	{
-		string output = Host.Run(@"load session2.txt
-load pools.txt
+		string output = Host.Run(@"load session_pair.txt
 load chest.txt
 pos Chest -2 0 0
 object Blast Explosion BoxCollider

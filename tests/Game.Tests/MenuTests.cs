@@ -470,18 +470,6 @@ print UI.ScreenManager.screenStack");
 	}
 
 	[Fact]
-	public void M13_TreasureNoticeClosesOnAccept()
-	{
-		string output = RunHere(@"load menu_tolevel.txt", (System.Action)(() => Open(0, "TreasureNotice")), @"run 2
-print UI.ScreenManager.screenStack
-key press Return
-run 3
-print UI.ScreenManager.screenStack");
-		Assert.Contains("screenStack = [TreasureNotice]\n", output);
-		Assert.EndsWith("screenStack = []\n", output);
-	}
-
-	[Fact]
 	public void M17_HudShowsThePlayersValues()
 	{
 		const string Hud = "_PlayerHudGroup/HudPrefab(Clone)/";
