@@ -224,8 +224,8 @@ class ProjectileLite : MonoBehaviour {
 							this.attackedList.Add( collider.transform );
 						}
 						this.OnHitObjectCallback( collider.transform );
-						Player player = this.user.transform.GetComponent<Player>();
 						if (comboCounter) {
+							Player player = this.user.transform.GetComponent<Player>();
 							if (!collider.transform.GetComponent<BodyBox>().actor.isDead) {
 								player.UpdateComboCounter();
 							}
@@ -243,9 +243,10 @@ class ProjectileLite : MonoBehaviour {
 							if( userCam != null ) target = userCam;
 							target.GetComponent<NetworkView>().RPC("NetworkCameraShake", RPCMode.All, new Vector3(3, 3, 3), 0.5f);
 						}
-						if( (--this.hitLeft) <= 0 )
+						if( (--this.hitLeft) <= 0 ){
 							this.GetComponent<NetworkView>().RPC("RPCDestroy", RPCMode.All);
-						destroyFlag = true;
+							destroyFlag = true;
+						}
 						return;
 					}
 				}

@@ -41,8 +41,8 @@ class BombProjectile : MonoBehaviour {
 		// 포물선으로 날라갈 때 쓰는 함수
 		float disX = xDisplacement;
 		Vector3 vel = Vector3.zero;
-		vel.x = 2 * disX / timeToTarget;
-		vel.y = 0.5f * Physics.gravity.y * timeToTarget * timeToTarget / timeToTarget;
+		vel.x = disX / timeToTarget;
+		vel.y = -0.5f * Physics.gravity.y * timeToTarget * timeToTarget / timeToTarget;
 		this.GetComponent<Rigidbody>().velocity = new Vector3( vel.x, vel.y, 0f);
 	}
 

@@ -184,7 +184,7 @@ class Shuriken : ProjectileLite
 					firstHit = false;
 					intervalDT = 0f;
 					ResolveDamage(collider);
-					Player player = (user.transform).GetComponent<Player>();
+					Player player = comboCounter ? (user.transform).GetComponent<Player>() : null;
 					if(comboCounter && !(collider.transform).GetComponent<BodyBox>().actor.isDead)
 						player.UpdateComboCounter();
 				}
