@@ -267,7 +267,7 @@ public class SupporterView : MonoBehaviour {
         returningToSniperLaneDone = true;
         if (tracker == 3) {
             isActivated = false;
-            if (!IsInvoking("SetEndOfSniperMode")) { 
+            if (!IsInvoking("SetEndofSniperMode")) { 
                 Invoke("SetEndofSniperMode", 0f);
             }
         }
@@ -422,7 +422,7 @@ public class SupporterView : MonoBehaviour {
         {
             isActivated = false;
             supportViewCamera.transform.parent = transform;
-            if (!IsInvoking("SetEndOfSniperMode")) {
+            if (!IsInvoking("SetEndofSniperMode")) {
                 Invoke("SetEndofSniperMode", 0f);
             }
         }

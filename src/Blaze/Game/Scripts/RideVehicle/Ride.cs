@@ -27,6 +27,14 @@ public class Ride : Actor {
         name += (GetComponent<NetworkView>().isMine ? "Local" : "Remote");
 
         StartCoroutine(Init());
+
+        if (damageTrigger != null) {
+            damageTrigger.AddOnHitListener(OnDamageTriggerHit);
+        }
+    }
+
+    protected void OnDamageTriggerHit(Transform hit, DamageData data) {
+        hit.SendMessage("TakeDamage", data, SendMessageOptions.DontRequireReceiver);
     }
 
     protected IEnumerator Init() {
@@ -45,9 +53,7 @@ public class Ride : Actor {
 
     protected override void Update() {
         if (!Network.isServer) return;
-        if (riders[0] == null) return;
-
-        if (cam.lockPlayers && !isDead) {
+        if (riders[0] != null && cam.lockPlayers && !isDead) {
             bool shouldClampPas = false;
             Vector3 clampPos = cam.GetComponent<Camera>().WorldToViewportPoint(transform.position);
 
