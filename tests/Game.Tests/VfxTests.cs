@@ -168,7 +168,7 @@ print Pillar.MeshRenderer.material.color");
 	public void V6_SceneryScriptsChangeTheirRenderersAndTransforms()
 	{
 		string output = Host.Run(@"load views.txt
-run 2
+run 4
 print Grass.MeshRenderer.material.shader
 print Grass.MeshRenderer.material.props
 print Pond.MeshRenderer.material.props
