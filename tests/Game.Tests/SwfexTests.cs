@@ -16,8 +16,8 @@ print Hero.SwfexPlayer.currentLabelS
 print Hero.MeshFilter.mesh.vertexCount
 print Hero.MeshRenderer.materials
 print Ghost.SwfexPlayer.labelList");
-		Assert.Contains("labelList.Count = 189", output);
-		Assert.Contains("frameTotal = 1134", output);
+		Assert.Contains("labelList.Count = 193", output);
+		Assert.Contains("frameTotal = 1158", output);
 		Assert.Contains("currentLabelS = {label=Idle frameStart=1 frameEnd=6 animationFrameStart=0 animationFrameEnd=5 isLoop=true}", output);
 		Assert.Contains("mesh.vertexCount = 4", output);
 		Assert.Contains("materials = [SwfexMatEnd]", output);
@@ -51,6 +51,26 @@ print WaveLocal.BoxCollider.enabled");
 		Assert.Contains("Once.EffectPlayer.AnimationEndFlag = true", output);
 		Assert.Contains("WaveLocal.SwfexPlayer.currentFrameF = 7.5", output);
 		Assert.Contains("WaveLocal.BoxCollider.enabled = false", output);
+	}
+
+	[Fact]
+	public void S2_HitFreezePausesThePlayersAnimationThenResumes()
+	{
+		string output = Host.Run(@"load session.txt
+load enemy.txt
+pos Grunt 3 0 0
+set Dusty(Clone)Local0/MeleeBox/Ground_L1.MeleeAttackDatablock.endDelayDuration 0.5
+run 2
+key press LeftArrow
+run 8
+print Dusty(Clone)Local0/Animation.SwfexPlayer.fps
+print Dusty(Clone)Local0/Animation.SwfexPlayer.currentFrameF
+wait 0.3
+print Dusty(Clone)Local0/Animation.SwfexPlayer.currentFrameF
+wait 0.5
+print Dusty(Clone)Local0/Animation.SwfexPlayer.fps");
+		Assert.Contains("SwfexPlayer.fps = 0\nDusty(Clone)Local0/Animation.SwfexPlayer.currentFrameF = 105\nDusty(Clone)Local0/Animation.SwfexPlayer.currentFrameF = 105\n", output);
+		Assert.EndsWith("SwfexPlayer.fps = 30\n", output);
 	}
 
 	[Fact]

@@ -101,6 +101,8 @@ public class EnemyLite : Actor
 	private float destroyTime = 0f;
 	private bool gettingUp = false;
 	private float stateTimer = 0f;
+	private float idleSince = 0f;
+	private string labelBeforeAction = null;
 
 	private const float edgeMargin = 0.5f;
 	private const float defaultFreezeDuration = 2.0f;
@@ -336,12 +338,15 @@ public class EnemyLite : Actor
 			SetFlip(flip);
 	}
 
+	// an action the target is in range of holds the enemy where it is, for as long as that action takes to recharge
 	protected bool IsTargetInAnyActionRange()
 	{
+		float waited = Time.time - idleSince;
 		for (int i = 0; i < actionList.Count; i++)
 		{
 			Action action = actionList[i];
-			if (action && action.enabled && action.CheckInActionRange(distanceFromTargetXAxis, distanceFromTargetZAxis) && action.CheckHPCondition())
+			if (action && action.enabled && action.CheckInActionRange(distanceFromTargetXAxis, distanceFromTargetZAxis) && action.CheckHPCondition()
+				&& waited <= action.RechargeTime + action.RechargeTimeVariance)
 				return true;
 		}
 		return false;
@@ -487,12 +492,12 @@ public class EnemyLite : Actor
 			motor.SetVelocity(velocity);
 	}
 
-	// the ground move of this frame; the fall speed stays the motor's
+	// the move of this frame, on the ground or in the air (callers that keep falling pass GetVelocity().y)
 	public void SetVelocityMove(Vector3 velocity)
 	{
 		if (!motor)
 			return;
-		motor.movement.velocity = new Vector3(velocity.x, motor.movement.velocity.y, velocity.z);
+		motor.movement.velocity = velocity;
 	}
 
 	public Vector3 GetVelocity()
@@ -988,7 +993,8 @@ public class EnemyLite : Actor
 				events[i].OnAnimationEnd(label, gameObject);
 		}
 
-		if (currentAction)
+		// the label that was playing when the action began is not one of the action's
+		if (currentAction && label != labelBeforeAction)
 			currentAction.ActionAnimationEnd(label, frame);
 	}
 
@@ -996,6 +1002,9 @@ public class EnemyLite : Actor
 	{
 		if (Network.isClient)
 			return;
+
+		if (labelBeforeAction != null && label != labelBeforeAction)
+			labelBeforeAction = null;
 
 		if (currentAction)
 			currentAction.ActionFrameEnter(label, frame);
@@ -1050,6 +1059,7 @@ public class EnemyLite : Actor
 			return;
 
 		currentAction = null;
+		idleSince = Time.time;
 		SetInterruptableAttack(true);
 		isDamaged = false;
 		SetInvincible(false);
@@ -1207,6 +1217,7 @@ public class EnemyLite : Actor
 
 		OnMove(0, 0);
 		SetVelocityMove(Vector3.zero);
+		labelBeforeAction = swfAnimation ? swfAnimation.GetCurrentLabel() : null;
 		currentAction.Execute();
 	}
 
