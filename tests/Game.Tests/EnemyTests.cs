@@ -223,12 +223,13 @@ print Arc(Clone)Local
 run 40
 print Lobber.EnemyLite.currentState
 print Dusty(Clone)Local0.Player.healthPoint");
-		// bullets 3x3, shuriken out and back 3+3, chain blade 4, laser 4, lobbed bomb 3
+		// bullets 3x3, the tossed bomb's wave 10 and shuriken out and back 3+3, chain blade 4, mortar shells 3+3 and laser 4,
+		// lobbed bomb 3
 		foreach (string p in new[] { "Bullet", "Bomb", "Star", "Blade", "Shell", "Laser", "Arc" })
 			Assert.True(Flies(output, p + "(Clone)Local"), p + " did not fly");
 		foreach (string e in new[] { "Shooter", "Thrower", "Hyena", "Chef", "Mortar", "Laserer", "Lobber" })
 			Assert.Contains(e + ".EnemyLite.currentState = Idle", output);
-		foreach (string hp in new[] { "41", "35", "31", "27", "24" })
+		foreach (string hp in new[] { "41", "25", "21", "11", "8" })
 			Assert.Contains("Player.healthPoint = " + hp, output);
 	}
 
