@@ -108,7 +108,7 @@ public class PropTests
 	public void L14_SupportersAttackAndLeaveAndTheSniperViewShoots()
 	{
 		string[] o = RunAll(
-			Supporter("Artillery", "key press Left\nrun 200\nprint Grunt.EnemyLite.healthPoint\nprint Dusty(Clone)Local0.Player.supporter"),
+			Supporter("Artillery", "print sniperBG.MeshRenderer.sharedMaterial\nkey press Left\nrun 200\nprint Grunt.EnemyLite.healthPoint\nprint Dusty(Clone)Local0.Player.supporter"),
 			Supporter("MachineGun", "key down D\nrun 27\nkey up D\nkey down W\nrun 6\nkey up W\nkey down Left\nrun 120\nkey up Left\n" +
 				"print Grunt.EnemyLite.healthPoint\nrun 60\nprint Dusty(Clone)Local0.Player.supporter"),
 			Supporter("Shotgun", "key press Left\nrun 10\nprint Grunt.EnemyLite.healthPoint\nkey press Left\nrun 10\n" +
@@ -148,8 +148,8 @@ key down D
 run 20
 print Dusty(Clone)Local0.Player.currentState");
 
-		// artillery: one lob onto the Grunt (15), then it leaves
-		Has(o[0], "supporter = Artillery(Clone)", "healthPoint = 15", "supporter = null");
+		// artillery: the SupporterEditor gave the sniper background the camera's stretch; one lob onto the Grunt (15), it leaves
+		Has(o[0], "supporter = Artillery(Clone)", "sharedMaterial = SwfexMatEnd", "healthPoint = 15", "supporter = null");
 		// machine gun: held fire with recoil, some of it hits (2 each), gone after lastingTime
 		Has(o[1], "supporter = MachineGun(Clone)", "healthPoint = 24", "supporter = null");
 		// shotgun: each blast hits (4), it leaves after numberofshots + 1
