@@ -53,7 +53,8 @@ public class PropTests
 			Session("throw", "run 130\nprint Grenade(Clone)Local.Transform.position\nrun 110\nprint Dusty(Clone)Local0.Player.healthPoint\nprint Grenade(Clone)Local.Transform.position"),
 			Session("laser", "run 140\nprint Beam.Transform.localScale\nrun 90\nprint Dusty(Clone)Local0.Player.healthPoint\nprint Beam.Transform.localScale"),
 			Session("shuriken", "run 120\nprint Star(Clone)Local.Transform.position\nrun 40\nprint Star(Clone)Local.Transform.position\nrun 30\nprint Star(Clone)Local.Transform.position\nprint Dusty(Clone)Local0.Player.healthPoint\nrun 40\nprint Star(Clone)Local.Transform.position"),
-			Session("chain", "run 110\nprint Kunai(Clone)Local.Transform.position\nrun 40\nprint Kunai(Clone)Local.Transform.position\nrun 30\nprint Kunai(Clone)Local.Transform.position\nprint Dusty(Clone)Local0.Player.healthPoint\nrun 40\nprint Kunai(Clone)Local.Transform.position"));
+			Session("chain", "run 110\nprint Kunai(Clone)Local.Transform.position\nrun 40\nprint Kunai(Clone)Local.Transform.position\nrun 30\nprint Kunai(Clone)Local.Transform.position\nprint Dusty(Clone)Local0.Player.healthPoint\nrun 40\nprint Kunai(Clone)Local.Transform.position"),
+			Session("chef", "run 80\nprint Blade(Clone)Local.Transform.position\nrun 40\nprint Gunner.EnemyLite.currentState\nprint Dusty(Clone)Local0.Player.healthPoint\nrun 60\nprint Blade(Clone)Local"));
 
 		// ProjectileLite: flies from the gun, 7 damage, destroyed by its hit
 		Has(o[0], "Bullet(Clone)Local.Transform.position = 10,2,0", "healthPoint = 43", Gone("Bullet(Clone)Local"));
@@ -68,6 +69,8 @@ public class PropTests
 		// Shuriken and ChainProjectile: out to distance 16, held, pulled back, 5 and 3 damage, destroyed at the end
 		Has(o[5], "position = 9.333,2,0", "position = -4,2,0", "position = 8.8,2,0", "healthPoint = 45", Gone("Star(Clone)Local"));
 		Has(o[6], "position = 9.333,2,0", "position = -4,2,0", "position = 8.8,2,0", "healthPoint = 47", Gone("Kunai(Clone)Local"));
+		// the boar chef's blade on its chain: thrown, 4 damage, the chef back to Idle, the blade gone
+		Has(o[7], "Blade(Clone)Local.Transform.position = 8.667,2,0", "currentState = Idle", "healthPoint = 46", Gone("Blade(Clone)Local"));
 	}
 
 	[Fact]
