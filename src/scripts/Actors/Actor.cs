@@ -170,6 +170,8 @@ public class Actor : InteractableObject
 			if (currentState == "Die" && isDead) return;
 			if (nextState == "Die" && healthPoint <= 0) return;
 		}
+		// asking for the state it is in, with no other asked for, keeps it running (no exit and enter again)
+		if (state == currentState && nextState == string.Empty) return;
 		nextState = state;
 	}
 

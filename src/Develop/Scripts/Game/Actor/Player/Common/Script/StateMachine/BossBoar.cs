@@ -17,7 +17,7 @@ public class BossBoar : BossEnemy<BossBoar>
         if (Network.isServer)
         {
             fsm = new FiniteStateMachine<BossBoar>();
-            fsm.Init(this, null);
+            fsm.Init(this, BossBoarPhase1.Instance);
         }
     }
 
@@ -319,5 +319,29 @@ public class BossBoar : BossEnemy<BossBoar>
     public void ExitPhase1()
     {
         LogMessage(gameObject + " exit phase 1 " + GetAnimation().GetCurrentLabel());
+    }
+}
+
+public class BossBoarPhase1 : IStates<BossBoar>
+{
+    private static readonly BossBoarPhase1 instance = new BossBoarPhase1();
+    public static BossBoarPhase1 Instance
+    {
+        get { return instance; }
+    }
+
+    public void Enter(BossBoar t)
+    {
+        t.Invoke("EnterPhase1", 0.0f);
+    }
+
+    public void Execute(BossBoar t)
+    {
+        t.ExecutePhase1();
+    }
+
+    public void Exit(BossBoar t)
+    {
+        t.Invoke("ExitPhase1", 0.0f);
     }
 }

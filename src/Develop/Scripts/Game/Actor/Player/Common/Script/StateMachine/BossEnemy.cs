@@ -104,7 +104,7 @@ public class BossEnemy<TComponent> : Enemy where TComponent : class
         attackPattern_ = new uint[numberofPhases][];
         timeInterval_ = new float[numberofPhases][];
         attackRange_ = new float[numberofPhases][];
-        char[] sep = new char[]{' ', ',', '.', ':', '\t'};
+        char[] sep = new char[]{' ', ',', ':', '\t'};
 
         for(int i = 0; i < numberofPhases; i++)
         {
