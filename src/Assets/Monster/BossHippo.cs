@@ -410,7 +410,7 @@ public class BossHippo : BossEnemy<BossHippo> {
 		if( GetAnimation().GetCurrentLabel().Trim() == "Dead Pause" && 
 		   GetAnimation().IsAtEndofFrame( "Dead Pause") && currentState == "Die" ) {
 			
-			PlayAnimation( "Hit Land", false, true);
+			PlayAnimation( "Hit Land", false, false);
 		}
 	}
 	

@@ -1,0 +1,103 @@
+using Xunit;
+
+// Bosses (E6-E11) against the player the menus put in stage 1.
+public class BossTests
+{
+	[Fact]
+	public void E6_HippoApproachesAttacksByPhaseAndSlams()
+	{
+		string output = Host.Run(@"load session.txt
+load boss_hippo.txt
+pos Hippo 45 0 0
+run 150
+print HippoLocal
+print Dusty(Clone)Local0.Player.healthPoint
+run 50
+print HippoLocal/Animation.SwfexPlayer.currentLabel
+set HippoLocal.BossHippo.healthPoint 70
+run 2
+print HippoLocal.BossHippo.PhaseNumber
+set HippoLocal.BossHippo.healthPoint 40
+run 60
+print HippoLocal.BossHippo.PhaseNumber
+print HippoLocal/Animation.SwfexPlayer.currentLabel
+print HippoLocal
+run 131
+print HippoLocal/Animation.SwfexPlayer.currentLabel
+run 6
+print Dusty(Clone)Local0.Player.healthPoint");
+		// runs in to 28.4 (attack range 10-30), swipes (pattern 0, 5), then Attack2 half a second later (pattern 1);
+		// 70% is phase 2, 40% phase 3 whose pattern jumps and slams on landing (5)
+		Assert.Contains("HippoLocal: active=true pos=28.4,0,0", output);
+		Assert.Contains("Player.healthPoint = 45", output);
+		Assert.Contains("currentLabel = Attack2\n", output);
+		Assert.Contains("PhaseNumber = 1", output);
+		Assert.Contains("PhaseNumber = 2", output);
+		Assert.Matches(@"currentLabel = JumpSlam\nHippoLocal: active=true pos=28.4,[3-7]\.", output);
+		Assert.Contains("currentLabel = JumpSlam Land", output);
+		Assert.EndsWith("Player.healthPoint = 35\n", output);
+	}
+
+	[Fact]
+	public void E7_BossEnemyBlocksHalfTheHitAfterSixHitsThenDies()
+	{
+		string output = Host.Run(@"load session.txt
+load boss_hippo.txt
+pos Hippo 12 0 0
+set Hippo.BossHippo.IntervalTime [9 9;0.5 0.5;0.5 0.5]
+set Hippo.BossHippo.healthPoint 400
+set Hippo.BossHippo.maxHealthPoint 400
+key down D
+run 60
+key up D
+key press LeftArrow
+run 20
+key press LeftArrow
+run 20
+key press LeftArrow
+run 20
+key press LeftArrow
+run 20
+key press LeftArrow
+run 20
+key press LeftArrow
+run 20
+print HippoLocal.BossHippo.healthPoint
+set HippoLocal.BossHippo.healthPoint 290
+run 2
+key press LeftArrow
+run 4
+print HippoLocal.BossHippo.currentState
+run 6
+print HippoLocal.BossHippo.healthPoint
+run 20
+set HippoLocal.BossHippo.healthPoint 4
+key press LeftArrow
+run 10
+print HippoLocal.BossHippo.currentState
+run 200
+print HippoLocal");
+		// six hits of 10 while it waits out its 9 s interval; at 72.5% (phase 2) it blocks: the next hit takes 5
+		Assert.Contains("HippoLocal.BossHippo.healthPoint = 340", output);
+		Assert.Contains("HippoLocal.BossHippo.currentState = Block", output);
+		Assert.Contains("HippoLocal.BossHippo.healthPoint = 285", output);
+		Assert.Contains("HippoLocal.BossHippo.currentState = Die", output);
+		Assert.Contains("host: print HippoLocal: no object", output);
+	}
+
+	[Fact]
+	public void E7_BossBoarRoamsWhileNoPlayerIsNear()
+	{
+		string output = Host.Run(@"load session.txt
+load boss_boar.txt
+run 60
+print BoarLocal.BossBoar.currentState
+print BoarLocal
+run 120
+print BoarLocal");
+		// its phase 1 sends it walking to spots picked at random, one after the other
+		Assert.Contains("BoarLocal.BossBoar.currentState = Walk", output);
+		Assert.Contains("BoarLocal: active=true pos=71.98,0,0", output);
+		Assert.Contains("BoarLocal: active=true pos=83.08,0,0", output);
+	}
+}
