@@ -100,4 +100,37 @@ print BoarLocal");
 		Assert.Contains("BoarLocal: active=true pos=71.98,0,0", output);
 		Assert.Contains("BoarLocal: active=true pos=83.08,0,0", output);
 	}
+
+	[Fact]
+	public void E8_ScorpionSpawnsFleesTakesTheSniperChasesAndCountsShots()
+	{
+		string output = Host.Run(@"load session.txt
+load boss_scorpion.txt
+run 1
+print Scorpion.scorpionboss.isSpawned
+run 150
+print Scorpion.scorpionboss.isSpawned
+print Scorpion.scorpionboss.currentState
+print Scorpion
+active SniperShot true
+run 2
+print Scorpion.scorpionboss.ishit
+run 60
+print Scorpion.scorpionboss.currentState
+print Scorpion
+run 60
+print Scorpion
+active Shots true
+run 2
+print Scorpion.scorpionboss.shotshit");
+		// spawned at 85, left of the battleground's middle (100): it flees right; the sniper's hit (style 2) sets ishit and
+		// its recovery finds it past the middle: it chases back; nine gun shots (style 3) count nine
+		Assert.Contains("isSpawned = false", output);
+		Assert.Contains("isSpawned = true", output);
+		Assert.Contains("currentState = Flee\nScorpion: active=true pos=107.432,0,0", output);
+		Assert.Contains("Scorpion.scorpionboss.ishit = true", output);
+		Assert.Contains("currentState = Chase\nScorpion: active=true pos=102,0,0", output);
+		Assert.Contains("Scorpion: active=true pos=92,0,0", output);
+		Assert.Contains("Scorpion.scorpionboss.shotshit = 9", output);
+	}
 }
