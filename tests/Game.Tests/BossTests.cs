@@ -133,4 +133,86 @@ print Scorpion.scorpionboss.shotshit");
 		Assert.Contains("Scorpion: active=true pos=92,0,0", output);
 		Assert.Contains("Scorpion.scorpionboss.shotshit = 9", output);
 	}
+
+	[Fact]
+	public void E9_HyenaEventWalksPlayersInRunsTheIntroAdvancesWavesByHealthAndCompletesTheLevel()
+	{
+		string output = Host.Run(@"load session_pair.txt
+load boss_hyena.txt
+key down D
+run 120
+key up D
+run 30
+print Dusty(Clone)Local0
+print Dusty(Clone)Local0.Player.rejectInput
+print Dusty(Clone)Local1
+run 30
+print Hyena(Clone)/Animation.SwfexPlayer.currentLabel
+print Hyena(Clone)
+run 140
+print Hyena(Clone)
+run 250
+print Hyena(Clone).EnemyLite.currentState
+print Dusty(Clone)Local0.Player.rejectInput
+print BossHP(Clone).BossHPGUI.healthPercent
+print BossArena.BossFightBattleTrigger.enemyList
+set Hyena(Clone).EnemyLite.healthPoint 120
+run 320
+print BossArena.BossFightBattleTrigger.enemyList
+set Hyena(Clone).EnemyLite.healthPoint 60
+run 60
+print BlueHyena(Clone).EnemyLite.currentState
+set Hyena(Clone).EnemyLite.healthPoint 0
+run 10
+print UI.ScreenManager.screenStack
+print UI/InformationScreen/Sprite.tk2dSprite._spriteName");
+		// player 0 walks into the event and stands frozen while player 1 is walked in past it; the hyena falls in and
+		// teleports along; the fight starts (wave 0: a grunt) with the bar full and controls back. Health for two
+		// players is 180: at 120 (67%) wave 1 comes 5 s later, at 60 (33%) the blue hyena joins, at none the level ends
+		Assert.Contains("Dusty(Clone)Local0: active=true pos=9.6,0,0", output);
+		Assert.Contains("Player.rejectInput = true", output);
+		Assert.Contains("Dusty(Clone)Local1: active=true pos=11.2,0,0", output);
+		Assert.Contains("currentLabel = TeleportFall\nHyena(Clone): active=true pos=34,9.9", output);
+		Assert.Contains("Hyena(Clone): active=true pos=30,0,0", output);
+		Assert.Contains("Hyena(Clone).EnemyLite.currentState = Idle", output);
+		Assert.Contains("Player.rejectInput = false", output);
+		Assert.Contains("BossHPGUI.healthPercent = 1", output);
+		Assert.Contains("enemyList = [Hyena(Clone); BlueHyena(Clone); Grunt(Clone)]\n", output);
+		Assert.Contains("enemyList = [Hyena(Clone); BlueHyena(Clone); Grunt(Clone); Grunt(Clone)]", output);
+		Assert.Contains("BlueHyena(Clone).EnemyLite.currentState = Chase", output);
+		Assert.Contains("screenStack = [InformationScreen]\nUI/InformationScreen/Sprite.tk2dSprite._spriteName = lvl complete", output);
+	}
+
+	[Fact]
+	public void E10_BossFightRespawnsAKilledEnemyFiveSecondsLater()
+	{
+		string output = Host.Run(@"load session_pair.txt
+load boss_hyena.txt
+key down D
+run 120
+key up D
+run 450
+key down D
+run 25
+key up D
+key press LeftArrow
+run 20
+key press LeftArrow
+run 20
+key press LeftArrow
+run 20
+key press LeftArrow
+run 20
+key press LeftArrow
+run 20
+print BossArena.BossFightBattleTrigger.enemyList
+run 240
+print BossArena.BossFightBattleTrigger.enemyList
+run 80
+print BossArena.BossFightBattleTrigger.enemyList
+print Grunt(Clone)");
+		// player 0 kills the wave-0 grunt (18); its spawner makes another 5 s after its death
+		Assert.Contains("enemyList = [Hyena(Clone); BlueHyena(Clone)]\nBossArena.BossFightBattleTrigger.enemyList = [Hyena(Clone); BlueHyena(Clone)]\n", output);
+		Assert.Contains("enemyList = [Hyena(Clone); BlueHyena(Clone); Grunt(Clone)]\nGrunt(Clone): active=true pos=3", output);
+	}
 }

@@ -235,7 +235,7 @@ internal class BossHyenaEvent : BossEventTrigger
 	protected IEnumerator SetEventEnemyToCombat(EnemyLite enemy)
 	{
 		enemy.noTurning = false;
-		enemy.SetNextState("Event");
+		enemy.SetNextState("Idle");
 		yield return new WaitForEndOfFrame();
 	}
 
