@@ -1,8 +1,31 @@
+using System;
+using System.IO;
+using UnityEngine;
 using Xunit;
 
 // Bosses (E6-E11) against the player the menus put in stage 1.
 public class BossTests
 {
+	// The host's commands in this process, with a call between them for what nothing in the game calls.
+	static string RunHere(string before, System.Action call, string after)
+	{
+		Environment.SetEnvironmentVariable("GAME_DATA", Host.NewDataFolder());
+		Engine.Reset();
+		StringWriter output = new StringWriter();
+		TextWriter console = Console.Out;
+		Console.SetOut(output);
+		try
+		{
+			Commands commands = new Commands();
+			string dir = Path.Combine(AppContext.BaseDirectory, "scenes");
+			foreach (string line in before.Split('\n')) commands.Execute(line, dir);
+			call();
+			foreach (string line in after.Split('\n')) commands.Execute(line, dir);
+		}
+		finally { Console.SetOut(console); }
+		return output.ToString();
+	}
+
 	[Fact]
 	public void E6_HippoApproachesAttacksByPhaseAndSlams()
 	{
@@ -214,5 +237,28 @@ print Grunt(Clone)");
 		// player 0 kills the wave-0 grunt (18); its spawner makes another 5 s after its death
 		Assert.Contains("enemyList = [Hyena(Clone); BlueHyena(Clone)]\nBossArena.BossFightBattleTrigger.enemyList = [Hyena(Clone); BlueHyena(Clone)]\n", output);
 		Assert.Contains("enemyList = [Hyena(Clone); BlueHyena(Clone); Grunt(Clone)]\nGrunt(Clone): active=true pos=3", output);
+	}
+
+	[Fact]
+	public void E11_EnemyEventsMoveTheEnemyTheyAreHandedInThePlaceholdersStead()
+	{
+		string output = RunHere(@"load session.txt
+load boss_enemyevents.txt", () =>
+			GameObject.Find("WolfEvents").GetComponent<EnemyEventManager>().AssignEnemyLite(GameObject.Find("Wolf"), GameObject.Find("WolfNet")),
+			@"run 30
+print WolfNet.EnemyLite.currentState
+run 50
+print WolfNet
+run 170
+print WolfNet
+print WolfNet.EnemyLite.currentState
+print Wolf");
+		// the events drive the wolf made for the network (the placeholder stays): taken over, 6 right, turned, back
+		// left past the marker, handed back
+		Assert.Contains("WolfNet.EnemyLite.currentState = Event", output);
+		Assert.Contains("WolfNet: active=true pos=32.38,0,0", output);
+		Assert.Contains("WolfNet: active=true pos=8.772,0,0", output);
+		Assert.Contains("WolfNet.EnemyLite.currentState = Idle", output);
+		Assert.Contains("Wolf: active=true pos=20,0,0", output);
 	}
 }
