@@ -98,13 +98,17 @@ set HippoLocal.BossHippo.healthPoint 4
 key press LeftArrow
 run 10
 print HippoLocal.BossHippo.currentState
-run 200
+run 20
+print HippoLocal/Animation.SwfexPlayer.currentLabel
+run 180
 print HippoLocal");
-		// six hits of 10 while it waits out its 9 s interval; at 72.5% (phase 2) it blocks: the next hit takes 5
+		// six hits of 10 while it waits out its 9 s interval; at 72.5% (phase 2) it blocks: the next hit takes 5;
+		// the last hit drops it (Dead Pause, then Hit Land) and it is removed 3 s later
 		Assert.Contains("HippoLocal.BossHippo.healthPoint = 340", output);
 		Assert.Contains("HippoLocal.BossHippo.currentState = Block", output);
 		Assert.Contains("HippoLocal.BossHippo.healthPoint = 285", output);
 		Assert.Contains("HippoLocal.BossHippo.currentState = Die", output);
+		Assert.Contains("currentLabel = Hit Land", output);
 		Assert.Contains("host: print HippoLocal: no object", output);
 	}
 
