@@ -1,0 +1,268 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// Bosses (E6-E11) against the player the menus put in stage 1.
+public class BossTests
+{
+	// The host's commands in this process, with a call between them for what nothing in the game calls.
+	static string RunHere(string before, System.Action call, string after)
+	{
+		Environment.SetEnvironmentVariable("GAME_DATA", Host.NewDataFolder());
+		Engine.Reset();
+		StringWriter output = new StringWriter();
+		TextWriter console = Console.Out;
+		Console.SetOut(output);
+		try
+		{
+			Commands commands = new Commands();
+			string dir = Path.Combine(AppContext.BaseDirectory, "scenes");
+			foreach (string line in before.Split('\n')) commands.Execute(line, dir);
+			call();
+			foreach (string line in after.Split('\n')) commands.Execute(line, dir);
+		}
+		finally { Console.SetOut(console); }
+		return output.ToString();
+	}
+
+	[Fact]
+	public void E6_HippoApproachesAttacksByPhaseAndSlams()
+	{
+		string output = Host.Run(@"load session.txt
+load boss_hippo.txt
+pos Hippo 45 0 0
+run 150
+print HippoLocal
+print Dusty(Clone)Local0.Player.healthPoint
+run 50
+print HippoLocal/Animation.SwfexPlayer.currentLabel
+set HippoLocal.BossHippo.healthPoint 70
+run 2
+print HippoLocal.BossHippo.PhaseNumber
+set HippoLocal.BossHippo.healthPoint 40
+run 60
+print HippoLocal.BossHippo.PhaseNumber
+print HippoLocal/Animation.SwfexPlayer.currentLabel
+print HippoLocal
+run 131
+print HippoLocal/Animation.SwfexPlayer.currentLabel
+run 6
+print Dusty(Clone)Local0.Player.healthPoint");
+		// runs in to 28.4 (attack range 10-30), swipes (pattern 0, 5), then Attack2 half a second later (pattern 1);
+		// 70% is phase 2, 40% phase 3 whose pattern jumps and slams on landing (5)
+		Assert.Contains("HippoLocal: active=true pos=28.4,0,0", output);
+		Assert.Contains("Player.healthPoint = 45", output);
+		Assert.Contains("currentLabel = Attack2\n", output);
+		Assert.Contains("PhaseNumber = 1", output);
+		Assert.Contains("PhaseNumber = 2", output);
+		Assert.Matches(@"currentLabel = JumpSlam\nHippoLocal: active=true pos=28.4,[3-7]\.", output);
+		Assert.Contains("currentLabel = JumpSlam Land", output);
+		Assert.EndsWith("Player.healthPoint = 35\n", output);
+	}
+
+	[Fact]
+	public void E7_BossEnemyBlocksHalfTheHitAfterSixHitsThenDies()
+	{
+		string output = Host.Run(@"load session.txt
+load boss_hippo.txt
+pos Hippo 12 0 0
+set Hippo.BossHippo.IntervalTime [9 9;0.5 0.5;0.5 0.5]
+set Hippo.BossHippo.healthPoint 400
+set Hippo.BossHippo.maxHealthPoint 400
+key down D
+run 60
+key up D
+key press LeftArrow
+run 20
+key press LeftArrow
+run 20
+key press LeftArrow
+run 20
+key press LeftArrow
+run 20
+key press LeftArrow
+run 20
+key press LeftArrow
+run 20
+print HippoLocal.BossHippo.healthPoint
+set HippoLocal.BossHippo.healthPoint 290
+run 2
+key press LeftArrow
+run 4
+print HippoLocal.BossHippo.currentState
+run 6
+print HippoLocal.BossHippo.healthPoint
+run 20
+set HippoLocal.BossHippo.healthPoint 4
+key press LeftArrow
+run 10
+print HippoLocal.BossHippo.currentState
+run 20
+print HippoLocal/Animation.SwfexPlayer.currentLabel
+run 180
+print HippoLocal");
+		// six hits of 10 while it waits out its 9 s interval; at 72.5% (phase 2) it blocks: the next hit takes 5;
+		// the last hit drops it (Dead Pause, then Hit Land) and it is removed 3 s later
+		Assert.Contains("HippoLocal.BossHippo.healthPoint = 340", output);
+		Assert.Contains("HippoLocal.BossHippo.currentState = Block", output);
+		Assert.Contains("HippoLocal.BossHippo.healthPoint = 285", output);
+		Assert.Contains("HippoLocal.BossHippo.currentState = Die", output);
+		Assert.Contains("currentLabel = Hit Land", output);
+		Assert.Contains("host: print HippoLocal: no object", output);
+	}
+
+	[Fact]
+	public void E7_BossBoarRoamsWhileNoPlayerIsNear()
+	{
+		string output = Host.Run(@"load session.txt
+load boss_boar.txt
+run 60
+print BoarLocal.BossBoar.currentState
+print BoarLocal
+run 120
+print BoarLocal");
+		// its phase 1 sends it walking to spots picked at random, one after the other
+		Assert.Contains("BoarLocal.BossBoar.currentState = Walk", output);
+		Assert.Contains("BoarLocal: active=true pos=71.98,0,0", output);
+		Assert.Contains("BoarLocal: active=true pos=83.08,0,0", output);
+	}
+
+	[Fact]
+	public void E8_ScorpionSpawnsFleesTakesTheSniperChasesAndCountsShots()
+	{
+		string output = Host.Run(@"load session.txt
+load boss_scorpion.txt
+run 1
+print Scorpion.scorpionboss.isSpawned
+run 150
+print Scorpion.scorpionboss.isSpawned
+print Scorpion.scorpionboss.currentState
+print Scorpion
+active SniperShot true
+run 2
+print Scorpion.scorpionboss.ishit
+run 60
+print Scorpion.scorpionboss.currentState
+print Scorpion
+run 60
+print Scorpion
+active Shots true
+run 2
+print Scorpion.scorpionboss.shotshit");
+		// spawned at 85, left of the battleground's middle (100): it flees right; the sniper's hit (style 2) sets ishit and
+		// its recovery finds it past the middle: it chases back; nine gun shots (style 3) count nine
+		Assert.Contains("isSpawned = false", output);
+		Assert.Contains("isSpawned = true", output);
+		Assert.Contains("currentState = Flee\nScorpion: active=true pos=107.432,0,0", output);
+		Assert.Contains("Scorpion.scorpionboss.ishit = true", output);
+		Assert.Contains("currentState = Chase\nScorpion: active=true pos=102,0,0", output);
+		Assert.Contains("Scorpion: active=true pos=92,0,0", output);
+		Assert.Contains("Scorpion.scorpionboss.shotshit = 9", output);
+	}
+
+	[Fact]
+	public void E9_HyenaEventWalksPlayersInRunsTheIntroAdvancesWavesByHealthAndCompletesTheLevel()
+	{
+		string output = Host.Run(@"load session_pair.txt
+load boss_hyena.txt
+key down D
+run 120
+key up D
+run 30
+print Dusty(Clone)Local0
+print Dusty(Clone)Local0.Player.rejectInput
+print Dusty(Clone)Local1
+run 30
+print Hyena(Clone)/Animation.SwfexPlayer.currentLabel
+print Hyena(Clone)
+run 140
+print Hyena(Clone)
+run 250
+print Hyena(Clone).EnemyLite.currentState
+print Dusty(Clone)Local0.Player.rejectInput
+print BossHP(Clone).BossHPGUI.healthPercent
+print BossArena.BossFightBattleTrigger.enemyList
+set Hyena(Clone).EnemyLite.healthPoint 120
+run 320
+print BossArena.BossFightBattleTrigger.enemyList
+set Hyena(Clone).EnemyLite.healthPoint 60
+run 60
+print BlueHyena(Clone).EnemyLite.currentState
+set Hyena(Clone).EnemyLite.healthPoint 0
+run 10
+print UI.ScreenManager.screenStack
+print UI/InformationScreen/Sprite.tk2dSprite._spriteName");
+		// player 0 walks into the event and stands frozen while player 1 is walked in past it; the hyena falls in and
+		// teleports along; the fight starts (wave 0: a grunt) with the bar full and controls back. Health for two
+		// players is 180: at 120 (67%) wave 1 comes 5 s later, at 60 (33%) the blue hyena joins, at none the level ends
+		Assert.Contains("Dusty(Clone)Local0: active=true pos=9.6,0,0", output);
+		Assert.Contains("Player.rejectInput = true", output);
+		Assert.Contains("Dusty(Clone)Local1: active=true pos=11.2,0,0", output);
+		Assert.Contains("currentLabel = TeleportFall\nHyena(Clone): active=true pos=34,9.9", output);
+		Assert.Contains("Hyena(Clone): active=true pos=30,0,0", output);
+		Assert.Contains("Hyena(Clone).EnemyLite.currentState = Idle", output);
+		Assert.Contains("Player.rejectInput = false", output);
+		Assert.Contains("BossHPGUI.healthPercent = 1", output);
+		Assert.Contains("enemyList = [Hyena(Clone); BlueHyena(Clone); Grunt(Clone)]\n", output);
+		Assert.Contains("enemyList = [Hyena(Clone); BlueHyena(Clone); Grunt(Clone); Grunt(Clone)]", output);
+		Assert.Contains("BlueHyena(Clone).EnemyLite.currentState = Chase", output);
+		Assert.Contains("screenStack = [InformationScreen]\nUI/InformationScreen/Sprite.tk2dSprite._spriteName = lvl complete", output);
+	}
+
+	[Fact]
+	public void E10_BossFightRespawnsAKilledEnemyFiveSecondsLater()
+	{
+		string output = Host.Run(@"load session_pair.txt
+load boss_hyena.txt
+key down D
+run 120
+key up D
+run 450
+key down D
+run 25
+key up D
+key press LeftArrow
+run 20
+key press LeftArrow
+run 20
+key press LeftArrow
+run 20
+key press LeftArrow
+run 20
+key press LeftArrow
+run 20
+print BossArena.BossFightBattleTrigger.enemyList
+run 240
+print BossArena.BossFightBattleTrigger.enemyList
+run 80
+print BossArena.BossFightBattleTrigger.enemyList
+print Grunt(Clone)");
+		// player 0 kills the wave-0 grunt (18); its spawner makes another 5 s after its death
+		Assert.Contains("enemyList = [Hyena(Clone); BlueHyena(Clone)]\nBossArena.BossFightBattleTrigger.enemyList = [Hyena(Clone); BlueHyena(Clone)]\n", output);
+		Assert.Contains("enemyList = [Hyena(Clone); BlueHyena(Clone); Grunt(Clone)]\nGrunt(Clone): active=true pos=3", output);
+	}
+
+	[Fact]
+	public void E11_EnemyEventsMoveTheEnemyTheyAreHandedInThePlaceholdersStead()
+	{
+		string output = RunHere(@"load session.txt
+load boss_enemyevents.txt", () =>
+			GameObject.Find("WolfEvents").GetComponent<EnemyEventManager>().AssignEnemyLite(GameObject.Find("Wolf"), GameObject.Find("WolfNet")),
+			@"run 30
+print WolfNet.EnemyLite.currentState
+run 50
+print WolfNet
+run 170
+print WolfNet
+print WolfNet.EnemyLite.currentState
+print Wolf");
+		// the events drive the wolf made for the network (the placeholder stays): taken over, 6 right, turned, back
+		// left past the marker, handed back
+		Assert.Contains("WolfNet.EnemyLite.currentState = Event", output);
+		Assert.Contains("WolfNet: active=true pos=32.38,0,0", output);
+		Assert.Contains("WolfNet: active=true pos=8.772,0,0", output);
+		Assert.Contains("WolfNet.EnemyLite.currentState = Idle", output);
+		Assert.Contains("Wolf: active=true pos=20,0,0", output);
+	}
+}
