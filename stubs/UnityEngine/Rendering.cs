@@ -350,8 +350,17 @@ namespace UnityEngine
 		[SerializeField] bool m_PlayOnAwake = true;
 		[SerializeField] float m_EmissionRate = 10f;
 		bool playing;
-		public bool isPlaying { get { return playing; } }
-		public bool isStopped { get { return !playing; } }
+		float playStart;
+		// a system that doesn't loop stops once it has emitted for its duration and its last particles have lived
+		public bool isPlaying
+		{
+			get
+			{
+				if (playing && !loop && Time.time - playStart >= duration + startLifetime) playing = false;
+				return playing;
+			}
+		}
+		public bool isStopped { get { return !isPlaying; } }
 		public bool isPaused { get; private set; }
 		public bool playOnAwake { get { return m_PlayOnAwake; } set { m_PlayOnAwake = value; } }
 		public float emissionRate { get { return m_EmissionRate; } set { m_EmissionRate = value; } }
@@ -370,7 +379,7 @@ namespace UnityEngine
 		public int particleCount { get; private set; }
 		public int maxParticles { get; set; } = 1000;
 		public void Play() { Play(true); }
-		public void Play(bool withChildren) { playing = true; isPaused = false; }
+		public void Play(bool withChildren) { if (!isPlaying) playStart = Time.time; playing = true; isPaused = false; }
 		public void Stop() { Stop(true); }
 		public void Stop(bool withChildren) { playing = false; }
 		public void Pause() { Pause(true); }
@@ -379,7 +388,7 @@ namespace UnityEngine
 		public void Clear(bool withChildren) { particleCount = 0; }
 		public void Emit(int count) { particleCount += count; }
 		public bool IsAlive() { return IsAlive(true); }
-		public bool IsAlive(bool withChildren) { return playing || particleCount > 0; }
+		public bool IsAlive(bool withChildren) { return isPlaying || particleCount > 0; }
 		public void Simulate(float t) { }
 	}
 
