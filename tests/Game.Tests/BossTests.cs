@@ -27,7 +27,7 @@ public class BossTests
 	}
 
 	[Fact]
-	public void E6_HippoApproachesAttacksByPhaseAndSlams()
+	public void E6_HippoApproachesAttacksByPhaseSlamsAndCallsLightning()
 	{
 		string output = Host.Run(@"load session.txt
 load boss_hippo.txt
@@ -41,24 +41,41 @@ set HippoLocal.BossHippo.healthPoint 70
 run 2
 print HippoLocal.BossHippo.PhaseNumber
 set HippoLocal.BossHippo.healthPoint 40
-run 60
+wait 6.2
+print HippoAoeEffect
+print HippoAoeEffect.ParticleSystem.isPlaying
+wait 2.5
 print HippoLocal.BossHippo.PhaseNumber
 print HippoLocal/Animation.SwfexPlayer.currentLabel
 print HippoLocal
-run 131
+wait 2
 print HippoLocal/Animation.SwfexPlayer.currentLabel
-run 6
-print Dusty(Clone)Local0.Player.healthPoint");
-		// runs in to 28.4 (attack range 10-30), swipes (pattern 0, 5), then Attack2 half a second later (pattern 1);
-		// 70% is phase 2, 40% phase 3 whose pattern jumps and slams on landing (5)
+print HippoAoeEffect.ParticleSystem.isPlaying
+print Dusty(Clone)Local0.Player.healthPoint
+wait 25.1
+print HippoLocal/Animation.SwfexPlayer.currentLabel
+print HippoAoeEffect.ParticleSystem.isPlaying
+wait 36
+print HippoLocal.BossHippo.previousState
+print HippoLocal.BossHippo.currentState
+print Lightning(Clone)
+print LightningMark(Clone)");
+		// runs in to 28.4 (attack range 10-30), swipes (pattern 0, 5), then Attack2 half a second later (pattern 1), whose
+		// frames 175-178 raise the dust at its box; 70% is phase 2, 40% phase 3 whose pattern jumps and slams on landing (5),
+		// raises the dust again at frame 767 of the landing, then plays Electricity attack: past its frame 1029 the hippo
+		// calls lightning (each marked first) till the label ends, and stands stunned
 		Assert.Contains("HippoLocal: active=true pos=28.4,0,0", output);
 		Assert.Contains("Player.healthPoint = 45", output);
 		Assert.Contains("currentLabel = Attack2\n", output);
 		Assert.Contains("PhaseNumber = 1", output);
+		Assert.Contains("HippoAoeEffect: active=true pos=10.4,3,0 tag=Untagged components=[Transform, ParticleSystem, MeshRenderer]\nHippoAoeEffect.ParticleSystem.isPlaying = true", output);
 		Assert.Contains("PhaseNumber = 2", output);
 		Assert.Matches(@"currentLabel = JumpSlam\nHippoLocal: active=true pos=28.4,[3-7]\.", output);
-		Assert.Contains("currentLabel = JumpSlam Land", output);
-		Assert.EndsWith("Player.healthPoint = 35\n", output);
+		Assert.Contains("currentLabel = JumpSlam Land\nHippoAoeEffect.ParticleSystem.isPlaying = false\nDusty(Clone)Local0.Player.healthPoint = 35", output);
+		Assert.Contains("currentLabel = JumpSlam Land\nHippoAoeEffect.ParticleSystem.isPlaying = true", output);
+		Assert.Contains("previousState = ElectricAttack\nHippoLocal.BossHippo.currentState = Stunned", output);
+		Assert.Contains("Lightning(Clone): active=true pos=1.575,", output);
+		Assert.Contains("LightningMark(Clone): active=true pos=21.575,-27,", output);
 	}
 
 	[Fact]

@@ -17,7 +17,7 @@ print Hero.MeshFilter.mesh.vertexCount
 print Hero.MeshRenderer.materials
 print Ghost.SwfexPlayer.labelList");
 		Assert.Contains("labelList.Count = 193", output);
-		Assert.Contains("frameTotal = 1158", output);
+		Assert.Contains("frameTotal = 3132", output);
 		Assert.Contains("currentLabelS = {label=Idle frameStart=1 frameEnd=6 animationFrameStart=0 animationFrameEnd=5 isLoop=true}", output);
 		Assert.Contains("mesh.vertexCount = 4", output);
 		Assert.Contains("materials = [SwfexMatEnd]", output);
