@@ -174,6 +174,11 @@ key press Right
 run 2
 key press Return
 run 5
+key press Escape
+wait 1
+print Network.GameSaveManager.profileList[0].system.resolution
+key press Return
+run 5
 key press Left
 run 2
 key press Down
@@ -193,6 +198,7 @@ run 2
 key press Escape
 wait 1
 print UI.ScreenManager.screenStack", data);
+		Assert.Contains("system.resolution = 1280,720\n", output);
 		Assert.Contains("set resolution 1920 1080", output);
 		Assert.EndsWith("screenStack = [MainMenuScreen]\n", output);
 		string saved = System.IO.File.ReadAllText(System.IO.Path.Combine(data, "profiles", "ffseven.txt"));
@@ -552,5 +558,17 @@ print UI.ScreenManager.screenStack");
 		Assert.Contains("testSdCharacter = {characterlevel=2 experiencePt=0 ", output);
 		Assert.Contains("supporterExp=[481; 1]", output);
 		Assert.EndsWith("screenStack = []\n", output);
+	}
+
+	[Fact]
+	public void M19_DebugOverlayAppliesItsTimeScale()
+	{
+		string output = Host.Run(@"object Overlay DebugScript WebTestDebugGUI
+set Overlay.DebugScript.debugOn true
+set Overlay.DebugScript.timeScale 0.5
+run 3
+print Overlay.DebugScript.fps
+print Overlay.WebTestDebugGUI.GameState");
+		Assert.Equal("Overlay.DebugScript.fps = 120\nOverlay.WebTestDebugGUI.GameState = 1\n", output);
 	}
 }

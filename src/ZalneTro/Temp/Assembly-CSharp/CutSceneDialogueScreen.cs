@@ -296,6 +296,12 @@ public class CutSceneDialogueScreen : ScreenBase
         StartCoroutine("LoadDialogueContent");
     }
 
+    private IEnumerator LoadDialogueContent() {
+        dialogueCollection = DialogueContainer.Load(dialogueFileName);
+        dialogueContentLoaded = true;
+        yield break;
+    }
+
     [RPC]
     public void SetDialogueSource(string triggerName) {
         GameObject go = GameObject.Find(triggerName);
