@@ -41,7 +41,7 @@ print Game.InGameManager.allowAssignPlayer");
 	}
 
 	[Fact]
-	public void L2_DialogueThenMovieThenFlyingObject()
+	public void L2_M11_DialoguePagesThenMovieThenFlyingObject()
 	{
 		string output = Host.Run(@"load session.txt
 load cutscenes.txt
@@ -49,6 +49,7 @@ key down D
 run 50
 key up D
 run 2
+print UI/CutSceneDialogueScreen/Left.tk2dSprite.CurrentSprite.name
 print UI/CutSceneDialogueScreen/LeftText/Text.tk2dTextMesh.text
 key press S
 run 2
@@ -57,6 +58,7 @@ key press Return
 run 5
 print UI.ScreenManager.screenStack
 run 30
+print Network.AudioSource.volume
 print Dusty(Clone)Local0.Transform.position
 key down D
 run 20
@@ -70,7 +72,9 @@ print Lamp.BoxCollider.enabled
 key down D
 run 20
 print Dusty(Clone)Local0.Transform.position");
+		Assert.Contains("CurrentSprite.name = dusty\n", output);
 		Assert.Contains("Text.tk2dTextMesh.text = The river leads \n", output);
+		Assert.Contains("Network.AudioSource.volume = 1\n", output);
 		Assert.Contains("Text.tk2dTextMesh.text = to the old gate.\n", output);
 		Assert.Contains("screenStack = [VideoScreen]\n", output);
 		Assert.Contains("screenStack = []\nLamp.BoxCollider.enabled = true\n", output);

@@ -323,29 +323,6 @@ print Game", data);
 	}
 
 	[Fact]
-	public void M11_DialoguePagesAndEndsOnTheTrigger()
-	{
-		string output = Host.Run(@"load menu_tolevel.txt
-pos Walker 10 0 0
-run 5
-print UI.ScreenManager.screenStack
-print UI/CutSceneDialogueScreen/Left.tk2dSprite.CurrentSprite.name
-print UI/CutSceneDialogueScreen/LeftText/Text.tk2dTextMesh.text
-key press Down
-run 2
-print UI/CutSceneDialogueScreen/LeftText/Text.tk2dTextMesh.text
-key press Return
-run 30
-print UI.ScreenManager.screenStack
-print Network.AudioSource.volume");
-		Assert.Contains("screenStack = [CutSceneDialogueScreen]", output);
-		Assert.Contains("CurrentSprite.name = dusty", output);
-		Assert.Contains("Text.tk2dTextMesh.text = Welcome to the f\n", output);
-		Assert.Contains("Text.tk2dTextMesh.text = orest, traveller\n", output);
-		Assert.EndsWith("screenStack = []\nNetwork.AudioSource.volume = 1\n", output);
-	}
-
-	[Fact]
 	public void M12_LevelCompleteShowsTheInformationScreenThenTheMainMenu()
 	{
 		string output = Host.Run(@"load menu_tolevel.txt
@@ -493,16 +470,7 @@ print UI.ScreenManager.screenStack");
 	[Fact]
 	public void M14_UpgradeSpendsTheXpPoolIntoLevels()
 	{
-		string output = RunHere(@"load menu_tolevel.txt", (System.Action)(() =>
-		{
-			// what InGameManager.CreatePlayer and Player.Init leave: the player object with its character's save data
-			UnityEngine.GameObject go = new UnityEngine.GameObject("DustyPlayer0");
-			go.SetActive(false);
-			Player player = go.AddComponent<Player>();
-			player.testSdCharacter = GameSaveManager.GetInstance().GetProfile(0).character[0].Clone();
-			PlayerManager.GetInstance().GetPlayerData(0).playerObject = player;
-			Open(0, "UpgradeScreen");
-		}), @"run 2
+		string output = RunHere(@"load session.txt", (System.Action)(() => Open(0, "UpgradeScreen")), @"run 2
 print UI/UpgradeScreen/Char0/LvlTxtMesh.tk2dTextMesh.text
 print UI/UpgradeScreen/Ice/lock
 key down Return

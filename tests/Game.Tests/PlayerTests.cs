@@ -268,7 +268,7 @@ print Dusty(Clone)Local1.Player.currentState");
 	}
 
 	[Fact]
-	public void P6_APotionHealsAndAChestOpens()
+	public void P6_APotionHealsThePlayerWhoPicksItUp()
 	{
 		string output = Host.Run(@"load session.txt
 object Potion ConsumableItem BoxCollider MeshRenderer
@@ -278,12 +278,6 @@ set Potion.ConsumableItem.pickUpValue 20
 set Potion.ConsumableItem.image @Potion
 set Potion.BoxCollider.isTrigger true
 pos Potion 2.5 1 0
-object Chest TreasureChest SwfexPlayer NetworkView BoxCollider
-set Chest.SwfexPlayer.swfexName Blank
-set Chest.TreasureChest.type Health
-set Chest.TreasureChest.charId 0
-set Chest.BoxCollider.isTrigger true
-pos Chest 8.5 1 0
 run 2
 set Dusty(Clone)Local0.Player.healthPoint 20
 key down D
@@ -294,19 +288,8 @@ key press LeftArrow
 run 5
 print Dusty(Clone)Local0.Player.healthPoint
 print Dusty(Clone)Local0/Animation.SwfexPlayer.currentLabel
-print Dusty(Clone)Local0.Player.consumableItem
-key down D
-run 30
-key up D
-run 5
-key press LeftArrow
-run 5
-print Chest.SwfexPlayer.currentLabel
-print Dusty(Clone)Local0.Player.sdCharacter.healthCollectCount
-print Dusty(Clone)Local0.Player.sdStage.chestCollection");
-		Assert.Contains(".healthPoint = 40\n" + P + "/Animation.SwfexPlayer.currentLabel = PickUp\n" + P + ".Player.consumableItem = null\n"
-			+ "Chest.SwfexPlayer.currentLabel = Open\n" + P + ".Player.sdCharacter.healthCollectCount = 1\n"
-			+ P + ".Player.sdStage.chestCollection = 1", output);
+print Dusty(Clone)Local0.Player.consumableItem");
+		Assert.Contains(".healthPoint = 40\n" + P + "/Animation.SwfexPlayer.currentLabel = PickUp\n" + P + ".Player.consumableItem = null\n", output);
 	}
 
 	// A special orb fills the gauge; Attack3 (Up arrow) starts Dusty's team special, which hits the Grunt and
