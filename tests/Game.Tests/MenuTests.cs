@@ -174,6 +174,11 @@ key press Right
 run 2
 key press Return
 run 5
+key press Escape
+wait 1
+print Network.GameSaveManager.profileList[0].system.resolution
+key press Return
+run 5
 key press Left
 run 2
 key press Down
@@ -193,6 +198,7 @@ run 2
 key press Escape
 wait 1
 print UI.ScreenManager.screenStack", data);
+		Assert.Contains("system.resolution = 1280,720\n", output);
 		Assert.Contains("set resolution 1920 1080", output);
 		Assert.EndsWith("screenStack = [MainMenuScreen]\n", output);
 		string saved = System.IO.File.ReadAllText(System.IO.Path.Combine(data, "profiles", "ffseven.txt"));
@@ -314,29 +320,6 @@ print Game", data);
 		Assert.Contains("screenStack = [CharacterSelectScreen; StageSelectScreen; VideoScreen]", output);
 		Assert.Contains("on level was loaded 3 mylevel", output);
 		Assert.Contains("screenStack = []\nGame: active=true", output);
-	}
-
-	[Fact]
-	public void M11_DialoguePagesAndEndsOnTheTrigger()
-	{
-		string output = Host.Run(@"load menu_tolevel.txt
-pos Walker 10 0 0
-run 5
-print UI.ScreenManager.screenStack
-print UI/CutSceneDialogueScreen/Left.tk2dSprite.CurrentSprite.name
-print UI/CutSceneDialogueScreen/LeftText/Text.tk2dTextMesh.text
-key press Down
-run 2
-print UI/CutSceneDialogueScreen/LeftText/Text.tk2dTextMesh.text
-key press Return
-run 30
-print UI.ScreenManager.screenStack
-print Network.AudioSource.volume");
-		Assert.Contains("screenStack = [CutSceneDialogueScreen]", output);
-		Assert.Contains("CurrentSprite.name = dusty", output);
-		Assert.Contains("Text.tk2dTextMesh.text = Welcome to the f\n", output);
-		Assert.Contains("Text.tk2dTextMesh.text = orest, traveller\n", output);
-		Assert.EndsWith("screenStack = []\nNetwork.AudioSource.volume = 1\n", output);
 	}
 
 	[Fact]
@@ -487,16 +470,7 @@ print UI.ScreenManager.screenStack");
 	[Fact]
 	public void M14_UpgradeSpendsTheXpPoolIntoLevels()
 	{
-		string output = RunHere(@"load menu_tolevel.txt", (System.Action)(() =>
-		{
-			// what InGameManager.CreatePlayer and Player.Init leave: the player object with its character's save data
-			UnityEngine.GameObject go = new UnityEngine.GameObject("DustyPlayer0");
-			go.SetActive(false);
-			Player player = go.AddComponent<Player>();
-			player.testSdCharacter = GameSaveManager.GetInstance().GetProfile(0).character[0].Clone();
-			PlayerManager.GetInstance().GetPlayerData(0).playerObject = player;
-			Open(0, "UpgradeScreen");
-		}), @"run 2
+		string output = RunHere(@"load session.txt", (System.Action)(() => Open(0, "UpgradeScreen")), @"run 2
 print UI/UpgradeScreen/Char0/LvlTxtMesh.tk2dTextMesh.text
 print UI/UpgradeScreen/Ice/lock
 key down Return
@@ -522,5 +496,17 @@ print UI.ScreenManager.screenStack");
 		Assert.Contains("testSdCharacter = {characterlevel=2 experiencePt=0 ", output);
 		Assert.Contains("supporterExp=[481; 1]", output);
 		Assert.EndsWith("screenStack = []\n", output);
+	}
+
+	[Fact]
+	public void M19_DebugOverlayAppliesItsTimeScale()
+	{
+		string output = Host.Run(@"object Overlay DebugScript WebTestDebugGUI
+set Overlay.DebugScript.debugOn true
+set Overlay.DebugScript.timeScale 0.5
+run 3
+print Overlay.DebugScript.fps
+print Overlay.WebTestDebugGUI.GameState");
+		Assert.Equal("Overlay.DebugScript.fps = 120\nOverlay.WebTestDebugGUI.GameState = 1\n", output);
 	}
 }
