@@ -6,26 +6,6 @@ using Xunit;
 // Bosses (E6-E11) against the player the menus put in stage 1.
 public class BossTests
 {
-	// The host's commands in this process, with a call between them for what nothing in the game calls.
-	static string RunHere(string before, System.Action call, string after)
-	{
-		Environment.SetEnvironmentVariable("GAME_DATA", Host.NewDataFolder());
-		Engine.Reset();
-		StringWriter output = new StringWriter();
-		TextWriter console = Console.Out;
-		Console.SetOut(output);
-		try
-		{
-			Commands commands = new Commands();
-			string dir = Path.Combine(AppContext.BaseDirectory, "scenes");
-			foreach (string line in before.Split('\n')) commands.Execute(line, dir);
-			call();
-			foreach (string line in after.Split('\n')) commands.Execute(line, dir);
-		}
-		finally { Console.SetOut(console); }
-		return output.ToString();
-	}
-
 	[Fact]
 	public void E6_HippoApproachesAttacksByPhaseSlamsAndCallsLightning()
 	{
@@ -263,7 +243,7 @@ print Grunt(Clone)");
 	[Fact]
 	public void E11_EnemyEventsMoveTheEnemyTheyAreHandedInThePlaceholdersStead()
 	{
-		string output = RunHere(@"load session.txt
+		string output = Host.RunHere(@"load session.txt
 load boss_enemyevents.txt", () =>
 			GameObject.Find("WolfEvents").GetComponent<EnemyEventManager>().AssignEnemyLite(GameObject.Find("Wolf"), GameObject.Find("WolfNet")),
 			@"run 30

@@ -35,4 +35,25 @@ public static class Host
 			return output;
 		}
 	}
+
+	// The host's commands in this process, with calls (System.Action steps) between them for what nothing in the game
+	// calls (screens nothing opens, methods nothing joins).
+	public static string RunHere(params object[] steps)
+	{
+		Environment.SetEnvironmentVariable("GAME_DATA", Host.NewDataFolder());
+		UnityEngine.Engine.Reset();
+		StringWriter output = new StringWriter();
+		TextWriter console = Console.Out;
+		Console.SetOut(output);
+		try
+		{
+			Commands commands = new Commands();
+			string dir = Path.Combine(AppContext.BaseDirectory, "scenes");
+			foreach (object step in steps)
+				if (step is System.Action) ((System.Action)step)();
+				else foreach (string line in ((string)step).Split('\n')) commands.Execute(line, dir);
+		}
+		finally { Console.SetOut(console); }
+		return output.ToString();
+	}
 }

@@ -7,25 +7,6 @@ public class MenuTests
 {
 	// The host's commands run in this process, with calls between them for what no command or scene reaches:
 	// opening the screens nothing in the code opens, and what a Player would send the in-game screens.
-	static string RunHere(params object[] steps)
-	{
-		Environment.SetEnvironmentVariable("GAME_DATA", Host.NewDataFolder());
-		UnityEngine.Engine.Reset();
-		StringWriter output = new StringWriter();
-		TextWriter console = Console.Out;
-		Console.SetOut(output);
-		try
-		{
-			Commands commands = new Commands();
-			string dir = Path.Combine(AppContext.BaseDirectory, "scenes");
-			foreach (object step in steps)
-				if (step is System.Action) ((System.Action)step)();
-				else foreach (string line in ((string)step).Split('\n')) commands.Execute(line, dir);
-		}
-		finally { Console.SetOut(console); }
-		return output.ToString();
-	}
-
 	static void Open(int playerID, string screen)
 	{
 		ScreenManager.GetInstance().ScreenActivate(playerID, screen, true);
@@ -97,7 +78,7 @@ print UI.ScreenManager.screenStack");
 	[Fact]
 	public void M3_ProfileCreatedWithNameChecksSelectedAndDeleted()
 	{
-		string output = RunHere(ToProfiles + @"key press Return
+		string output = Host.RunHere(ToProfiles + @"key press Return
 run 5
 key press A
 run 2
@@ -362,7 +343,7 @@ print Network/Loading/BarEnd.SpriteRenderer.enabled");
 	[Fact]
 	public void M15_KeyboardRebindCapturedAndSaved()
 	{
-		string output = RunHere(@"load menu.txt
+		string output = Host.RunHere(@"load menu.txt
 run 5", (System.Action)(() => Open(0, "KeyboardScreen")), @"run 2
 print UI/KeyboardScreen/Left/Text.tk2dTextMesh.text
 key press Return
@@ -397,7 +378,7 @@ print UI.ScreenManager.screenStack");
 	[Fact]
 	public void M16_LobbyListsNoHostsAndCannotConnect()
 	{
-		string output = RunHere(@"load menu.txt
+		string output = Host.RunHere(@"load menu.txt
 run 5", (System.Action)(() => Open(0, "LobbyScreen")), @"wait 1.5
 print UI/LobbyScreen/Host0/Text.tk2dTextMesh.text
 print UI/LobbyScreen/Host7/Text.tk2dTextMesh.text
@@ -470,7 +451,7 @@ print UI.ScreenManager.screenStack");
 	[Fact]
 	public void M14_UpgradeSpendsTheXpPoolIntoLevels()
 	{
-		string output = RunHere(@"load session.txt", (System.Action)(() => Open(0, "UpgradeScreen")), @"run 2
+		string output = Host.RunHere(@"load session.txt", (System.Action)(() => Open(0, "UpgradeScreen")), @"run 2
 print UI/UpgradeScreen/Char0/LvlTxtMesh.tk2dTextMesh.text
 print UI/UpgradeScreen/Ice/lock
 key down Return
