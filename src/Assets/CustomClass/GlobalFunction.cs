@@ -136,10 +136,16 @@ public static class GlobalFunction {
 
 	public static void PlayPlayerHitEffect(Vector3 position, int styleType, bool flip)
 	{
+		PlayEffect(position + Vector3.back, styleType == (int)AttackStyleType.SniperHit ? "EFX_SniperHit" : "Hit", flip);
+	}
+
+	// plays a label of the pooled effect animation once at a place, facing left when flipped
+	public static void PlayEffect(Vector3 position, string label, bool flip)
+	{
 		GameObject effect = RetrieveFromPool(EFFECT_POOL);
 		if (effect == null) return;
 
-		effect.transform.position = position + Vector3.back;
+		effect.transform.position = position;
 		Vector3 scale = effect.transform.localScale;
 		scale.x = flip ? -Mathf.Abs(scale.x) : Mathf.Abs(scale.x);
 		effect.transform.localScale = scale;
@@ -147,7 +153,7 @@ public static class GlobalFunction {
 		SwfexPlayer swf = effect.GetComponent<SwfexPlayer>();
 		if (swf != null)
 		{
-			swf.gotoAndStop(styleType == (int)AttackStyleType.SniperHit ? "EFX_SniperHit" : "Hit");
+			swf.gotoAndStop(label);
 		}
 	}
 

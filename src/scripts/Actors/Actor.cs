@@ -23,7 +23,6 @@ public class Actor : InteractableObject
 	public float depthMoveLimit = 0.0f;
 	public bool ZaxisMovement = true;
 	public float dieWaitTime = 3.0f;
-	public string effectPoolKeyword = "SuperComboEffect";
 	public float shakeAmount = 0.3f;
 
 	public AudioClip sfxJump;
@@ -644,20 +643,7 @@ public class Actor : InteractableObject
 	// Plays a label of the pooled effect (EFX_JUMP dust ...) at a place.
 	public void PlayLandEffect(Vector3 position, string label)
 	{
-		if (string.IsNullOrEmpty(effectPoolKeyword) || FindObjectOfType(typeof(PoolManager)) == null) return;
-
-		GameObject effect = PoolManager.Retrieve(effectPoolKeyword);
-		if (effect == null) return;
-
-		SwfexPlayer swf = effect.GetComponent<SwfexPlayer>();
-		effect.transform.position = position;
-		Vector3 scale = effect.transform.localScale;
-		scale.x = isFlipped ? -Mathf.Abs(scale.x) : Mathf.Abs(scale.x);
-		effect.transform.localScale = scale;
-		if (swf != null)
-		{
-			swf.gotoAndStop(label);
-		}
+		GlobalFunction.PlayEffect(position, label, isFlipped);
 	}
 
 	public void PickupWeapon()
