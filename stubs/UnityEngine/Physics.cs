@@ -323,13 +323,13 @@ namespace UnityEngine
 			if (rb != null && rb.gameObject != self.gameObject && rb.gameObject.activeInHierarchy) Engine.SendMessage(rb.gameObject, message, other);
 		}
 
-		internal static bool RayBox(Collider c, Ray ray, float maxDistance, out RaycastHit hit)
+		// Slab test of a ray against a box: the entry distance and the axis it enters across (-1 when it starts inside).
+		static bool Slab(Bounds b, Ray ray, float maxDistance, out float tmin, out int axis)
 		{
-			hit = new RaycastHit();
-			Bounds b = c.bounds;
 			Vector3 o = ray.origin, d = ray.direction, mn = b.min, mx = b.max;
-			float tmin = 0f, tmax = maxDistance;
-			int axis = -1;
+			float tmax = maxDistance;
+			tmin = 0f;
+			axis = -1;
 			for (int i = 0; i < 3; i++)
 			{
 				if (Math.Abs(d[i]) < 1e-8f)
@@ -343,8 +343,17 @@ namespace UnityEngine
 				if (t2 < tmax) tmax = t2;
 				if (tmin > tmax) return false;
 			}
+			return true;
+		}
+
+		internal static bool RayBox(Collider c, Ray ray, float maxDistance, out RaycastHit hit)
+		{
+			hit = new RaycastHit();
+			float tmin;
+			int axis;
+			if (!Slab(c.bounds, ray, maxDistance, out tmin, out axis)) return false;
 			Vector3 n = Vector3.zero;
-			if (axis >= 0) n[axis] = -Math.Sign(d[axis]);
+			if (axis >= 0) n[axis] = -Math.Sign(ray.direction[axis]);
 			hit = new RaycastHit { point = ray.GetPoint(tmin), distance = tmin, normal = n, collider = c };
 			return true;
 		}
@@ -408,8 +417,10 @@ namespace UnityEngine
 				if (!InMask(c, layerMask)) continue;
 				Bounds b = c.bounds;
 				b.Expand(radius * 2f);
-				RaycastHit h;
-				if (RayBounds(b, c, ray, maxDistance, out h)) hits.Add(h);
+				float t;
+				int axis;
+				if (Slab(b, ray, maxDistance, out t, out axis))
+					hits.Add(new RaycastHit { point = c.bounds.ClosestPoint(ray.GetPoint(t)), distance = t, normal = -ray.direction, collider = c });
 			}
 			return hits.OrderBy(h => h.distance).ToArray();
 		}
@@ -422,22 +433,6 @@ namespace UnityEngine
 			RaycastHit[] hits = SphereCastAll(ray, radius, maxDistance, layerMask);
 			hitInfo = hits.Length > 0 ? hits[0] : new RaycastHit();
 			return hits.Length > 0;
-		}
-		static bool RayBounds(Bounds b, Collider c, Ray ray, float maxDistance, out RaycastHit hit)
-		{
-			hit = new RaycastHit();
-			Vector3 o = ray.origin, d = ray.direction, mn = b.min, mx = b.max;
-			float tmin = 0f, tmax = maxDistance;
-			for (int i = 0; i < 3; i++)
-			{
-				if (Math.Abs(d[i]) < 1e-8f) { if (o[i] < mn[i] || o[i] > mx[i]) return false; continue; }
-				float t1 = (mn[i] - o[i]) / d[i], t2 = (mx[i] - o[i]) / d[i];
-				if (t1 > t2) { float t = t1; t1 = t2; t2 = t; }
-				tmin = Math.Max(tmin, t1); tmax = Math.Min(tmax, t2);
-				if (tmin > tmax) return false;
-			}
-			hit = new RaycastHit { point = c.bounds.ClosestPoint(ray.GetPoint(tmin)), distance = tmin, normal = -d, collider = c };
-			return true;
 		}
 	}
 }
