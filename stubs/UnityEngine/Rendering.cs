@@ -13,7 +13,25 @@ namespace UnityEngine
 		[SerializeField] string m_SortingLayerName = "Default";
 		[SerializeField] int m_SortingOrder;
 		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
-		public bool isVisible { get { return m_Enabled && gameObject.activeInHierarchy; } }
+		public bool isVisible
+		{
+			get
+			{
+				if (!m_Enabled || !gameObject.activeInHierarchy) return false;
+				Bounds b = bounds;
+				foreach (Camera c in Camera.allCameras)
+				{
+					Vector3 min = Vector3.one * float.MaxValue, max = -min;
+					for (int i = 0; i < 8; i++)
+					{
+						Vector3 v = c.WorldToViewportPoint(b.center + Vector3.Scale(b.extents, new Vector3((i & 1) * 2 - 1, (i & 2) - 1, (i & 4) / 2 - 1)));
+						min = Vector3.Min(min, v); max = Vector3.Max(max, v);
+					}
+					if (min.x <= 1 && max.x >= 0 && min.y <= 1 && max.y >= 0 && max.z >= c.nearClipPlane && min.z <= c.farClipPlane) return true;
+				}
+				return false;
+			}
+		}
 		public bool castShadows { get; set; }
 		public bool receiveShadows { get; set; }
 		public string sortingLayerName { get { return m_SortingLayerName; } set { m_SortingLayerName = value; } }

@@ -425,11 +425,17 @@ run 2
 key press H
 run 2
 print Dusty(Clone)Local0.Player.healthPoint
+pos Grunt 200 0 0
+key press K
+run 2
+print Grunt.EnemyLite.healthPoint
+pos Grunt 12 0 0
 key press K
 run 60
 print Grunt.EnemyLite.currentState");
 		Assert.Contains("Attempt to set player health to : 99999", output);
 		Assert.Contains("Dusty(Clone)Local0.Player.healthPoint = 99999", output);
+		Assert.Contains("Grunt.EnemyLite.healthPoint = 30", output);
 		Assert.Contains("Grunt Die!", output);
 		Assert.EndsWith("Grunt.EnemyLite.currentState = Die\n", output);
 	}
