@@ -444,8 +444,18 @@ namespace UnityEngine
 		public static int NextPowerOfTwo(int v) { int p = 1; while (p < v) p <<= 1; return p; }
 		public static float PerlinNoise(float x, float y)
 		{
-			double v = Math.Sin(x * 12.9898 + y * 78.233) * 43758.5453;
-			return (float)(v - Math.Floor(v));
+			int xi = FloorToInt(x), yi = FloorToInt(y);
+			float fx = x - xi, fy = y - yi;
+			float u = fx * fx * fx * (fx * (fx * 6f - 15f) + 10f), v = fy * fy * fy * (fy * (fy * 6f - 15f) + 10f);
+			float a = Lerp(Gradient(xi, yi, fx, fy), Gradient(xi + 1, yi, fx - 1f, fy), u);
+			float b = Lerp(Gradient(xi, yi + 1, fx, fy - 1f), Gradient(xi + 1, yi + 1, fx - 1f, fy - 1f), u);
+			return Clamp01(Lerp(a, b, v) * 0.5f + 0.5f);
+		}
+		static float Gradient(int xi, int yi, float dx, float dy)
+		{
+			int h = (xi * 73856093 ^ yi * 19349663) * 83492791;
+			h ^= h >> 13;
+			return ((h & 1) == 0 ? dx : -dx) + ((h & 2) == 0 ? dy : -dy);
 		}
 		public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime)
 		{
