@@ -369,7 +369,13 @@ namespace UnityEngine
 				else if ((ext == ".wav" || ext == ".ogg") && type.IsAssignableFrom(typeof(AudioClip)))
 					o = new AudioClip();
 				else if (ext == ".mat" && type.IsAssignableFrom(typeof(Material)))
-					o = new Material(Shader.Find(File.ReadAllText(file).Trim()));
+				{
+					// a placeholder material: its shader's name, then the names of the properties it holds
+					string[] lines = File.ReadAllLines(file);
+					Material m = new Material(Shader.Find(lines[0].Trim()));
+					foreach (string p in lines.Skip(1)) if (p.Trim().Length > 0) m.props[p.Trim()] = null;
+					o = m;
+				}
 				if (o != null) { o.name = name; return o; }
 			}
 			return null;

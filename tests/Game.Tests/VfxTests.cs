@@ -172,6 +172,7 @@ run 4
 print Grass.MeshRenderer.material.shader
 print Grass.MeshRenderer.material.props
 print Pond.MeshRenderer.material.props
+print Puddle.MeshRenderer.material.props
 print Tiles.MeshRenderer.material.mainTextureScale
 print Sign.MeshFilter.sharedMesh.uv
 print Sign.MeshRenderer.sharedMaterial.props
@@ -184,6 +185,7 @@ print Lamp.MeshRenderer.material.props");
 		Assert.Contains("Grass.MeshRenderer.material.shader = IxroTo/Swaying", output);
 		Assert.Contains("[_Wide, 2]", output);
 		Assert.Contains("[_Frequency, 3]; [_Buoyancy, 300]", output);
+		Assert.Contains("Puddle.MeshRenderer.material.props = []", output);
 		Assert.Contains("Tiles.MeshRenderer.material.mainTextureScale = 4,2", output);
 		Assert.Contains("Sign.MeshFilter.sharedMesh.uv = [0.25,0.5; 0.25,1; 0.75,0.5; 0.75,1]", output);
 		Assert.Contains("[_MainTex_ST_offset, (0.1, 0.2)]; [_MainTex_ST_scale, (0.3, 0.4)]", output);
