@@ -598,7 +598,7 @@ namespace UnityEngine
 		public static float HorizontalSlider(Rect position, float value, float left, float right) { return value; }
 		public static void DrawTexture(Rect position, Texture image) { }
 		public static void DrawTexture(Rect position, Texture image, ScaleMode mode) { }
-		public static Rect Window(int id, Rect clientRect, WindowFunction func, string text) { return clientRect; }
+		public static Rect Window(int id, Rect clientRect, WindowFunction func, string text) { func(id); return clientRect; }
 		public static void DragWindow() { }
 		public static void DragWindow(Rect position) { }
 		public static void BeginGroup(Rect position) { }
@@ -624,7 +624,7 @@ namespace UnityEngine
 		public static void EndArea() { }
 		public static void Space(float pixels) { }
 		public static void FlexibleSpace() { }
-		public static Rect Window(int id, Rect screenRect, GUI.WindowFunction func, string text, params GUILayoutOption[] options) { return screenRect; }
+		public static Rect Window(int id, Rect screenRect, GUI.WindowFunction func, string text, params GUILayoutOption[] options) { func(id); return screenRect; }
 		public static GUILayoutOption Width(float width) { return new GUILayoutOption(); }
 		public static GUILayoutOption Height(float height) { return new GUILayoutOption(); }
 		public static GUILayoutOption MinWidth(float width) { return new GUILayoutOption(); }
