@@ -1,6 +1,6 @@
 // Stand-in of the Unity engine's physics, kept plain: colliders are axis-aligned boxes in world space; each
 // fixed step raises OnTriggerEnter/Stay/Exit for overlapping pairs where one is a trigger; rays and spheres test
-// those boxes; CharacterController.Move stops on colliders below; Rigidbody moves by velocity and gravity.
+// those boxes; CharacterController.Move stops on colliders below and beside; Rigidbody moves by velocity and gravity.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -110,6 +110,21 @@ namespace UnityEngine
 			m_Flags = CollisionFlags.None;
 			Bounds b = bounds;
 			float bottom = b.min.y;
+			// x and z stop at the face of a solid beside the body (one whose top is above the feet), and hit its side
+			foreach (Collider c in Physics.Solids())
+			{
+				if (c == this || c.transform.IsChildOf(transform) || c is CharacterController) continue;
+				Bounds o = c.bounds;
+				if (b.max.y <= o.min.y || bottom >= o.max.y - 0.05f) continue;
+				for (int i = 0; i < 3; i += 2)
+				{
+					if (b.max[2 - i] <= o.min[2 - i] || b.min[2 - i] >= o.max[2 - i]) continue;
+					if (motion[i] > 0 && b.max[i] <= o.min[i] + 0.01f && b.max[i] + motion[i] > o.min[i]) motion[i] = o.min[i] - b.max[i];
+					else if (motion[i] < 0 && b.min[i] >= o.max[i] - 0.01f && b.min[i] + motion[i] < o.max[i]) motion[i] = o.max[i] - b.min[i];
+					else continue;
+					m_Flags |= CollisionFlags.Sides;
+				}
+			}
 			float target = bottom + motion.y;
 			Collider ground = null;
 			if (motion.y <= 0)

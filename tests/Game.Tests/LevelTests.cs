@@ -243,15 +243,19 @@ load platforms.txt
 key down D
 run 60
 print Door/Left.Transform.position
+print Dusty(Clone)Local0.Transform.position
+print Dusty(Clone)Local0.CharacterMotor.movement.collisionFlags
 run 80
-print Trap.BoxCollider.enabled
 print Lift.Transform.position
 print Rider.Transform.position
 print Lift/Wheel.Transform.eulerAngles
 print Pendulum.Transform.eulerAngles
 run 60
-print Crumble/Slab.Rigidbody.useGravity
+print Trap.BoxCollider.enabled
+run 50
 print Dusty(Clone)Local0/Animation.SwfexPlayer.currentLabel
+run 10
+print Crumble/Slab.Rigidbody.useGravity
 key up D
 key press Space
 run 3
@@ -263,9 +267,10 @@ print Rider.Transform.position
 print Lift/Wheel.Transform.eulerAngles
 print Door");
 		Assert.True(Coord(output, "Door/Left.Transform.position", 2) > 2);
-		Assert.Contains("Trap.BoxCollider.enabled = false\nLift.Transform.position = 99.673,9.673,0\nRider.Transform.position = 99.673,12.673,0\nLift/Wheel.Transform.eulerAngles = 0,0,220\nPendulum.Transform.eulerAngles = 0,0,340.134\n", output);
-		Assert.Contains("useGravity = true\nDusty(Clone)Local0/Animation.SwfexPlayer.currentLabel = Lost_Balance\nEdge.BoxCollider.enabled = false\n", output);
-		Assert.Contains("Trap.BoxCollider.enabled = true\nLift.Transform.position = 91.939,1.939,0\nRider.Transform.position = 91.939,4.939,0\nLift/Wheel.Transform.eulerAngles = 0,0,332\n", output);
+		Assert.Contains("Local0.Transform.position = 6.5,0,0\nDusty(Clone)Local0.CharacterMotor.movement.collisionFlags = Sides, Below\n", output);
+		Assert.Contains("Lift.Transform.position = 99.673,9.673,0\nRider.Transform.position = 99.673,12.673,0\nLift/Wheel.Transform.eulerAngles = 0,0,220\nPendulum.Transform.eulerAngles = 0,0,340.134\nTrap.BoxCollider.enabled = false\n", output);
+		Assert.Contains("currentLabel = Lost_Balance\nCrumble/Slab.Rigidbody.useGravity = true\nEdge.BoxCollider.enabled = false\n", output);
+		Assert.Contains("Trap.BoxCollider.enabled = true\nLift.Transform.position = 92.206,2.206,0\nRider.Transform.position = 92.206,5.206,0\nLift/Wheel.Transform.eulerAngles = 0,0,324\n", output);
 		Assert.EndsWith("no object in Door\n", output);
 	}
 

@@ -397,7 +397,7 @@ pos Crate 3.5 1 0
 object Vortex Suction
 set Vortex.Suction.strength 5
 set Vortex.Suction.range 3
-pos Vortex 11 1 0
+pos Vortex 8 1 0
 object Vortex/Range SuctionRange BoxCollider
 set Vortex/Range.BoxCollider.isTrigger true
 set Vortex/Range.BoxCollider.size 12,6,10
