@@ -367,12 +367,24 @@ namespace UnityEngine
 				else if ((ext == ".png" || ext == ".jpg") && type.IsAssignableFrom(typeof(Texture2D)))
 					o = new Texture2D(1, 1);
 				else if ((ext == ".wav" || ext == ".ogg") && type.IsAssignableFrom(typeof(AudioClip)))
-					o = new AudioClip();
+					o = ext == ".wav" ? new AudioClip { length = WavLength(File.ReadAllBytes(file)) } : new AudioClip();
 				else if (ext == ".mat" && type.IsAssignableFrom(typeof(Material)))
 					o = new Material(Shader.Find(File.ReadAllText(file).Trim()));
 				if (o != null) { o.name = name; return o; }
 			}
 			return null;
+		}
+		// A WAV file's length: its data chunk's bytes over the byte rate of its fmt chunk.
+		static float WavLength(byte[] b)
+		{
+			int rate = 0;
+			for (int pos = 12; pos + 8 <= b.Length; pos += 8 + BitConverter.ToInt32(b, pos + 4))
+			{
+				string id = System.Text.Encoding.ASCII.GetString(b, pos, 4);
+				if (id == "fmt ") rate = BitConverter.ToInt32(b, pos + 16);
+				if (id == "data") return rate > 0 ? BitConverter.ToInt32(b, pos + 4) / (float)rate : 0f;
+			}
+			return 0f;
 		}
 		public static Object[] LoadAll(string path) { return LoadAll(path, typeof(Object)); }
 		public static Object[] LoadAll(string path, Type type)

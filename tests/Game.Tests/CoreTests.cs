@@ -302,9 +302,10 @@ set Blast.Explosion.attackableTypes [EnemyBodyBox]
 set Blast.Explosion.damage 5
 run 3
 print Grunt.EnemyLite.healthPoint
-print Network/CustomOneShotAudio
 print Network/CustomOneShotAudio.AudioSource.clip
-wait 1.1
+wait 0.9
+print Network/CustomOneShotAudio
+wait 0.2
 print Network/CustomOneShotAudio");
 		Assert.Contains("PLAY MUSIC", output);
 		Assert.Contains("Network.AudioSource.clip = Blank", output);
