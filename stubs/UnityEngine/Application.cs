@@ -368,6 +368,8 @@ namespace UnityEngine
 					o = new Texture2D(1, 1);
 				else if ((ext == ".wav" || ext == ".ogg") && type.IsAssignableFrom(typeof(AudioClip)))
 					o = ext == ".wav" ? new AudioClip { length = WavLength(File.ReadAllBytes(file)) } : new AudioClip();
+				else if ((ext == ".ogv" || ext == ".mp4") && type.IsAssignableFrom(typeof(MovieTexture)))
+					o = new MovieTexture();
 				else if (ext == ".mat" && type.IsAssignableFrom(typeof(Material)))
 					o = new Material(Shader.Find(File.ReadAllText(file).Trim()));
 				if (o != null) { o.name = name; return o; }

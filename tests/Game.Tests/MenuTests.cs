@@ -225,18 +225,24 @@ print UI.ScreenManager.screenStack");
 	}
 
 	[Fact]
-	public void M7_IdleMainMenuPlaysTheVideoUntilCancel()
+	public void M7_IdleMainMenuPlaysTheVideoToItsEndOrUntilCancel()
 	{
 		string output = Host.Run(@"load menu.txt
 run 5
-wait 16
+wait 15.5
 print UI.ScreenManager.screenStack
 print Network.AudioSource.volume
+wait 1
+print UI.ScreenManager.screenStack
+print Network.AudioSource.volume
+wait 15
 key press Escape
 run 3
 print UI.ScreenManager.screenStack
 print Network.AudioSource.volume");
 		Assert.Contains("screenStack = [MainMenuScreen; VideoScreen]\nNetwork.AudioSource.volume = 0\n", output);
+		// closed at the movie's end, then on Cancel
+		Assert.Equal(2, output.Split("screenStack = [MainMenuScreen]\nNetwork.AudioSource.volume = 1\n").Length - 1);
 		Assert.EndsWith("screenStack = [MainMenuScreen]\nNetwork.AudioSource.volume = 1\n", output);
 	}
 
