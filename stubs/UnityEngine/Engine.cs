@@ -61,10 +61,15 @@ namespace UnityEngine
 		}
 		public static IEnumerable<GameObject> AllObjects() { return objects.Where(o => !o.m_Destroyed).ToList(); }
 		// Keeps a GameObject out of the scene as a template for Instantiate (a prefab or a Resources asset).
+		// Unity's editor has run its [ExecuteInEditMode] scripts' Awake, and saves what they set with the template.
 		public static void MakeAsset(GameObject go)
 		{
+			foreach (GameObject g in Subtree(go)) foreach (Component c in g.m_Components.ToList())
+			{
+				pendingAwake.Remove(c);
+				if (c is Behaviour && !((Behaviour)c).m_Awoken && g.activeInHierarchy && c.GetType().IsDefined(typeof(ExecuteInEditMode), true)) Message((Behaviour)c, "Awake");
+			}
 			go.m_IsAsset = true;
-			foreach (GameObject g in Subtree(go)) foreach (Component c in g.m_Components) pendingAwake.Remove(c);
 		}
 
 		internal static List<GameObject> Subtree(GameObject root)
