@@ -16,8 +16,8 @@ print Hero.SwfexPlayer.currentLabelS
 print Hero.MeshFilter.mesh.vertexCount
 print Hero.MeshRenderer.materials
 print Ghost.SwfexPlayer.labelList");
-		Assert.Contains("labelList.Count = 193", output);
-		Assert.Contains("frameTotal = 3132", output);
+		Assert.Contains("labelList.Count = 194", output);
+		Assert.Contains("frameTotal = 3138", output);
 		Assert.Contains("currentLabelS = {label=Idle frameStart=1 frameEnd=6 animationFrameStart=0 animationFrameEnd=5 isLoop=true}", output);
 		Assert.Contains("mesh.vertexCount = 4", output);
 		Assert.Contains("materials = [SwfexMatEnd]", output);
@@ -190,8 +190,8 @@ public class SwfexReaderTests
 	}
 }
 
-// The element effect controllers have no caller but Player.Init/ElementUnlock and MeleeBox (no Player rig in the
-// host yet): the test makes their calls in the host's process, on the engine stand-in.
+// The element effect controllers have no caller but Player.Init/ElementUnlock and MeleeBox: Dusty's slash plays from
+// prefabs.txt's pooled effect; the rest of the calls the test makes in the host's process, on the engine stand-in.
 public class SwfexEffectControllerTests
 {
 	static T Make<T>(string name) where T : UnityEngine.Component
@@ -205,6 +205,11 @@ public class SwfexEffectControllerTests
 	[Fact]
 	public void S5_ElementEffectPlaysFromItsPoolAndFades()
 	{
+		Assert.Contains("ElementEffect(Clone).SwfexPlayer.currentLabel = DustyMeleeAttack", Host.Run(@"load session.txt
+run 30
+key press LeftArrow
+run 3
+print ElementEffect(Clone).SwfexPlayer.currentLabel"));
 		UnityEngine.Engine.Reset();
 		Make<PoolManager>("Pool");
 		UnityEngine.GameObject fx = new UnityEngine.GameObject("FireFx");
