@@ -152,11 +152,13 @@ public class tk2dTextMesh : MonoBehaviour
 	}
 }
 
+[Serializable]
 public class tk2dSpriteAnimationFrame
 {
 	public int spriteId;
 }
 
+[Serializable]
 public class tk2dSpriteAnimationClip
 {
 	public enum WrapMode { Loop, LoopSection, Once, PingPong, RandomFrame, RandomLoop, Single }
@@ -167,16 +169,25 @@ public class tk2dSpriteAnimationClip
 	public WrapMode wrapMode = WrapMode.Once;
 }
 
+public class tk2dSpriteAnimation : MonoBehaviour
+{
+	public tk2dSpriteAnimationClip[] clips = new tk2dSpriteAnimationClip[0];
+
+	public tk2dSpriteAnimationClip GetClipByName(string name)
+	{
+		for (int i = 0; i < clips.Length; ++i)
+			if (clips[i].name == name)
+				return clips[i];
+		return null;
+	}
+}
+
 public class tk2dSpriteAnimator : MonoBehaviour
 {
-	// No art: a clip asked by name is a blank clip of this many frames at this rate, played once.
-	public const int BlankClipFrames = 8;
-	public const float BlankClipFps = 30f;
-
+	[SerializeField] tk2dSpriteAnimation library;
 	public string defaultClipName = "Default";
 	[NonSerialized] public System.Action<tk2dSpriteAnimator, tk2dSpriteAnimationClip> AnimationCompleted;
 
-	Dictionary<string, tk2dSpriteAnimationClip> clips = new Dictionary<string, tk2dSpriteAnimationClip>();
 	tk2dSpriteAnimationClip currentClip;
 	float clipTime;
 	int currentFrame;
@@ -185,23 +196,11 @@ public class tk2dSpriteAnimator : MonoBehaviour
 	public bool Playing { get { return playing; } }
 	public tk2dSpriteAnimationClip CurrentClip { get { return currentClip; } }
 	public int CurrentFrame { get { return currentFrame; } }
+	public tk2dSpriteAnimation Library { get { return library; } set { library = value; } }
 
 	public tk2dSpriteAnimationClip GetClipByName(string name)
 	{
-		if (string.IsNullOrEmpty(name))
-			return null;
-		tk2dSpriteAnimationClip clip;
-		if (!clips.TryGetValue(name, out clip))
-		{
-			clip = new tk2dSpriteAnimationClip();
-			clip.name = name;
-			clip.fps = BlankClipFps;
-			clip.frames = new tk2dSpriteAnimationFrame[BlankClipFrames];
-			for (int i = 0; i < clip.frames.Length; ++i)
-				clip.frames[i] = new tk2dSpriteAnimationFrame();
-			clips[name] = clip;
-		}
-		return clip;
+		return library != null ? library.GetClipByName(name) : null;
 	}
 
 	public void Play()

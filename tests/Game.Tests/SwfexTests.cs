@@ -242,8 +242,11 @@ print ElementEffect(Clone).SwfexPlayer.currentLabel"));
 		for (int i = 0; i < 15; i++) UnityEngine.Engine.Step();
 		Assert.Equal(UnityEngine.Color.clear, played.colorTransform);
 
-		// tk2d: own pools; a held effect is put away by StopEffect once its clip is done
+		// tk2d: own pools, clips from the sprite's library; a held effect is put away by StopEffect once its clip is done
+		tk2dSpriteAnimation library = new UnityEngine.GameObject("IceLibrary").AddComponent<tk2dSpriteAnimation>();
+		library.clips = new[] { new tk2dSpriteAnimationClip { name = "Slash", frames = new tk2dSpriteAnimationFrame[8] } };
 		tk2dSpriteAnimator sprite = new UnityEngine.GameObject("Ice").AddComponent<tk2dSpriteAnimator>();
+		sprite.Library = library;
 		sprite.gameObject.AddComponent<SwfEffectAnimation>().swf = sprite;
 		sprite.transform.parent = new UnityEngine.GameObject("IceRoot").transform;
 		UnityEngine.Engine.MakeAsset(sprite.transform.parent.gameObject);
@@ -251,6 +254,8 @@ print ElementEffect(Clone).SwfexPlayer.currentLabel"));
 		tk.effectPrefabIce = sprite;
 		tk.InitElement(ElementType.Ice, 2);
 		tk.SetTarget(target);
+		tk.PlayEffect(ElementType.Ice, "Missing", "", "", false, true);
+		Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<tk2dSpriteAnimator>(), a => a.Playing);
 		tk.PlayEffect(ElementType.Ice, "Slash", "", "", false, true);
 		tk2dSpriteAnimator shown = System.Array.Find(UnityEngine.Object.FindObjectsOfType<tk2dSpriteAnimator>(), a => a.Playing);
 		Assert.Equal("Slash", shown.CurrentClip.name);
