@@ -196,7 +196,7 @@ run 2
 key press LeftArrow
 run 4
 key press LeftArrow
-run 12
+run 24
 print FireBall
 run 60
 print Dusty(Clone)Local0/Finisher/FireBall
