@@ -523,9 +523,8 @@ public class tk2dUIToggleButtonGroup : MonoBehaviour
 {
 	[SerializeField] tk2dUIToggleButton[] toggleBtns = new tk2dUIToggleButton[0];
 	[SerializeField] int selectedIndex = 0;
-	// Unset target: the group's own object (the screen it sits on).
 	public GameObject sendMessageTarget = null;
-	public string SendMessageOnChangeMethodName = "OnUIToggleItem";
+	public string SendMessageOnChangeMethodName = "";
 
 	public event System.Action<tk2dUIToggleButtonGroup> OnChange;
 
@@ -637,13 +636,8 @@ public class tk2dUIToggleButtonGroup : MonoBehaviour
 			}
 
 			if (OnChange != null) OnChange(this);
-			if (!string.IsNullOrEmpty(SendMessageOnChangeMethodName))
-			{
-				if (sendMessageTarget != null)
-					sendMessageTarget.SendMessage(SendMessageOnChangeMethodName, this, SendMessageOptions.RequireReceiver);
-				else
-					gameObject.SendMessage(SendMessageOnChangeMethodName, this, SendMessageOptions.DontRequireReceiver);
-			}
+			if (sendMessageTarget != null && !string.IsNullOrEmpty(SendMessageOnChangeMethodName))
+				sendMessageTarget.SendMessage(SendMessageOnChangeMethodName, this, SendMessageOptions.RequireReceiver);
 		}
 	}
 }
