@@ -16,8 +16,8 @@ print Hero.SwfexPlayer.currentLabelS
 print Hero.MeshFilter.mesh.vertexCount
 print Hero.MeshRenderer.materials
 print Ghost.SwfexPlayer.labelList");
-		Assert.Contains("labelList.Count = 193", output);
-		Assert.Contains("frameTotal = 3132", output);
+		Assert.Contains("labelList.Count = 194", output);
+		Assert.Contains("frameTotal = 3138", output);
 		Assert.Contains("currentLabelS = {label=Idle frameStart=1 frameEnd=6 animationFrameStart=0 animationFrameEnd=5 isLoop=true}", output);
 		Assert.Contains("mesh.vertexCount = 4", output);
 		Assert.Contains("materials = [SwfexMatEnd]", output);
@@ -190,8 +190,8 @@ public class SwfexReaderTests
 	}
 }
 
-// The element effect controllers have no caller but Player.Init/ElementUnlock and MeleeBox (no Player rig in the
-// host yet): the test makes their calls in the host's process, on the engine stand-in.
+// The element effect controllers have no caller but Player.Init/ElementUnlock and MeleeBox: Dusty's slash plays from
+// prefabs.txt's pooled effect; the rest of the calls the test makes in the host's process, on the engine stand-in.
 public class SwfexEffectControllerTests
 {
 	static T Make<T>(string name) where T : UnityEngine.Component
@@ -205,6 +205,11 @@ public class SwfexEffectControllerTests
 	[Fact]
 	public void S5_ElementEffectPlaysFromItsPoolAndFades()
 	{
+		Assert.Contains("ElementEffect(Clone).SwfexPlayer.currentLabel = DustyMeleeAttack", Host.Run(@"load session.txt
+run 30
+key press LeftArrow
+run 3
+print ElementEffect(Clone).SwfexPlayer.currentLabel"));
 		UnityEngine.Engine.Reset();
 		Make<PoolManager>("Pool");
 		UnityEngine.GameObject fx = new UnityEngine.GameObject("FireFx");
@@ -237,8 +242,11 @@ public class SwfexEffectControllerTests
 		for (int i = 0; i < 15; i++) UnityEngine.Engine.Step();
 		Assert.Equal(UnityEngine.Color.clear, played.colorTransform);
 
-		// tk2d: own pools; a held effect is put away by StopEffect once its clip is done
+		// tk2d: own pools, clips from the sprite's library; a held effect is put away by StopEffect once its clip is done
+		tk2dSpriteAnimation library = new UnityEngine.GameObject("IceLibrary").AddComponent<tk2dSpriteAnimation>();
+		library.clips = new[] { new tk2dSpriteAnimationClip { name = "Slash", frames = new tk2dSpriteAnimationFrame[8] } };
 		tk2dSpriteAnimator sprite = new UnityEngine.GameObject("Ice").AddComponent<tk2dSpriteAnimator>();
+		sprite.Library = library;
 		sprite.gameObject.AddComponent<SwfEffectAnimation>().swf = sprite;
 		sprite.transform.parent = new UnityEngine.GameObject("IceRoot").transform;
 		UnityEngine.Engine.MakeAsset(sprite.transform.parent.gameObject);
@@ -246,6 +254,8 @@ public class SwfexEffectControllerTests
 		tk.effectPrefabIce = sprite;
 		tk.InitElement(ElementType.Ice, 2);
 		tk.SetTarget(target);
+		tk.PlayEffect(ElementType.Ice, "Missing", "", "", false, true);
+		Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<tk2dSpriteAnimator>(), a => a.Playing);
 		tk.PlayEffect(ElementType.Ice, "Slash", "", "", false, true);
 		tk2dSpriteAnimator shown = System.Array.Find(UnityEngine.Object.FindObjectsOfType<tk2dSpriteAnimator>(), a => a.Playing);
 		Assert.Equal("Slash", shown.CurrentClip.name);
