@@ -303,7 +303,7 @@ set Blast.Explosion.damage 5
 run 3
 print Grunt.EnemyLite.healthPoint
 print Network/CustomOneShotAudio.AudioSource.clip
-wait 0.9
+wait 0.4
 print Network/CustomOneShotAudio
 wait 0.2
 print Network/CustomOneShotAudio");
