@@ -334,6 +334,15 @@ active Bat true
 run 100
 print Bat
 print Dusty(Clone)Local0.Player.healthPoint
+set Swatter.DamageCollider.damage 2
+set Swatter.DamageCollider.stunDuration 0.5
+active Swatter true
+run 20
+active Swatter false
+print Bat.FlyingEnemy.currentState
+run 60
+print Bat.FlyingEnemy.currentState
+set Swatter.DamageCollider.damage 50
 active Swatter true
 run 20
 print Bat.FlyingEnemy.currentState
@@ -344,6 +353,8 @@ run 45
 print Bat");
 		Assert.Contains("Bat: active=true pos=12,10,0", output);
 		Assert.Contains("Player.healthPoint = 47", output);
+		// a stunning hit (2) holds it for 0.5 s, then it gets up and can be hurt again
+		Assert.Contains("Bat.FlyingEnemy.currentState = Stun\nBat.FlyingEnemy.currentState = Idle", output);
 		Assert.Contains("Bat.FlyingEnemy.currentState = Die", output);
 		Assert.Contains("currentLabel = ExplodeReady", output);
 		Assert.Contains("currentLabel = Explode", output);

@@ -1278,6 +1278,9 @@ public class EnemyLite : Actor
 
 	protected virtual void OnStunExecute()
 	{
+		// up once the get-up label has played (a subclass's OnAnimationEnd may not pass it on)
+		if (gettingUp && swfAnimation.CheckHasEnded(EnemyAnimationLabel.GetUp))
+			SetNextState("Idle");
 		if (isDead || gettingUp)
 			return;
 
