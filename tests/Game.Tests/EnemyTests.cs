@@ -382,9 +382,12 @@ run 60
 print Brute.HeavyEnemy.currentState
 run 80
 print Brute.HeavyEnemy.isElementalHit
-print IceCube(Clone)
+print Brute/FreezePoint.Transform.childCount
 run 20
-print IceCube(Clone)");
+active IceTrap2 true
+run 110
+print Brute.HeavyEnemy.isElementalHit
+print Dusty(Clone)Local0.Player.healthPoint");
 		// the punch (10) does not stop it; the ice hit (5) breaks its attack and freezes it for 2 s in an ice cube
 		Assert.Contains("Brute.HeavyEnemy.healthPoint = 50", output);
 		Assert.Contains("Brute.HeavyEnemy.currentState = Idle", output);
@@ -392,8 +395,9 @@ print IceCube(Clone)");
 		Assert.Contains("Brute.HeavyEnemy.isElementalHit = true", output);
 		Assert.Contains("Brute/FreezePoint/IceCube(Clone): active=true", output);
 		Assert.Contains("Brute.HeavyEnemy.currentState = Damaged", output);
-		Assert.Contains("Brute.HeavyEnemy.isElementalHit = false", output);
-		Assert.Contains("no object in IceCube(Clone)", output);
+		Assert.Contains("Brute.HeavyEnemy.isElementalHit = false\nBrute/FreezePoint.Transform.childCount = 0", output);
+		// frozen again while it idles in the player's reach (ice block): it holds still and does not strike
+		Assert.Contains("Brute.HeavyEnemy.isElementalHit = true\nDusty(Clone)Local0.Player.healthPoint = 50", output);
 	}
 
 	[Fact]

@@ -224,7 +224,7 @@ public class EnemyLite : Actor
 	// asks the actions, by priority, whether one can run now; the first that can becomes the current action
 	public void CheckInRangeForAction()
 	{
-		if (!targetPlayer || currentAction || isDead)
+		if (!targetPlayer || currentAction || isDead || isElementalHit)
 			return;
 
 		for (int i = 0; i < actionList.Count; i++)
@@ -1082,7 +1082,7 @@ public class EnemyLite : Actor
 			return;
 		}
 
-		if (isEventControlled || flipcoroutine)
+		if (isEventControlled || flipcoroutine || isElementalHit)
 			return;
 
 		if (!IsGrounded() && GetGravityState() && GetVelocity().y < 0)
@@ -1129,7 +1129,7 @@ public class EnemyLite : Actor
 
 	protected virtual void OnChaseExecute()
 	{
-		if (isDead)
+		if (isDead || isElementalHit)
 			return;
 
 		if (isEventControlled)
@@ -1173,7 +1173,7 @@ public class EnemyLite : Actor
 
 	protected virtual void OnFleeExecute()
 	{
-		if (isDead)
+		if (isDead || isElementalHit)
 			return;
 
 		if (!targetPlayer)
