@@ -46,6 +46,11 @@ active Guard false
 active Boar true
 run 150
 print Boar.EnemyLite.currentState
+print Dusty(Clone)Local0.Player.healthPoint
+set Boar.ActionBoarBlock.CounterChance 0
+run 300
+set Boar.ActionBoarBlock.CounterChance 1
+run 300
 print Dusty(Clone)Local0.Player.healthPoint");
 		// the punch (10) on the guard is halved and answered by the counter (6); the boar strikes from its guard (7)
 		Assert.Contains("currentLabel = Block", output);
@@ -54,6 +59,8 @@ print Dusty(Clone)Local0.Player.healthPoint");
 		Assert.Contains("Guard.EnemyLite.currentState = Idle", output);
 		Assert.Contains("Boar.EnemyLite.currentState = Idle", output);
 		Assert.Contains("Player.healthPoint = 37", output);
+		// a guard that ends with no counter goes round again: the boar keeps striking (7 twice)
+		Assert.Contains("Player.healthPoint = 23", output);
 	}
 
 	[Fact]

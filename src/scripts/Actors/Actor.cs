@@ -164,8 +164,9 @@ public class Actor : InteractableObject
 			if (currentState == "Die" && isDead) return;
 			if (nextState == "Die" && healthPoint <= 0) return;
 		}
-		// asking for the state it is in, with no other asked for, keeps it running (no exit and enter again)
-		if (state == currentState && nextState == string.Empty) return;
+		// asking for the state it is in, with no other asked for, keeps it running (no exit and enter again);
+		// an enemy's action asking for "Action" again goes round once more
+		if (state == currentState && nextState == string.Empty && state != "Action") return;
 		nextState = state;
 	}
 
