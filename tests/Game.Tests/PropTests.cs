@@ -89,7 +89,8 @@ public class PropTests
 			Session("saw", Idle + "print SawLocal.RideSaw.currentState\nkey press Space\nrun 40\nprint SawLocal.RideSaw.currentState\n" +
 				"print SawLocal/Blade.Transform.localPosition\nkey down D\nrun 60\nkey up D\nprint SawLocal.Transform.position\n" +
 				"print Grunt.EnemyLite.healthPoint\nkey down A\nrun 10\nprint SawLocal/Blade.Transform.localPosition\nrun 28\nkey up A\nrun 10\n" +
-				"print SawLocal/Blade.Transform.localPosition\nkey press Space\nrun 30\nprint Dusty(Clone)Local0.Transform.parent\nprint SawLocal.RideSaw.currentState"),
+				"print SawLocal/Blade.Transform.localPosition\npos Grunt 10.5 0 0\nrun 60\nprint Grunt.EnemyLite.healthPoint\n" +
+				"key press Space\nrun 30\nprint Dusty(Clone)Local0.Transform.parent\nprint SawLocal.RideSaw.currentState"),
 			Session("beetle", Idle + "key press Space\nrun 40\nprint BeetleLocal.RideBeetle.currentState\nkey down D\nrun 20\nkey up D\n" +
 				"print BeetleLocal.Transform.position\nkey down Left\nrun 60\nkey up Left\nprint Grunt.EnemyLite.healthPoint\nkey press Space\nrun 30\n" +
 				"print Dusty(Clone)Local0.Transform.parent\nprint BeetleLocal.RideBeetle.currentState"),
@@ -97,9 +98,10 @@ public class PropTests
 				"print BeetleLocal/Dusty(Clone)Local0.Transform.position\nkey down D\nrun 5\nkey up D\nrun 10\nprint Target.Transform.position\n" +
 				"key press Left\nrun 60\nprint CannonBall(Clone)Local.Transform.position\nrun 100\nprint Grunt.EnemyLite.healthPoint"));
 
-		// saw: waits, takes the rider, drives through the Grunt (a cut of 6), the blade swings over while turning
+		// saw: waits, takes the rider, drives through the Grunt (a cut of 6), the blade swings over while turning and,
+		// facing left, cuts the Grunt in front of it (6 twice)
 		Has(o[0], "currentState = Waiting", "currentState = Idle", "localPosition = 2.5,1,0", "SawLocal.Transform.position = 13.032,0,0",
-			"healthPoint = 24", "localPosition = 2,2,0", "localPosition = -2.5,1,0", "parent = null", "currentState = Waiting");
+			"healthPoint = 24", "localPosition = 2,2,0", "localPosition = -2.5,1,0", "healthPoint = 6", "parent = null", "currentState = Waiting");
 		// beetle pilot: drives, three machine gun bursts of 3, jumps off
 		Has(o[1], "currentState = Idle", "BeetleLocal.Transform.position = 6.44,0,0", "healthPoint = 21", "parent = null", "currentState = Waiting");
 		// beetle gunner seat: the target follows the detector's ray onto the Grunt, the cannon ball lands on it (12)

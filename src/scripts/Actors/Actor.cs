@@ -445,9 +445,10 @@ public class Actor : InteractableObject
 		return (isRunning ? 2.0f : 1.0f) * walkSpeedFactor;
 	}
 
+	// a ride mirrors itself (its _Back labels and blade positions): it is not flipped here
 	private void ApplyMoveDirection()
 	{
-		if (currentMoveDirection.x != 0 && !noTurning && !disableFlip && (currentMoveDirection.x < 0) != isFlipped)
+		if (currentMoveDirection.x != 0 && !noTurning && !disableFlip && !(this is Ride) && (currentMoveDirection.x < 0) != isFlipped)
 		{
 			SetFlip(currentMoveDirection.x < 0);
 		}
