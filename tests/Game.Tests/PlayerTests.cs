@@ -40,10 +40,22 @@ run 2
 key down LeftShift
 run 2
 print Dusty(Clone)Local0.Player.currentState
-print Dusty(Clone)Local0.Player.isInvincible");
+print Dusty(Clone)Local0.Player.isInvincible
+key up LeftShift
+key up D
+run 60
+key down D
+run 6
+key up D
+run 6
+key down D
+run 2
+print Dusty(Clone)Local0.Player.currentState");
 		Assert.Contains(P + ": active=true pos=1.44,0,0", output);
 		Assert.Contains("currentState = Walk\n" + P + ".Player.currentState = Jump\n" + P + ".Player.currentState = Idle\n"
 			+ P + ".Player.currentState = Dash\n" + P + ".Player.currentState = Roll\n" + P + ".Player.isInvincible = true", output);
+		// taps of 6 frames, 6 apart: the walk lasts till the motor stops, so the first tap is still remembered
+		Assert.Contains(P + ".Player.isInvincible = true\n" + P + ".Player.currentState = Dash", output);
 	}
 
 	[Fact]

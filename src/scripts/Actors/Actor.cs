@@ -887,7 +887,7 @@ public class Actor : InteractableObject
 		{
 			SetNextState(isRunning ? "RunFall" : "Fall");
 		}
-		else if (!IsMoving())
+		else if (!IsMoving() && GetMotorVelocity().x == 0 && GetMotorVelocity().z == 0)
 		{
 			SetNextState("Idle");
 		}
