@@ -50,12 +50,17 @@ key up D
 run 6
 key down D
 run 2
-print Dusty(Clone)Local0.Player.currentState");
+print Dusty(Clone)Local0.Player.currentState
+run 40
+print Dusty(Clone)Local0.Player.currentState
+print Dusty(Clone)Local0.Player.isRunning");
 		Assert.Contains(P + ": active=true pos=1.44,0,0", output);
 		Assert.Contains("currentState = Walk\n" + P + ".Player.currentState = Jump\n" + P + ".Player.currentState = Idle\n"
 			+ P + ".Player.currentState = Dash\n" + P + ".Player.currentState = Roll\n" + P + ".Player.isInvincible = true", output);
 		// taps of 6 frames, 6 apart: the walk lasts till the motor stops, so the first tap is still remembered
-		Assert.Contains(P + ".Player.isInvincible = true\n" + P + ".Player.currentState = Dash", output);
+		// and the dash held on runs
+		Assert.Contains(P + ".Player.isInvincible = true\n" + P + ".Player.currentState = Dash\n" + P + ".Player.currentState = Run\n"
+			+ P + ".Player.isRunning = true", output);
 	}
 
 	[Fact]

@@ -225,8 +225,11 @@ public class Actor : InteractableObject
 		}
 		if (HasMoveInput())
 		{
+			// a dash held on runs
+			if (currentState == "Dash") SetRunning(true);
 			return isRunning ? "Run" : "Walk";
 		}
+		SetRunning(false);
 		return "Idle";
 	}
 
@@ -903,6 +906,7 @@ public class Actor : InteractableObject
 
 	private void OnRunEnter()
 	{
+		ApplyMoveDirection();
 		if (!PlayAnimation("Run", true, true))
 		{
 			PlayAnimation("Walk", true, true);
