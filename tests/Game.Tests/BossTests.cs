@@ -1,6 +1,3 @@
-using System;
-using System.IO;
-using UnityEngine;
 using Xunit;
 
 // Bosses (E6-E11) against the player the menus put in stage 1.
@@ -241,25 +238,22 @@ print Grunt(Clone)");
 	}
 
 	[Fact]
-	public void E11_EnemyEventsMoveTheEnemyTheyAreHandedInThePlaceholdersStead()
+	public void E11_EnemyEventsMoveTheEnemyHandedToThemWhenItStarts()
 	{
-		string output = Host.RunHere(@"load session.txt
-load boss_enemyevents.txt", () =>
-			GameObject.Find("WolfEvents").GetComponent<EnemyEventManager>().AssignEnemyLite(GameObject.Find("Wolf"), GameObject.Find("WolfNet")),
-			@"run 30
-print WolfNet.EnemyLite.currentState
+		string output = Host.Run(@"load session.txt
+load boss_enemyevents.txt
+run 30
+print Wolf.EnemyLite.currentState
 run 50
-print WolfNet
+print Wolf
 run 170
-print WolfNet
-print WolfNet.EnemyLite.currentState
-print Wolf");
-		// the events drive the wolf made for the network (the placeholder stays): taken over, 6 right, turned, back
-		// left past the marker, handed back
-		Assert.Contains("WolfNet.EnemyLite.currentState = Event", output);
-		Assert.Contains("WolfNet: active=true pos=32.38,0,0", output);
-		Assert.Contains("WolfNet: active=true pos=8.772,0,0", output);
-		Assert.Contains("WolfNet.EnemyLite.currentState = Idle", output);
-		Assert.Contains("Wolf: active=true pos=20,0,0", output);
+print Wolf
+print Wolf.EnemyLite.currentState");
+		// the wolf hands itself to the events as it starts (placeholder and acting enemy on a lone server): taken over,
+		// 6 right, turned, back left past the marker, handed back
+		Assert.Contains("Wolf.EnemyLite.currentState = Event", output);
+		Assert.Contains("Wolf: active=true pos=28.38,0,0", output);
+		Assert.Contains("Wolf: active=true pos=8.02,0,0", output);
+		Assert.Contains("Wolf.EnemyLite.currentState = Idle", output);
 	}
 }

@@ -125,6 +125,10 @@ public class EnemyLite : Actor
 		AddFrameListener();
 		updateHidden = IsUpdateHidden();
 		enemyStarted = true;
+
+		// the level's enemy events get the enemy acting for their placeholder (on a lone server, the placeholder)
+		foreach (EventManager manager in FindObjectsOfType<EventManager>())
+			manager.AssignEnemyLite(gameObject, gameObject);
 	}
 
 	protected override void OnEnable()
