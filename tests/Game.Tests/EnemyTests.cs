@@ -46,6 +46,11 @@ active Guard false
 active Boar true
 run 150
 print Boar.EnemyLite.currentState
+print Dusty(Clone)Local0.Player.healthPoint
+set Boar.ActionBoarBlock.CounterChance 0
+run 300
+set Boar.ActionBoarBlock.CounterChance 1
+run 300
 print Dusty(Clone)Local0.Player.healthPoint");
 		// the punch (10) on the guard is halved and answered by the counter (6); the boar strikes from its guard (7)
 		Assert.Contains("currentLabel = Block", output);
@@ -54,6 +59,8 @@ print Dusty(Clone)Local0.Player.healthPoint");
 		Assert.Contains("Guard.EnemyLite.currentState = Idle", output);
 		Assert.Contains("Boar.EnemyLite.currentState = Idle", output);
 		Assert.Contains("Player.healthPoint = 37", output);
+		// a guard that ends with no counter goes round again: the boar keeps striking (7 twice)
+		Assert.Contains("Player.healthPoint = 23", output);
 	}
 
 	[Fact]
@@ -334,6 +341,15 @@ active Bat true
 run 100
 print Bat
 print Dusty(Clone)Local0.Player.healthPoint
+set Swatter.DamageCollider.damage 2
+set Swatter.DamageCollider.stunDuration 0.5
+active Swatter true
+run 20
+active Swatter false
+print Bat.FlyingEnemy.currentState
+run 60
+print Bat.FlyingEnemy.currentState
+set Swatter.DamageCollider.damage 50
 active Swatter true
 run 20
 print Bat.FlyingEnemy.currentState
@@ -344,6 +360,8 @@ run 45
 print Bat");
 		Assert.Contains("Bat: active=true pos=12,10,0", output);
 		Assert.Contains("Player.healthPoint = 47", output);
+		// a stunning hit (2) holds it for 0.5 s, then it gets up and can be hurt again
+		Assert.Contains("Bat.FlyingEnemy.currentState = Stun\nBat.FlyingEnemy.currentState = Idle", output);
 		Assert.Contains("Bat.FlyingEnemy.currentState = Die", output);
 		Assert.Contains("currentLabel = ExplodeReady", output);
 		Assert.Contains("currentLabel = Explode", output);
@@ -371,9 +389,12 @@ run 60
 print Brute.HeavyEnemy.currentState
 run 80
 print Brute.HeavyEnemy.isElementalHit
-print IceCube(Clone)
+print Brute/FreezePoint.Transform.childCount
 run 20
-print IceCube(Clone)");
+active IceTrap2 true
+run 110
+print Brute.HeavyEnemy.isElementalHit
+print Dusty(Clone)Local0.Player.healthPoint");
 		// the punch (10) does not stop it; the ice hit (5) breaks its attack and freezes it for 2 s in an ice cube
 		Assert.Contains("Brute.HeavyEnemy.healthPoint = 50", output);
 		Assert.Contains("Brute.HeavyEnemy.currentState = Idle", output);
@@ -381,8 +402,9 @@ print IceCube(Clone)");
 		Assert.Contains("Brute.HeavyEnemy.isElementalHit = true", output);
 		Assert.Contains("Brute/FreezePoint/IceCube(Clone): active=true", output);
 		Assert.Contains("Brute.HeavyEnemy.currentState = Damaged", output);
-		Assert.Contains("Brute.HeavyEnemy.isElementalHit = false", output);
-		Assert.Contains("no object in IceCube(Clone)", output);
+		Assert.Contains("Brute.HeavyEnemy.isElementalHit = false\nBrute/FreezePoint.Transform.childCount = 0", output);
+		// frozen again while it idles in the player's reach (ice block): it holds still and does not strike
+		Assert.Contains("Brute.HeavyEnemy.isElementalHit = true\nDusty(Clone)Local0.Player.healthPoint = 50", output);
 	}
 
 	[Fact]

@@ -164,8 +164,9 @@ public class Actor : InteractableObject
 			if (currentState == "Die" && isDead) return;
 			if (nextState == "Die" && healthPoint <= 0) return;
 		}
-		// asking for the state it is in, with no other asked for, keeps it running (no exit and enter again)
-		if (state == currentState && nextState == string.Empty) return;
+		// asking for the state it is in, with no other asked for, keeps it running (no exit and enter again);
+		// an enemy's action asking for "Action" again goes round once more
+		if (state == currentState && nextState == string.Empty && state != "Action") return;
 		nextState = state;
 	}
 
@@ -224,8 +225,11 @@ public class Actor : InteractableObject
 		}
 		if (HasMoveInput())
 		{
+			// a dash held on runs
+			if (currentState == "Dash") SetRunning(true);
 			return isRunning ? "Run" : "Walk";
 		}
+		SetRunning(false);
 		return "Idle";
 	}
 
@@ -444,9 +448,10 @@ public class Actor : InteractableObject
 		return (isRunning ? 2.0f : 1.0f) * walkSpeedFactor;
 	}
 
+	// a ride mirrors itself (its _Back labels and blade positions): it is not flipped here
 	private void ApplyMoveDirection()
 	{
-		if (currentMoveDirection.x != 0 && !noTurning && !disableFlip && (currentMoveDirection.x < 0) != isFlipped)
+		if (currentMoveDirection.x != 0 && !noTurning && !disableFlip && !(this is Ride) && (currentMoveDirection.x < 0) != isFlipped)
 		{
 			SetFlip(currentMoveDirection.x < 0);
 		}
@@ -885,7 +890,7 @@ public class Actor : InteractableObject
 		{
 			SetNextState(isRunning ? "RunFall" : "Fall");
 		}
-		else if (!IsMoving())
+		else if (!IsMoving() && GetMotorVelocity().x == 0 && GetMotorVelocity().z == 0)
 		{
 			SetNextState("Idle");
 		}
@@ -901,6 +906,7 @@ public class Actor : InteractableObject
 
 	private void OnRunEnter()
 	{
+		ApplyMoveDirection();
 		if (!PlayAnimation("Run", true, true))
 		{
 			PlayAnimation("Walk", true, true);

@@ -125,6 +125,10 @@ public class EnemyLite : Actor
 		AddFrameListener();
 		updateHidden = IsUpdateHidden();
 		enemyStarted = true;
+
+		// the level's enemy events get the enemy acting for their placeholder (on a lone server, the placeholder)
+		foreach (EventManager manager in FindObjectsOfType<EventManager>())
+			manager.AssignEnemyLite(gameObject, gameObject);
 	}
 
 	protected override void OnEnable()
@@ -224,7 +228,7 @@ public class EnemyLite : Actor
 	// asks the actions, by priority, whether one can run now; the first that can becomes the current action
 	public void CheckInRangeForAction()
 	{
-		if (!targetPlayer || currentAction || isDead)
+		if (!targetPlayer || currentAction || isDead || isElementalHit)
 			return;
 
 		for (int i = 0; i < actionList.Count; i++)
@@ -1082,7 +1086,7 @@ public class EnemyLite : Actor
 			return;
 		}
 
-		if (isEventControlled || flipcoroutine)
+		if (isEventControlled || flipcoroutine || isElementalHit)
 			return;
 
 		if (!IsGrounded() && GetGravityState() && GetVelocity().y < 0)
@@ -1129,7 +1133,7 @@ public class EnemyLite : Actor
 
 	protected virtual void OnChaseExecute()
 	{
-		if (isDead)
+		if (isDead || isElementalHit)
 			return;
 
 		if (isEventControlled)
@@ -1173,7 +1177,7 @@ public class EnemyLite : Actor
 
 	protected virtual void OnFleeExecute()
 	{
-		if (isDead)
+		if (isDead || isElementalHit)
 			return;
 
 		if (!targetPlayer)
@@ -1278,6 +1282,9 @@ public class EnemyLite : Actor
 
 	protected virtual void OnStunExecute()
 	{
+		// up once the get-up label has played (a subclass's OnAnimationEnd may not pass it on)
+		if (gettingUp && swfAnimation.CheckHasEnded(EnemyAnimationLabel.GetUp))
+			SetNextState("Idle");
 		if (isDead || gettingUp)
 			return;
 
