@@ -53,14 +53,17 @@ run 2
 print Dusty(Clone)Local0.Player.currentState
 run 40
 print Dusty(Clone)Local0.Player.currentState
-print Dusty(Clone)Local0.Player.isRunning");
+print Dusty(Clone)Local0.Player.isRunning
+key press LeftArrow
+run 3
+print Dusty(Clone)Local0/MeleeBox.MeleeBox.currentMeleeAttack");
 		Assert.Contains(P + ": active=true pos=1.44,0,0", output);
 		Assert.Contains("currentState = Walk\n" + P + ".Player.currentState = Jump\n" + P + ".Player.currentState = Idle\n"
 			+ P + ".Player.currentState = Dash\n" + P + ".Player.currentState = Roll\n" + P + ".Player.isInvincible = true", output);
 		// taps of 6 frames, 6 apart: the walk lasts till the motor stops, so the first tap is still remembered
-		// and the dash held on runs
+		// and the dash held on runs, and a punch on the run is the run attack
 		Assert.Contains(P + ".Player.isInvincible = true\n" + P + ".Player.currentState = Dash\n" + P + ".Player.currentState = Run\n"
-			+ P + ".Player.isRunning = true", output);
+			+ P + ".Player.isRunning = true\n" + P + "/MeleeBox.MeleeBox.currentMeleeAttack = Run_L1", output);
 	}
 
 	[Fact]
