@@ -110,10 +110,10 @@ namespace UnityEngine
 			m_Flags = CollisionFlags.None;
 			Bounds b = bounds;
 			float bottom = b.min.y;
+			List<Collider> solids = Physics.Solids().Where(c => c != this && !c.transform.IsChildOf(transform) && !(c is CharacterController)).ToList();
 			// x and z stop at the face of a solid beside the body (one whose top is above the feet), and hit its side
-			foreach (Collider c in Physics.Solids())
+			foreach (Collider c in solids)
 			{
-				if (c == this || c.transform.IsChildOf(transform) || c is CharacterController) continue;
 				Bounds o = c.bounds;
 				if (b.max.y <= o.min.y || bottom >= o.max.y - 0.05f) continue;
 				for (int i = 0; i < 3; i += 2)
@@ -129,9 +129,8 @@ namespace UnityEngine
 			Collider ground = null;
 			if (motion.y <= 0)
 			{
-				foreach (Collider c in Physics.Solids())
+				foreach (Collider c in solids)
 				{
-					if (c == this || c.transform.IsChildOf(transform) || c is CharacterController) continue;
 					Bounds o = c.bounds;
 					Vector3 mn = b.min + new Vector3(motion.x, 0, motion.z), mx = b.max + new Vector3(motion.x, 0, motion.z);
 					if (mx.x <= o.min.x || mn.x >= o.max.x || mx.z <= o.min.z || mn.z >= o.max.z) continue;
