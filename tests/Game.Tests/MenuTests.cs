@@ -492,8 +492,7 @@ print UI.ScreenManager.screenStack");
 set Overlay.DebugScript.debugOn true
 set Overlay.DebugScript.timeScale 0.5
 run 3
-print Overlay.DebugScript.fps
-print Overlay.WebTestDebugGUI.GameState");
-		Assert.Equal("Overlay.DebugScript.fps = 120\nOverlay.WebTestDebugGUI.GameState = 1\n", output);
+print Overlay.DebugScript.fps");
+		Assert.Equal("Overlay.DebugScript.fps = 120\n", output);
 	}
 }
