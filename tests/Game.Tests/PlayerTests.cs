@@ -196,7 +196,9 @@ print Network.GameSaveManager.profileList[0].character[1].elementLevel");
 	}
 
 	// The second hit of the combo carries the element finisher: ice hits once more, fire sends a fireball that
-	// comes back to the player when its effects end, so the next finisher runs again.
+	// comes back to the player when its effects end, so the next finisher runs again. The black hole (the unlock
+	// trigger leaves Blackhole set when Ice is not unlocked after it) opens at the player's x + 3 and draws the enemy
+	// it touches to its x (a body with a Rigidbody, as DrawToPlayer asks), then comes back.
 	[Fact]
 	public void P4_IceHitsTwiceAndTheFireballReturnsForTheNextFinisher()
 	{
@@ -227,10 +229,30 @@ key press LeftArrow
 run 4
 key press LeftArrow
 run 40
-print Grunt.EnemyLite.healthPoint");
+print Grunt.EnemyLite.healthPoint
+load elements.txt
+set Unlock.ElementUnlockTrigger.unlockIce false
+pos Unlock 0 0 0
+add Grunt/BodyBox Rigidbody
+set Grunt/BodyBox.Rigidbody.isKinematic true
+set Grunt.EnemyLite.healthPoint 100
+wait 3
+key press LeftArrow
+run 4
+key press LeftArrow
+run 30
+print BlackHole
+print Dusty(Clone)Local0/Finisher.PlayerElementFinalAttack.currentEffectPlaying
+run 60
+print Grunt
+print Dusty(Clone)Local0/Finisher/BlackHole");
 		Assert.Contains("Grunt.EnemyLite.healthPoint = 70\nFireBall: active=true", output);
 		Assert.Contains(P + "/Finisher/FireBall: active=false pos=3,2,0", output);
 		Assert.Contains("Grunt.EnemyLite.healthPoint = 35\nGrunt.EnemyLite.healthPoint = 5", output);
+		Assert.Contains("BlackHole: active=true pos=3,2,0", output);
+		Assert.Contains(".currentEffectPlaying = [BlackHole_lvl2; ; ]", output);
+		Assert.Contains("Grunt: active=true pos=3.002,0,0", output);
+		Assert.Contains(P + "/Finisher/BlackHole: active=false pos=3,2,0", output);
 	}
 
 	[Fact]
