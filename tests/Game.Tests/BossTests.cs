@@ -123,7 +123,7 @@ print BoarLocal");
 	}
 
 	[Fact]
-	public void E8_ScorpionSpawnsFleesTakesTheSniperChasesAndCountsShots()
+	public void E8_ScorpionSpawnsChasesTakesTheSniperFleesCountsShotsAndBeamsTheNearingPlayer()
 	{
 		string output = Host.Run(@"load session.txt
 load boss_scorpion.txt
@@ -133,26 +133,33 @@ run 150
 print Scorpion.scorpionboss.isSpawned
 print Scorpion.scorpionboss.currentState
 print Scorpion
+run 180
 active SniperShot true
 run 2
 print Scorpion.scorpionboss.ishit
 run 60
 print Scorpion.scorpionboss.currentState
 print Scorpion
-run 60
-print Scorpion
 active Shots true
 run 2
-print Scorpion.scorpionboss.shotshit");
-		// spawned at 85, left of the battleground's middle (100): it flees right; the sniper's hit (style 2) sets ishit and
-		// its recovery finds it past the middle: it chases back; nine gun shots (style 3) count nine
+print Scorpion.scorpionboss.shotshit
+key down D
+run 300
+key up D
+print Scorpion.scorpionboss.currentState
+run 500
+print Scorpion.scorpionboss.currentState");
+		// spawned at 150, over 100 from the player: it chases; past the battleground's middle (100) the sniper's hit
+		// (style 2) sets ishit and its recovery finds it left of the middle: it flees right; nine gun shots (style 3) count
+		// nine; the player walks within reach (15-40): it jumps back, holds, fires its beam and leaves Action
 		Assert.Contains("isSpawned = false", output);
 		Assert.Contains("isSpawned = true", output);
-		Assert.Contains("currentState = Flee\nScorpion: active=true pos=107.432,0,0", output);
+		Assert.Contains("currentState = Chase\nScorpion: active=true pos=127.569,0,0", output);
 		Assert.Contains("Scorpion.scorpionboss.ishit = true", output);
-		Assert.Contains("currentState = Chase\nScorpion: active=true pos=102,0,0", output);
-		Assert.Contains("Scorpion: active=true pos=92,0,0", output);
+		Assert.Contains("currentState = Flee\nScorpion: active=true pos=103.402,0,0", output);
 		Assert.Contains("Scorpion.scorpionboss.shotshit = 9", output);
+		Assert.Matches(@"currentState = Action\n[\s\S]*END OF BEAMEXIT\n[\s\S]*currentState = Flee", output);
+		Assert.DoesNotContain("Exception", output);
 	}
 
 	[Fact]
