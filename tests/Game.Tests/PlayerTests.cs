@@ -313,7 +313,8 @@ print Dusty(Clone)Local0.Player.consumableItem");
 	}
 
 	// A special orb fills the gauge; Attack3 (Up arrow) starts Dusty's team special, which hits the Grunt and
-	// gives the player back its default state.
+	// gives the player back its default state. The fox's special (Right on the character select) throws its darts,
+	// which hit the Grunt, and ends as well.
 	[Fact]
 	public void P7_Attack3StartsTheTeamSpecialThenTheDefaultState()
 	{
@@ -346,6 +347,31 @@ print Dusty(Clone)Local0.Player.currentState");
 		Assert.Contains("executing special attack: 1", output);
 		Assert.Contains("Grunt.EnemyLite.healthPoint = 10\n" + P + ".Player.currentState = Idle\n" + P + ".Player.specialAttackUnit = 0\n"
 			+ P + ".Player.currentState = Walk", output);
+		output = Host.Run(@"load prefabs.txt
+load menu.txt
+level mylevel session_stage.txt
+run 5
+key press Return
+wait 2
+key press Right
+run 2
+key press Return
+wait 2
+key press Return
+wait 2
+load enemy.txt
+set Grunt/MeleeBox/Punch.MeleeAttackDatablock.damage 0
+run 30
+set Dusty(Clone)Local0.Player.specialAttackUnit 1
+key press UpArrow
+run 70
+print FoxDart(Clone)
+print Grunt.EnemyLite.healthPoint
+run 200
+print Dusty(Clone)Local0.Player.currentState");
+		Assert.DoesNotContain("Exception", output);
+		Assert.Contains("executing special attack: 2\nFoxDart(Clone): active=true", output);
+		Assert.Contains("Grunt.EnemyLite.healthPoint = 15\n" + P + ".Player.currentState = Idle\n", output);
 	}
 
 	[Fact]
