@@ -44,14 +44,18 @@ namespace UnityEngine
 			set { if (m_Materials.Length == 0) m_Materials = new Material[1]; m_Materials[0] = value; }
 		}
 		public Material[] sharedMaterials { get { return m_Materials; } set { m_Materials = value ?? new Material[0]; } }
+		// The first read of material gives this renderer its own copy of the shared one, as the engine does.
+		Material m_Instance;
 		public Material material
 		{
 			get
 			{
-				if (m_Materials.Length == 0) m_Materials = new[] { new Material((Shader)null) };
+				if (m_Materials.Length == 0) m_Materials = new[] { m_Instance = new Material((Shader)null) };
+				else if (m_Materials[0] != null && !ReferenceEquals(m_Materials[0], m_Instance))
+					m_Materials[0] = m_Instance = new Material(m_Materials[0]) { name = m_Materials[0].name + " (Instance)" };
 				return m_Materials[0];
 			}
-			set { sharedMaterial = value; }
+			set { sharedMaterial = m_Instance = value; }
 		}
 		public Material[] materials { get { return m_Materials; } set { m_Materials = value ?? new Material[0]; } }
 	}

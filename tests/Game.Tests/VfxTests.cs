@@ -168,6 +168,10 @@ print Pillar.MeshRenderer.material.color");
 	public void V6_SceneryScriptsChangeTheirRenderersAndTransforms()
 	{
 		string output = Host.Run(@"load views.txt
+object Lamp2 MeshRenderer RandomGlow
+set Lamp2.MeshRenderer.sharedMaterial @Materials/Glow
+set Lamp2.RandomGlow.glowColor 0,0,1,1
+set Lamp2.RandomGlow.glowRange 0.85,3
 run 4
 print Grass.MeshRenderer.material.shader
 print Grass.MeshRenderer.material.props
@@ -181,7 +185,8 @@ run 4
 print BeetleLocal/Mount.Transform.localPosition
 wait 2
 print Lamp.Transform.eulerAngles
-print Lamp.MeshRenderer.material.props");
+print Lamp.MeshRenderer.material.props
+print Lamp2.MeshRenderer.material.props");
 		Assert.Contains("Grass.MeshRenderer.material.shader = IxroTo/Swaying", output);
 		Assert.Contains("[_Wide, 2]", output);
 		Assert.Contains("[_Frequency, 3]; [_Buoyancy, 300]", output);
@@ -196,5 +201,7 @@ print Lamp.MeshRenderer.material.props");
 		Assert.All(facing.Groups[1].Value.Split(','), a => Assert.InRange(float.Parse(a, CultureInfo.InvariantCulture), 20f, 40f));
 		Match glow = Regex.Match(output, @"\[_Color, RGBA\(1.000, 0.500, 0.000, 1.000\)\]; \[_Level, ([0-9.]+)\]");
 		Assert.InRange(float.Parse(glow.Groups[1].Value, CultureInfo.InvariantCulture), 0.2f, 0.8f);
+		Match glow2 = Regex.Match(output, @"Lamp2.MeshRenderer.material.props = \[\[_Color, RGBA\(0.000, 0.000, 1.000, 1.000\)\]; \[_Level, ([0-9.]+)\]");
+		Assert.InRange(float.Parse(glow2.Groups[1].Value, CultureInfo.InvariantCulture), 0.85f, 1f);
 	}
 }
