@@ -773,7 +773,7 @@ public class SwfexPlayer : MonoBehaviour
 
 		if(previousFrame != currentFrame){
 
-			if(!endLabel && OnFrameEnterEvent != null){
+			if(!endLabel && OnFrameEnterEvent != null && currentLabelS != null){
 				OnFrameEnterEvent.Invoke(currentLabel, currentFrame-currentLabelS.frameStart);
 			}
 
