@@ -61,8 +61,11 @@ public class scorpionboss : EnemyLite
 
 
         // Create Boss GUI
+        if (!Network.isClient)
+        {
          StartCoroutine(CreateBossImageGUI());
          StartCoroutine(CreateBossHPGUI(this));
+        }
     }
 
 
