@@ -33,7 +33,10 @@ public class ForegroundModelFade : MonoBehaviour
 
     private void OnTriggerExit(Collider other)
     {
-        StartCoroutine("StopFade");
+        if (other.tag == "Player")
+        {
+            StartCoroutine("StopFade");
+        }
     }
 
     private IEnumerator StartFade()
