@@ -36,11 +36,13 @@ public class ForegroundSpriteFade : MonoBehaviour
     private void OnTriggerExit(Collider other)
     {
         Debug.Log("Leaving trigger");
-        StartCoroutine(StopFade());
+        if (other.tag == "Player")
+            StartCoroutine("StopFade");
     }
 
     IEnumerator StartFade()
     {
+        StopCoroutine("StopFade");
         isFading = true;
 
         float fadePerSecond = (1 - alphaWhenOccluding) / timeToFade;
