@@ -34,6 +34,13 @@ public class RandomFacing : MonoBehaviour
         StartCoroutine("UpdateRotation");
     }
 
+    private static Vector3 WrapNear(Vector3 angles, Vector3 center)
+    {
+        return new Vector3(center.x + Mathf.DeltaAngle(center.x, angles.x),
+                           center.y + Mathf.DeltaAngle(center.y, angles.y),
+                           center.z + Mathf.DeltaAngle(center.z, angles.z));
+    }
+
     IEnumerator UpdateRotation()
     {
         while (true)
@@ -42,7 +49,7 @@ public class RandomFacing : MonoBehaviour
             Vector3 addRot = new Vector3(Random.Range(rotSpeedRange.x, rotSpeedRange.y),
                                         Random.Range(rotSpeedRange.x, rotSpeedRange.y),
                                         Random.Range(rotSpeedRange.x, rotSpeedRange.y));
-            Vector3 currentRot = transform.rotation.eulerAngles;
+            Vector3 currentRot = WrapNear(transform.rotation.eulerAngles, (minRot + maxRot) / 2);
 
             Vector3 nextRot = currentRot + addRot;
             nextRot = Vector3.Max(minRot, nextRot);
