@@ -53,6 +53,13 @@ print LightningMark(Clone)");
 		Assert.Contains("previousState = ElectricAttack\nHippoLocal.BossHippo.currentState = Stunned", output);
 		Assert.Contains("Lightning(Clone): active=true pos=1.575,", output);
 		Assert.Contains("LightningMark(Clone): active=true pos=21.575,-27,", output);
+		// a player in front closer than its attack distance (10): the hippo backs away
+		string close = Host.Run(@"load session.txt
+load boss_hippo.txt
+pos Hippo -6 0 0
+run 40
+print HippoLocal");
+		Assert.Contains("HippoLocal: active=true pos=-10.7", close);
 	}
 
 	[Fact]

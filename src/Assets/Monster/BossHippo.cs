@@ -252,8 +252,9 @@ public class BossHippo : BossEnemy<BossHippo> {
 			else {
 				
 				// if the player is too close, move away
-				_runawayVec.x = toPlayerDir.x;
-				_runawayVec.z = toPlayerDir.z;
+				float away = toPlayerVec.magnitude <= _attackDistance ? -1f : 1f;
+				_runawayVec.x = away * toPlayerDir.x;
+				_runawayVec.z = away * toPlayerDir.z;
 			}
 			
 			if( inRange ) {
