@@ -85,7 +85,10 @@ internal class BossHyenaEvent : BossEventTrigger
 
 	public override void OnLand(GameObject obj)
 	{
-		EnemyHyena.PlayAnimation("TeleportLand", false, true, false, false, 0f, 0f);		
+		if(obj == EnemyHyena.gameObject)
+		{
+			EnemyHyena.PlayAnimation("TeleportLand", false, true, false, false, 0f, 0f);
+		}
 		// debug
 		if(showDebugLog)
 		{
