@@ -41,11 +41,20 @@ public class InteractableObject : MonoBehaviour {
 		}
         for (int i = 0; i < attackSlotMax; i += (attackSlot[i] ? attackSlot[i].attackWeight_ : 1))
         {
-			if(attackSlot[i] == null) {
+			if(attackSlot[i] == null && slotRangeFree(i, obj.attackWeight_)) {
 				return (attackSlotMax - i < obj.attackWeight_) ? -1 : i;
 			}
 		}
         return -1;
+	}
+	
+	private bool slotRangeFree(int start, int count) {
+		for(int k = start; k < start + count && k < attackSlotMax; k++) {
+			if(attackSlot[k] != null) {
+				return false;
+			}
+		}
+		return true;
 	}
 	
 	
