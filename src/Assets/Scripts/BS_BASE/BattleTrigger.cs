@@ -300,6 +300,8 @@ public class BattleTrigger : EventInterface
 					{
 						enemyList.Add(enemy);
 						enemy.containment = this;
+						deadEffect.Add(null);
+						deadEffectOffset.Add(Vector3.zero);
 					}
 				}
 			}
@@ -500,6 +502,8 @@ public class BattleTrigger : EventInterface
 				
 			} else {
 				// if there is still wave remaining, we start new wave
+				deadEffect.Clear();
+				deadEffectOffset.Clear();
 				StartCoroutine(DelaySpawnEnemies());
 			}
 		}
