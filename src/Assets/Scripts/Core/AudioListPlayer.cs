@@ -23,6 +23,14 @@ public class AudioListPlayer : MonoBehaviour
 	public AudioListEntry[] audioList;
 
 	private Dictionary<int, List<AudioSource>> playing = new Dictionary<int, List<AudioSource>>();
+	private Dictionary<int, int> stopCount = new Dictionary<int, int>();
+
+	private int StopCount(int id)
+	{
+		int n;
+		stopCount.TryGetValue(id, out n);
+		return n;
+	}
 
 	protected virtual void Awake()
 	{
@@ -62,6 +70,7 @@ public class AudioListPlayer : MonoBehaviour
 	{
 		AudioListEntry entry = audioList[id];
 		entry.stopLooping = false;
+		int stops = StopCount(id);
 
 		if (entry.delay > 0)
 		{
@@ -70,14 +79,14 @@ public class AudioListPlayer : MonoBehaviour
 
 		do
 		{
-			if (entry.stopLooping) yield break;
+			if (entry.stopLooping || StopCount(id) != stops) yield break;
 
 			SendPlay(id, UnityEngine.Random.Range(0, entry.clip.Length), GetSoundPosition());
 
 			if (!entry.loop) yield break;
 			yield return new WaitForSeconds(Mathf.Max(entry.loopInterval, 0.05f));
 		}
-		while (!entry.stopLooping);
+		while (!entry.stopLooping && StopCount(id) == stops);
 	}
 
 	// in front of the listening camera, at this object's x
@@ -131,6 +140,7 @@ public class AudioListPlayer : MonoBehaviour
 		if (audioList != null && audioEnum >= 0 && audioEnum < audioList.Length && audioList[audioEnum] != null)
 		{
 			audioList[audioEnum].stopLooping = true;
+			stopCount[audioEnum] = StopCount(audioEnum) + 1;
 		}
 
 		List<AudioSource> sources;
