@@ -18,6 +18,7 @@ public class PlatformClamp : MonoBehaviour {
    }
 
    public void Reset() {
+      if (!Application.isPlaying) return;
       this.enableBlock = false;
       StartCoroutine("ReEnable");
    }
