@@ -86,8 +86,8 @@ class ActionKangarooCharge : ActionWildBeastCharge
         while (true)
         {
             duration -= Time.deltaTime;
-            float t = (duration > 0f) ? originalDur / duration : 0f;
-            Vector3 speed = Vector3.Lerp(Vector3.zero, currSpeed, duration);
+            float t = (duration > 0f) ? duration / originalDur : 0f;
+            Vector3 speed = Vector3.Lerp(Vector3.zero, currSpeed, t);
             enemy_.SetVelocityMove(speed);
             if (t == 0) yield break;
             yield return new WaitForEndOfFrame();
