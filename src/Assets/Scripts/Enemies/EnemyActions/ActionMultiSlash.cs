@@ -28,6 +28,7 @@ public class ActionMultiSlash : Action
 
 	private Player target_toMultislash;
 	private bool multiexecuting = false;
+	private Coroutine multislashRoutine;
 	
 	protected override void Start()
 	{
@@ -71,7 +72,7 @@ public class ActionMultiSlash : Action
 			}
 			else if(!isgrounded && !multiexecuting)
 			{
-				StartCoroutine(MultiSlash(num_of_slashes));
+				multislashRoutine = StartCoroutine(MultiSlash(num_of_slashes));
 				return false;
 			}
 		}
@@ -103,6 +104,13 @@ public class ActionMultiSlash : Action
 		if(enemy_.meleeBox[0])
 			enemy_.meleeBox[0].GetComponent<Collider>().enabled = false;
 		
+		if(target_toMultislash != null)
+		{
+			if(multislashRoutine != null)
+				StopCoroutine(multislashRoutine);
+			SetImpair(false);
+			target_toMultislash = null;
+		}
 		multiexecuting = false;
 		enemy_.SetNextState("Idle");
 		executedMove = false;
