@@ -418,6 +418,7 @@ public class OptionScreen : ScreenBase
 	private void SaveSystemData(int id)
 	{
 		SaveDataProfile profile = GameSaveManager.GetInstance().GetProfile(id);
+		if(profile == null) return;
 
 		profile.system.sfxVol = scrollbars[0].Value;
 		profile.system.musicVol = scrollbars[1].Value;
