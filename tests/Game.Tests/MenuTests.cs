@@ -78,7 +78,10 @@ print UI.ScreenManager.screenStack");
 	[Fact]
 	public void M3_ProfileCreatedWithNameChecksSelectedAndDeleted()
 	{
-		string output = Host.RunHere(ToProfiles + @"key press Return
+		string output = Host.RunHere(ToProfiles + @"key press Delete
+run 5
+print UI.ScreenManager.mbExist
+key press Return
 run 5
 key press A
 run 2
@@ -133,6 +136,8 @@ run 2
 key press Return
 run 5
 print UI.ScreenManager.screenStack");
+		// Delete on the Create row (no profile) asks nothing
+		Assert.Contains("UI.ScreenManager.mbExist = false\n", output);
 		Assert.Contains("toggleBtns[1].descriptionTextMesh.text = al", output);
 		Assert.Contains("Profile al already exist!", output);
 		Assert.Contains("Invalid character: -", output);

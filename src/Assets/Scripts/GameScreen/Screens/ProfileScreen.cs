@@ -287,7 +287,8 @@ public class ProfileScreen : ScreenBase
                             HandleSelected(-2);
                             break;
                         case ActorInputEnum.Input_Delete:
-                            StartCoroutine(DeleteProfile(currentSelectedId - 1));
+                            if(currentSelectedId > 0)
+                                StartCoroutine(DeleteProfile(currentSelectedId - 1));
                             break;
                         case ActorInputEnum.Input_Accept:
                             if(isAcceptKeypressed)
