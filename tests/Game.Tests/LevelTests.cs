@@ -272,6 +272,13 @@ print Door");
 		Assert.Contains("currentLabel = Lost_Balance\nCrumble/Slab.Rigidbody.useGravity = true\nEdge.BoxCollider.enabled = false\n", output);
 		Assert.Contains("Trap.BoxCollider.enabled = true\nLift.Transform.position = 92.206,2.206,0\nRider.Transform.position = 92.206,5.206,0\nLift/Wheel.Transform.eulerAngles = 0,0,324\n", output);
 		Assert.EndsWith("no object in Door\n", output);
+		// a lift of constant height arrives at its waypoint and turns back
+		string flat = Host.Run(@"load session.txt
+load platforms.txt
+set Lift.MovingPlatformSetting.isPlatformHeightConstant true
+run 600
+print Lift.Transform.position");
+		Assert.Contains("Lift.Transform.position = 91.24,0,0", flat);
 	}
 
 	[Fact]

@@ -98,8 +98,8 @@ public class MovingPlatformSetting : MonoBehaviour
                         ProcessWaypointDone();
                     } else {
                         if ( isPlatformHeightConstant ) {
-                            Vector2 direction = pd.XZtoV2(waypointCurrent.transform.position - transform.position).normalized;
-                            transform.position += pd.XZtoV3(direction)*speed * Time.deltaTime;
+                            Vector2 direction = pd.XZtoV2(waypointCurrent.transform.position - transform.position);
+                            transform.position += pd.XZtoV3(Vector2.ClampMagnitude(direction, speed * Time.deltaTime));
                         } else {
                             transform.position = Vector3.MoveTowards( transform.position, waypointCurrent.transform.position, speed * Time.fixedDeltaTime );
                         }
