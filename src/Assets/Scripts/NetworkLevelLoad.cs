@@ -293,6 +293,11 @@ public class NetworkLevelLoad : MonoBehaviour
 		GetComponent<NetworkView>().RPC("AddPlayerToList", RPCMode.Server, Network.player);
     }
 	
+	void OnPlayerDisconnected(NetworkPlayer player)
+	{
+		RemovePlayerToList(player);
+	}
+
 	void OnDisconnectedFromServer()
 	{
 		Debug.Log("NetworkLevelLoad: Disconnected from server!");
@@ -300,6 +305,7 @@ public class NetworkLevelLoad : MonoBehaviour
 		if(IsInvoking("Waiting")) CancelInvoke("Waiting");
 		
 		GetComponent<NetworkView>().RPC("RemovePlayerToList", RPCMode.Server, Network.player);		
+		listOfPlayer.Clear();
 		bool isServer = false;
 		isServer = Network.isServer;
 		if(isServer && PlayerManager.GetInstance() != null)
@@ -326,7 +332,6 @@ public class NetworkLevelLoad : MonoBehaviour
 		}
 		else
 		{
-			listOfPlayer.Clear();
 			listOfLevelReady.Clear();
 
 		}
