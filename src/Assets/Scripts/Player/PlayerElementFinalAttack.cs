@@ -446,7 +446,7 @@ public class PlayerElementFinalAttack : MeleeAttackExtend
 			if(PlayEffect(swf, skillMainEffect, skillAudioMain, meleePos))
 			{
 				if(Network.peerType != NetworkPeerType.Disconnected)
-					GetComponent<NetworkView>().RPC("ProcessElementalClient", RPCMode.Others, false, effectKeyword, skillMainEffect, (int)ElementType.Fire, true, meleePos, 0 );
+					GetComponent<NetworkView>().RPC("ProcessElementalClient", RPCMode.Others, true, effectKeyword, skillMainEffect, (int)ElementType.Fire, true, meleePos, 0 );
 			}
 			else
 			{
@@ -460,7 +460,7 @@ public class PlayerElementFinalAttack : MeleeAttackExtend
 		else
 		{
 			if(Network.peerType != NetworkPeerType.Disconnected)
-				GetComponent<NetworkView>().RPC("ProcessElementalClient", RPCMode.Others, false, effectKeyword, skillStartEffect, (int)ElementType.Fire, true, meleePos, 0 );
+				GetComponent<NetworkView>().RPC("ProcessElementalClient", RPCMode.Others, true, effectKeyword, skillStartEffect, (int)ElementType.Fire, true, meleePos, 0 );
 		}
 		
 		UpdateColliderSize(fireCollider);
@@ -534,7 +534,7 @@ public class PlayerElementFinalAttack : MeleeAttackExtend
 			currentEffectPlaying[currentColliderTransformIndex] = earthEffect[i+1];
 			
 			if(Network.peerType != NetworkPeerType.Disconnected)
-				GetComponent<NetworkView>().RPC("ProcessElementalClient", RPCMode.Others, true, effectKeyword, currentEffectPlaying[0], (int)ElementType.Earth, i );
+				GetComponent<NetworkView>().RPC("ProcessElementalClient", RPCMode.Others, true, effectKeyword, currentEffectPlaying[0], (int)ElementType.Earth, true, meleePos, i );
 	
 			if(!PlayEffect(swf, skillStartEffect, skillAudioMain, meleePos))
 			{
@@ -565,7 +565,8 @@ public class PlayerElementFinalAttack : MeleeAttackExtend
 			
 		}
 		
-		currentColliderTransform[currentColliderTransformIndex] = null;
+		if(currentColliderTransformIndex < currentColliderTransform.Length)
+			currentColliderTransform[currentColliderTransformIndex] = null;
 		
 		isExecuting = false;
 	}
@@ -640,7 +641,7 @@ public class PlayerElementFinalAttack : MeleeAttackExtend
 			if(PlayEffect(swf, skillMainEffect, skillAudioMain, meleePos))
 			{
 				if(Network.peerType != NetworkPeerType.Disconnected)
-					GetComponent<NetworkView>().RPC("ProcessElementalClient", RPCMode.Others, false, effectKeyword, skillMainEffect, (int)ElementType.Blackhole, true, meleePos, 0 );
+					GetComponent<NetworkView>().RPC("ProcessElementalClient", RPCMode.Others, true, effectKeyword, skillMainEffect, (int)ElementType.Blackhole, true, meleePos, 0 );
 			}
 			else
 			{
@@ -650,7 +651,7 @@ public class PlayerElementFinalAttack : MeleeAttackExtend
 		else
 		{
 			if(Network.peerType != NetworkPeerType.Disconnected)
-				GetComponent<NetworkView>().RPC("ProcessElementalClient", RPCMode.Others, false, effectKeyword, skillStartEffect, (int)ElementType.Blackhole, true, meleePos, 0 );
+				GetComponent<NetworkView>().RPC("ProcessElementalClient", RPCMode.Others, true, effectKeyword, skillStartEffect, (int)ElementType.Blackhole, true, meleePos, 0 );
 		}
 		
 		while(currentEffectPlaying[0] != string.Empty)
