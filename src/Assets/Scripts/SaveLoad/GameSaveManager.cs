@@ -200,7 +200,7 @@ public class GameSaveManager : MonoBehaviour
 			return;
 		}
 
-		if (profileList [id].profileName == string.Empty) {
+		if (profileList [id] == null || profileList [id].profileName == string.Empty) {
 			return;
 		}
 
@@ -311,7 +311,9 @@ public class GameSaveManager : MonoBehaviour
 
 			for (int i = 0; i < 3; i++) { 
 				if (profileList [i] != null && profileList [i].profileName == profileNames [id]) { // if id matches the one in the already established profilelist from another index
-					AssignProfile (profileListID, profileList [i]);  //matching profile found;
+					if (profileListID >= 0 && profileListID < 3) { //player 1 to 3
+						AssignProfile (profileListID, profileList [i]);  //matching profile found;
+					}
 					return profileList [i];
 				}
 			}
