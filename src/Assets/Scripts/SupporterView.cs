@@ -513,9 +513,12 @@ public class SupporterView : MonoBehaviour {
     }
 
     void Shoot() {
-        sparkEff.transform.position = target.position;
-        sparkEff.gameObject.SetActive(true);
-        sparkEff.gotoAndStop("EFX_SniperHit", false);
+        if (sparkEff)
+        {
+            sparkEff.transform.position = target.position;
+            sparkEff.gameObject.SetActive(true);
+            sparkEff.gotoAndStop("EFX_SniperHit", false);
+        }
         Invoke("DeactiveSpark", sparkEffectDuration);
     }
 
@@ -529,7 +532,10 @@ public class SupporterView : MonoBehaviour {
     }
 
     void DeactiveSpark() {
-        sparkEff.gameObject.SetActive(false);
+        if (sparkEff)
+        {
+            sparkEff.gameObject.SetActive(false);
+        }
         hasShoot = false;
         
         if (shotCount >= maxShots) 
