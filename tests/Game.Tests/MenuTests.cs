@@ -286,6 +286,19 @@ print Network.PlayerManager.playerDataList");
 		Assert.Contains("screenStack = [CharacterSelectScreen; StageSelectScreen]", output);
 		Assert.Contains("{controlType=Control_Keyboard playerID=0 charID=2 joystickID=-1 networkPlayer=0 playerObject=null profileName=ffseven isOccupied=true", output);
 		Assert.Contains("{controlType=Control_Joystick playerID=1 charID=0 joystickID=1 networkPlayer=0 playerObject=null profileName=ffseven isOccupied=true", output);
+		// a keyboard joins (Shift+1) a game a pad started
+		string join = Host.Run(@"load menu.txt
+run 5
+button 1 BUTTON_O down
+run 1
+button 1 BUTTON_O up
+wait 2
+key down LeftShift
+key press Alpha1
+key up LeftShift
+run 2
+print Network.PlayerManager.playerDataList[1]");
+		Assert.Contains("{controlType=Control_Keyboard playerID=1 charID=-1 joystickID=-1 networkPlayer=0 playerObject=null profileName= isOccupied=true", join);
 	}
 
 	[Fact]

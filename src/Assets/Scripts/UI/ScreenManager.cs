@@ -38,6 +38,7 @@ public class ScreenManager : MonoBehaviour
     ActorInputEnum[] previousAxisV = new ActorInputEnum[3];
 
     bool[] repeatControl = new bool[3];
+    int[] repeatSerial = new int[3];
 
     public static ScreenManager GetInstance()
     {
@@ -299,7 +300,7 @@ public class ScreenManager : MonoBehaviour
             {
                 if (checkForNewPlayer)
                 {
-                    if (!keypressed && inputID == 8388608)
+                    if (keypressed && inputID == 8388608)
                     {
                         // Route to screen to setup values for new player
                         int slot = PlayerManager.GetInstance().GetNextAvailableSlot();
@@ -545,6 +546,7 @@ public class ScreenManager : MonoBehaviour
             inputID == ActorInputEnum.Input_Down)
         {
             repeatControl[playerID] = false;
+            ++repeatSerial[playerID];
 
             if (keypressed)
                 StartCoroutine(RepeatDirectionInput(playerID, device, joystickID, inputID));
@@ -556,8 +558,9 @@ public class ScreenManager : MonoBehaviour
     IEnumerator RepeatDirectionInput(int playerID, ControlType device, int joystickID, ActorInputEnum inputID)
     {
         int repeatCount = 0;
+        int serial = repeatSerial[playerID];
         repeatControl[playerID] = true;
-        while (repeatControl[playerID])
+        while (repeatControl[playerID] && serial == repeatSerial[playerID])
         {
             // Determine buffer time
             float bufferTime = 0.1f;
@@ -572,7 +575,7 @@ public class ScreenManager : MonoBehaviour
             while (endTime > Time.realtimeSinceStartup)
             {
                 yield return new WaitForEndOfFrame();
-                if (!repeatControl[playerID])
+                if (!repeatControl[playerID] || serial != repeatSerial[playerID])
                     yield break;
             }
 
