@@ -205,6 +205,7 @@ public class Weapon : MonoBehaviour
 	private IEnumerator Throw()
 	{
         owner.RemoveWeapon();
+        owner.swfAnimation.RemoveOnLabelEndListener(OnOwnerAnimationEnd);
         owner.SetNextState("Throw");
 
         yield return new WaitForSeconds(0.2f);
