@@ -85,7 +85,7 @@ public class CameraPathTrigger : CameraTrigger
 		hermitCurvePt[0] = cameraTr.position;
 		hermitCurvePt[1] = cameraTr.position;
 		hermitCurvePt[2] = translatedNodes[0];
-		hermitCurvePt[3] = translatedNodes[1];
+		hermitCurvePt[3] = translatedNodes[Mathf.Min(1, translatedNodes.Length - 1)];
 		currentNodeID = 0;
 
 		// start process path
