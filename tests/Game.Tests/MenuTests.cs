@@ -251,10 +251,8 @@ print Network.AudioSource.volume");
 		Assert.EndsWith("screenStack = [MainMenuScreen]\nNetwork.AudioSource.volume = 1\n", output);
 	}
 
-	[Fact]
-	public void M9_CharacterSelectTwoPlayersThenStageSelect()
-	{
-		string output = Host.Run(@"load menu.txt
+	// The keyboard starts the game (player 0) and OUYA pad 1 joins it (player 1) on the character select.
+	const string PadJoins = @"load menu.txt
 run 5
 key press Return
 wait 2
@@ -262,7 +260,12 @@ button 1 BUTTON_O down
 run 1
 button 1 BUTTON_O up
 wait 1
-key press Right
+";
+
+	[Fact]
+	public void M9_CharacterSelectTwoPlayersThenStageSelect()
+	{
+		string output = Host.Run(PadJoins + @"key press Right
 run 2
 key press Right
 run 2
@@ -299,6 +302,14 @@ key up LeftShift
 run 2
 print Network.PlayerManager.playerDataList[1]");
 		Assert.Contains("{controlType=Control_Keyboard playerID=1 charID=-1 joystickID=-1 networkPlayer=0 playerObject=null profileName= isOccupied=true", join);
+		// a pad that joined leaves again on Cancel
+		string leave = Host.Run(PadJoins + @"button 1 BUTTON_A down
+run 1
+button 1 BUTTON_A up
+run 2
+print Network.PlayerManager.playerDataList[1]");
+		Assert.DoesNotContain("Exception", leave);
+		Assert.Contains("playerDataList[1] = {controlType=Control_None playerID=-1", leave);
 	}
 
 	[Fact]

@@ -79,7 +79,8 @@ public class CharacterSelectScreen : ScreenBase
 			if(playerData[i].networkPlayer == nwPlayer)
 			{
 				unoccupyID = playerData[i].playerID;
-				GetComponent<NetworkView>().RPC("UpdateScreen", RPCMode.All, unoccupyID, false);
+				if(i < PlayerCount)
+					GetComponent<NetworkView>().RPC("UpdateScreen", RPCMode.All, unoccupyID, false);
 				
 				PlayerManager.GetInstance().ResetPlayerData(i);
 				
@@ -88,7 +89,8 @@ public class CharacterSelectScreen : ScreenBase
 					activaterID = -1;
 					DisableUIMouse( true );
 				}
-				HandleBackSelect(i);
+				if(i < PlayerCount)
+					HandleBackSelect(i);
 			}
 		}
 		
@@ -612,8 +614,8 @@ public class CharacterSelectScreen : ScreenBase
 				selectionMode[playerID] = 0;
 				if(playerSelectedChar[playerID] > -1)
 				{
-					playerSelectedChar[playerID] = -1;
 					NetworkSetAssignCharacter(playerID, false);
+					playerSelectedChar[playerID] = -1;
 				}			
 			}
 		}
@@ -622,7 +624,7 @@ public class CharacterSelectScreen : ScreenBase
 	private IEnumerator CheckAllPlayersHaveSelected()
 	{
 		PlayerData[] playerDatas = PlayerManager.GetInstance().GetAllPlayerData();
-		for(int i = 0;i < 3;++i)
+		for(int i = 0;i < PlayerCount;++i)
 		{
 			if(playerDatas[i].isOccupied && selectionMode[i] != 2)
 				yield break;
