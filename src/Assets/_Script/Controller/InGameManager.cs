@@ -435,8 +435,8 @@ public class InGameManager : MonoBehaviour
 			{
 				toWait = true;
 				supportCam.SetEventControl(true);
-				supportCam.SetPosition(mainPos + new Vector3(0f, 30f, 0f), true);
-				supportCam.ResetStartCamWayPoint(mainCam.GetCurrentPosition());
+				supportCam.SetPosition(supportPos + new Vector3(0f, 30f, 0f), true);
+				supportCam.ResetStartCamWayPoint(supportCam.GetCurrentPosition());
 			}
 
 			if(toWait)
@@ -609,7 +609,7 @@ public class InGameManager : MonoBehaviour
 		datas[index].profileName = profileName;
 		datas[index].networkPlayer = nwplayer;
 
-		if(playerID > 0)
+		if(playerID >= 0)
 		{
 			playerHUDs[index].AssignPlayerToHUD(playerManager.GetPlayerData(playerID), 2);
 			comboHUDs[index].AssignComboToHUD(playerManager.GetPlayerData(playerID), 2);
