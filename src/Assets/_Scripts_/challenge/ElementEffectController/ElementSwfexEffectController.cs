@@ -205,9 +205,10 @@ public class ElementSwfexEffectController : ElementEffectControllerBase
       swf.transform.parent = target.transform;
     } else {
       swf.transform.parent = null;
-      scale = target.localScale;
-      Transform parent = target.transform;
-      while(parent.parent!=null){
+      Transform parent = target;
+      if (parent != null)
+        scale = parent.localScale;
+      while(parent != null && parent.parent!=null){
         parent = parent.parent;
         scale.x *= parent.localScale.x;
         scale.y *= parent.localScale.y;
@@ -373,7 +374,7 @@ public class ElementSwfexEffectController : ElementEffectControllerBase
         keyword = effectKeywordBlackhole;
         break;
     }
-    if (keyword != string.Empty) {
+    if (!string.IsNullOrEmpty(keyword)) {
       SwfexPlayer swf = PoolManager.RetrievePrefab(keyword).GetComponent<SwfexPlayer>();
       return swf.getAnimationDuration(label);
     } else {
