@@ -743,6 +743,9 @@ public class PlayerInputManager : MonoBehaviour {
                 if (keyCombine == OuyaSDK.KeyEnum.NONE)
                 {
                     keyCombine = OuyaSDK.KeyEnum.BUTTON_L3;
+					
+					object[] param = new object[]{ NumberOfSecsToWaitForTestKey, player.playerID, (int)joyID, ActorInputEnum.Input_Test2, btnPressed };
+					StartCoroutine("DelayProcessButton", param);
                 }
                 else if (keyCombine == OuyaSDK.KeyEnum.BUTTON_R3)
                 {

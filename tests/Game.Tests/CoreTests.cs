@@ -173,10 +173,22 @@ run 30
 axis 1 LX 0
 run 2
 print Dusty(Clone)Local0
+button 1 BUTTON_L3 down
+run 1
+button 1 BUTTON_L3 up
+wait 1
+button 1 BUTTON_Y down
+run 10
+print Dusty(Clone)Local0.Player.actorInputState
+button 1 BUTTON_Y up
+run 10
 button 1 BUTTON_O down
 run 3
 print Dusty(Clone)Local0.Player.currentState");
 		Assert.Contains("{controlType=Control_Joystick playerID=0 charID=0 joystickID=1", ouya);
+		// a click of the left stick alone leaves the pad's attack (Y, Input_Attack1) reaching the player
+		uint state = uint.Parse(System.Text.RegularExpressions.Regex.Match(ouya, @"actorInputState = (\d+)").Groups[1].Value);
+		Assert.NotEqual(0u, state & (uint)ActorInputEnum.Input_Attack1);
 		Assert.Contains("Dusty(Clone)Local0: active=true pos=3.6", ouya);
 		Assert.EndsWith("currentState = Jump\n", ouya);
 	}
