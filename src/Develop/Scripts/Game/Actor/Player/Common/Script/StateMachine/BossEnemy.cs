@@ -108,10 +108,10 @@ public class BossEnemy<TComponent> : Enemy where TComponent : class
 
         for(int i = 0; i < numberofPhases; i++)
         {
-            string[] phaseAttack = PhaseAttackPattern[i].Split(sep);
-            string[] intervaltime = IntervalTime[i].Split(sep);
-            string[] vrange = Range[i].Split(sep);
-            int length = phaseAttack.Length;
+            string[] phaseAttack = PhaseAttackPattern[i].Split(sep, System.StringSplitOptions.RemoveEmptyEntries);
+            string[] intervaltime = IntervalTime[i].Split(sep, System.StringSplitOptions.RemoveEmptyEntries);
+            string[] vrange = Range[i].Split(sep, System.StringSplitOptions.RemoveEmptyEntries);
+            int length = Mathf.Min(phaseAttack.Length, intervaltime.Length, vrange.Length);
 
             attackPattern_[i] = new uint[length];
             timeInterval_[i] = new float[length];
