@@ -101,7 +101,7 @@ class LaserProjectile : ProjectileLite {
 		if( !Network.isServer ) return;
 		foreach( string st in this.attackableTypes ){
 			if( obj.CompareTag( st ) ){
-				if( this.attackedList.Count == 0 || !this.attackedList.Contains( obj.transform ) ){
+				if( ( this.attackedList.Count == 0 || !this.attackedList.Contains( obj.transform ) ) && ( this.hitOnce || this.DamageDT > this.DamageInterval ) ){
 					this.DamageDT = 0;
 					if( this.hitOnce ){
 						this.attackedList.Add( obj.transform );
