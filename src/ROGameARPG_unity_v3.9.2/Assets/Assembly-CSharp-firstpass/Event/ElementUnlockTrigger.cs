@@ -22,10 +22,16 @@ public class ElementUnlockTrigger : EventInterface
 
 	void Awake()
 	{
-		sparkle.Stop();
-		logo.Stop();
-		sparkle.gameObject.SetActive(false);
-		logo.gameObject.SetActive(false);
+		if(sparkle != null)
+		{
+			sparkle.Stop();
+			sparkle.gameObject.SetActive(false);
+		}
+		if(logo != null)
+		{
+			logo.Stop();
+			logo.gameObject.SetActive(false);
+		}
 		noticeImage.transform.position = Vector3.zero;
 		noticeImage.gameObject.SetActive(false);
 	}
@@ -106,6 +112,7 @@ public class ElementUnlockTrigger : EventInterface
 		{
 			Debug.Log("Should call RPC function");			
 			GetComponent<NetworkView>().RPC("NetworkDisplayUnlockEffect", RPCMode.All, sparkleLabel, logoLabel);		
+			yield return new WaitForSeconds(sparkle.getAnimationTotalDuration(sparkleLabel) + logo.getAnimationTotalDuration(logoLabel) + players[0].GetAnimation().movieClip.getAnimationTotalDuration("SuperCombo_Combine"));
 		}
 		else
 		{
