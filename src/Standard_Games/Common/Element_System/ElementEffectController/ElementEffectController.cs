@@ -203,14 +203,17 @@ public class ElementEffectController : ElementEffectControllerBase
         else
         {
             swfPool[poolIndex].transform.parent = null;
-            scale = target.localScale;
-            Transform parent = target.transform;
-            while (parent.parent != null)
+            if (target != null)
             {
-                parent = parent.parent;
-                scale.x *= parent.localScale.x;
-                scale.y *= parent.localScale.y;
-                scale.z *= parent.localScale.z;
+                scale = target.localScale;
+                Transform parent = target.transform;
+                while (parent.parent != null)
+                {
+                    parent = parent.parent;
+                    scale.x *= parent.localScale.x;
+                    scale.y *= parent.localScale.y;
+                    scale.z *= parent.localScale.z;
+                }
             }
         }
 
