@@ -32,7 +32,7 @@ public class LobbyScreen : ScreenBase
         int index = 0;
         foreach (HostData hostsData in hostDataArray)
         {
-            if (!hostsData.useNat)
+            if (!hostsData.useNat && index < this.hostDataList.Length)
             {
                 descriptionTextMesh = (this.tk2dBtnList[index] as tk2dUIToggleControl).descriptionTextMesh;
                 this.hostDataList[index] = hostsData;
