@@ -219,6 +219,10 @@ public class SwfexTextureCluster{
 		atlas.textureAtlas=new Texture2D(maxTextureSize,maxTextureSize);
 		atlas.textureAtlas.name=textureList[0].url+".atlas";
 		atlas.uvArray=atlas.textureAtlas.PackTextures(textureArray,padding,maxTextureSize);
+		atlas.urlArray=new string[textureList.Count];
+		for(int i=0;i<textureList.Count;i++){
+			atlas.urlArray[i]=textureList[i].url;
+		}
 		atlas.textureAtlas.Apply();
 		atlasList.Add(atlas);
 		System.IO.FileStream fos = new System.IO.FileStream(Application.dataPath + ("/../"+ atlas.textureAtlas.name + ".png"), System.IO.FileMode.Create);
@@ -279,6 +283,7 @@ public class SwfexVertexBlock{
 		
 		vertex.vertex=new Vector3[vertexLength];
 		vertex.index=new int[indexLength];
+		vertex.indexOffset=-1;
 
 		Vector3 v3;
 		v3.z=0;
