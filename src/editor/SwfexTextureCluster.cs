@@ -44,13 +44,14 @@ public class SortByTextureArea : IComparer<SubTexture>
 			return -1;
 		}
 		else if (y.texture == null)
-			return 0;
+			return 1;
 
 		float x1 = x.texture.height * x.texture.width;
 		float y1 = y.texture.height * y.texture.width;
 
 		// Compare the areas values
 		if (x1 > y1) { return -1; }
+		if (x1 < y1) { return 1; }
 		return 0;
 	}
 }
