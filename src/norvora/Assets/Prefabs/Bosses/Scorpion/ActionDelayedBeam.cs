@@ -147,7 +147,7 @@ public class ActionDelayedBeam : Action
 		dir.z = 0;
 		dir.x = -0.5f;
 		dir.y = -0.5f;
-		GunPosition[0] = TailPosition[0];
+		GunPosition[0].transform.position = TailPosition[0].transform.position;
 		for(int i = 0;i < 1;i++){
 			proj.Add((GameObject)Network.Instantiate(projectile,GunPosition[i].transform.position,transform.rotation,0));
 			LaserProjectile projbeam = proj[i].GetComponent<LaserProjectile>();
