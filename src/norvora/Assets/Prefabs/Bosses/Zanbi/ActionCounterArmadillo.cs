@@ -122,7 +122,8 @@ class ActionCounterArmadillo : Action
 			Checkbox.enabled = false;
 			enemy_.OnMove (0, 0);
 			enemy_.SetVelocityMove(Vector3.zero);
-			enemy_.audioList.StopSFX(AUDIO_ENUM.AUDIO_CHARGELOOP);
+			if(enemy_.audioList)
+				enemy_.audioList.StopSFX(AUDIO_ENUM.AUDIO_CHARGELOOP);
 			enemy_.meleeBox[0].AttackDatablockSetup(melee);
 		}
 	}//fn
@@ -138,7 +139,8 @@ class ActionCounterArmadillo : Action
 			Checkbox.enabled = false;
 			chargeState = ActionCharge.ChargeStateEnum.ChargeHit;//cancel charge state action	
 			enemy_.OnMove (0, 0);
-			enemy_.audioList.StopSFX(AUDIO_ENUM.AUDIO_CHARGELOOP);
+			if(enemy_.audioList)
+				enemy_.audioList.StopSFX(AUDIO_ENUM.AUDIO_CHARGELOOP);
 			enemy_.meleeBox[0].AttackDatablockSetup(melee);
 			enemy_.SetVelocityMove(Vector3.zero);
 		}
