@@ -46,7 +46,7 @@ public abstract class Supporter : MonoBehaviour
             maskpos = new float[2];
             offsetpos = new float[2];
             maskpos[0] = bgmask[0].transform.localPosition.y;
-            maskpos[1] = bgmask[1].transform.localPosition.y;
+            if(bgmask.Length>1) maskpos[1] = bgmask[1].transform.localPosition.y;
             offsetpos[0] = maskpos[0];
             offsetpos[0] = 1.7f;
             offsetpos[1] = maskpos[1];
@@ -54,9 +54,11 @@ public abstract class Supporter : MonoBehaviour
             Vector3 pos = bgmask[0].transform.position;
             pos.y = offsetpos[0];
             bgmask[0].transform.position = pos;
-            pos = bgmask[1].transform.position;
-            pos.y = offsetpos[1];
-            bgmask[1].transform.position = pos;
+            if(bgmask.Length>1){
+                pos = bgmask[1].transform.position;
+                pos.y = offsetpos[1];
+                bgmask[1].transform.position = pos;
+            }
         }
         Vector3 svpos = screenPos;
         svpos.z = 1f;
@@ -231,7 +233,7 @@ public abstract class Supporter : MonoBehaviour
     {
         float time = 0;
         Color terraincolor = terrain.material.color;
-        Color maskcolor = bgmask[0].material.color;
+        Color maskcolor = bgmask.Length>0 ? bgmask[0].material.color : Color.white;
         while(time < duration)
         {
             yield return new WaitForEndOfFrame();
