@@ -68,7 +68,8 @@ public class SwfEffectAnimation : MonoBehaviour
 
 		if (poolKeyword != string.Empty && PoolManager.Store(poolKeyword, gameObject))
 		{
-			gameObject.GetComponent<SwfexPlayer>().colorTransform = Color.white;
+			SwfexPlayer player = gameObject.GetComponent<SwfexPlayer>();
+			if (player != null) { player.colorTransform = Color.white; }
 			OnLabelEndEvent = null; // Since it's deleted from delegate, it's safe to just "null" it in this context.
 		}
 		else
