@@ -277,6 +277,10 @@ public class UpgradeScreen : ScreenBase {
 	}
 	
 	void FillUpSkillStart(tk2dUIItem item) {		
+		if (fillingItem == item) {
+			fillingItem = null;
+			return;
+		}
 		fillingItem = item;
 		OnUIButtonRelease(item);
 		StartCoroutine(FillUpSkillProcess());			
