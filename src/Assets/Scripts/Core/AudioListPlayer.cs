@@ -25,7 +25,7 @@ public class AudioListPlayer : MonoBehaviour
 	private Dictionary<int, List<AudioSource>> playing = new Dictionary<int, List<AudioSource>>();
 	private Dictionary<int, int> stopCount = new Dictionary<int, int>();
 
-	private int StopCount(int id)
+	protected int StopCount(int id)
 	{
 		int n;
 		stopCount.TryGetValue(id, out n);

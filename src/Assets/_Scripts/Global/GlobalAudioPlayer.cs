@@ -77,8 +77,9 @@ class GlobalAudioPlayer : AudioListPlayer {
 	protected IEnumerator PlayGlobalRepeatingAudio( int audioEnum, Camera camera)
 	{
 		audioList [audioEnum].stopLooping = false;
+		int stops = StopCount(audioEnum);
 		
-		while(!audioList[audioEnum].stopLooping)
+		while(!audioList[audioEnum].stopLooping && StopCount(audioEnum) == stops)
 		{
 			
 			if(camera)
