@@ -174,9 +174,12 @@ public class SupportSniper : Supporter
     [RPC]
     private void Shoot()
     {
-        sparkEff.transform.position = recoilposition;
-        this.sparkEff.gameObject.SetActive(true);
-        this.sparkEff.gotoAndStop("EFX_SniperHit", false);
+        if (sparkEff)
+        {
+            sparkEff.transform.position = recoilposition;
+            this.sparkEff.gameObject.SetActive(true);
+            this.sparkEff.gotoAndStop("EFX_SniperHit", false);
+        }
         PlayAnimation("Shoot", 0, false);
         if (this.skilltype == SupportSniper.SniperSkillType.MACHINEGUN)
         {
