@@ -44,7 +44,8 @@ class ActionBullCharge : ActionCharge
 		if (myhovertimer >= MaxHoverTime) {
 			Checkbox.enabled = false;
 			chargeState = ActionCharge.ChargeStateEnum.ChargeHit;
-			enemy_.audioList.StopSFX (AUDIO_ENUM.AUDIO_CHARGELOOP);
+			if (enemy_.audioList)
+				enemy_.audioList.StopSFX (AUDIO_ENUM.AUDIO_CHARGELOOP);
 			enemy_.meleeBox [0].AttackDatablockSetup (melee);
 		}
 		Vector3 dist = EndPosition - enemy_.transform.position;
@@ -55,7 +56,8 @@ class ActionBullCharge : ActionCharge
 						
 			enemy_.OnMove (0, 0);
 			chargeState = ActionCharge.ChargeStateEnum.ChargeHit;
-			enemy_.audioList.StopSFX (AUDIO_ENUM.AUDIO_CHARGELOOP);
+			if (enemy_.audioList)
+				enemy_.audioList.StopSFX (AUDIO_ENUM.AUDIO_CHARGELOOP);
 
 			enemy_.meleeBox [0].AttackDatablockSetup (melee);
 			enemy_.SetVelocityMove (Vector3.zero);

@@ -136,7 +136,8 @@ class ActionCharge : Action
 		}
 		
 		
-		enemy_.audioList.PlaySFX (AUDIO_ENUM.AUDIO_CHARGEREADY);
+		if (enemy_.audioList)
+			enemy_.audioList.PlaySFX (AUDIO_ENUM.AUDIO_CHARGEREADY);
 		enemy_.PlayAnimation ("ChargeReady", false, true, true, false, 0.0f, 0.0f);
 		
 		return true;
@@ -163,7 +164,8 @@ class ActionCharge : Action
 		}
 		chargeState = ChargeStateEnum.ChargeHit;		
 		Checkbox.enabled = false;
-		enemy_.audioList.StopSFX (AUDIO_ENUM.AUDIO_CHARGELOOP);
+		if (enemy_.audioList)
+			enemy_.audioList.StopSFX (AUDIO_ENUM.AUDIO_CHARGELOOP);
 		enemy_.meleeBox [0].AttackDatablockSetup (melee);
 		enemy_.OnMove (0, 0);
 		enemy_.SetVelocityMove (Vector3.zero);
@@ -175,7 +177,8 @@ class ActionCharge : Action
 		if (myhovertimer >= MaxHoverTime) {
 			Checkbox.enabled = false;
 			chargeState = ChargeStateEnum.ChargeHit;
-			enemy_.audioList.StopSFX (AUDIO_ENUM.AUDIO_CHARGELOOP);
+			if (enemy_.audioList)
+				enemy_.audioList.StopSFX (AUDIO_ENUM.AUDIO_CHARGELOOP);
 			enemy_.meleeBox [0].AttackDatablockSetup (melee);
 		}
 			
@@ -189,7 +192,8 @@ class ActionCharge : Action
 		if (enemy_.hitEdge || distance < stopDistance || (dist.x < 0 && !moveLeft) || (dist.x >= 0 && moveLeft)) {
 			Checkbox.enabled = false;
 			chargeState = ChargeStateEnum.ChargeHit;
-			enemy_.audioList.StopSFX (AUDIO_ENUM.AUDIO_CHARGELOOP);
+			if (enemy_.audioList)
+				enemy_.audioList.StopSFX (AUDIO_ENUM.AUDIO_CHARGELOOP);
 			enemy_.meleeBox [0].AttackDatablockSetup (melee);
 		}
 	}
