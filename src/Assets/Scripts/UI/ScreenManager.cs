@@ -300,7 +300,7 @@ public class ScreenManager : MonoBehaviour
             {
                 if (checkForNewPlayer)
                 {
-                    if (keypressed && inputID == 8388608)
+                    if (keypressed && inputID == (int)ActorInputEnum.CHAR_Support)
                     {
                         // Route to screen to setup values for new player
                         int slot = PlayerManager.GetInstance().GetNextAvailableSlot();
@@ -472,8 +472,8 @@ public class ScreenManager : MonoBehaviour
             {
                 if (checkForNewPlayer)
                 {
-                    if ((btnPressed && inputID == 2097152) ||// O
-                        (btnPressed && inputID == 8388608))  // Y
+                    if ((btnPressed && inputID == (int)ActorInputEnum.Input_Accept) ||// O
+                        (btnPressed && inputID == (int)ActorInputEnum.CHAR_Support))  // Y
                     {
                         // Route to screen to setup values for new player
                         int slot = PlayerManager.GetInstance().GetNextAvailableSlot();
