@@ -78,7 +78,10 @@ print UI.ScreenManager.screenStack");
 	[Fact]
 	public void M3_ProfileCreatedWithNameChecksSelectedAndDeleted()
 	{
-		string output = Host.RunHere(ToProfiles + @"key press Return
+		string output = Host.RunHere(ToProfiles + @"key press Delete
+run 5
+print UI.ScreenManager.mbExist
+key press Return
 run 5
 key press A
 run 2
@@ -133,6 +136,8 @@ run 2
 key press Return
 run 5
 print UI.ScreenManager.screenStack");
+		// Delete on the Create row (no profile) asks nothing
+		Assert.Contains("UI.ScreenManager.mbExist = false\n", output);
 		Assert.Contains("toggleBtns[1].descriptionTextMesh.text = al", output);
 		Assert.Contains("Profile al already exist!", output);
 		Assert.Contains("Invalid character: -", output);
@@ -246,10 +251,8 @@ print Network.AudioSource.volume");
 		Assert.EndsWith("screenStack = [MainMenuScreen]\nNetwork.AudioSource.volume = 1\n", output);
 	}
 
-	[Fact]
-	public void M9_CharacterSelectTwoPlayersThenStageSelect()
-	{
-		string output = Host.Run(@"load menu.txt
+	// The keyboard starts the game (player 0) and OUYA pad 1 joins it (player 1) on the character select.
+	const string PadJoins = @"load menu.txt
 run 5
 key press Return
 wait 2
@@ -257,7 +260,12 @@ button 1 BUTTON_O down
 run 1
 button 1 BUTTON_O up
 wait 1
-key press Right
+";
+
+	[Fact]
+	public void M9_CharacterSelectTwoPlayersThenStageSelect()
+	{
+		string output = Host.Run(PadJoins + @"key press Right
 run 2
 key press Right
 run 2
@@ -281,6 +289,27 @@ print Network.PlayerManager.playerDataList");
 		Assert.Contains("screenStack = [CharacterSelectScreen; StageSelectScreen]", output);
 		Assert.Contains("{controlType=Control_Keyboard playerID=0 charID=2 joystickID=-1 networkPlayer=0 playerObject=null profileName=ffseven isOccupied=true", output);
 		Assert.Contains("{controlType=Control_Joystick playerID=1 charID=0 joystickID=1 networkPlayer=0 playerObject=null profileName=ffseven isOccupied=true", output);
+		// a keyboard joins (Shift+1) a game a pad started
+		string join = Host.Run(@"load menu.txt
+run 5
+button 1 BUTTON_O down
+run 1
+button 1 BUTTON_O up
+wait 2
+key down LeftShift
+key press Alpha1
+key up LeftShift
+run 2
+print Network.PlayerManager.playerDataList[1]");
+		Assert.Contains("{controlType=Control_Keyboard playerID=1 charID=-1 joystickID=-1 networkPlayer=0 playerObject=null profileName= isOccupied=true", join);
+		// a pad that joined leaves again on Cancel
+		string leave = Host.Run(PadJoins + @"button 1 BUTTON_A down
+run 1
+button 1 BUTTON_A up
+run 2
+print Network.PlayerManager.playerDataList[1]");
+		Assert.DoesNotContain("Exception", leave);
+		Assert.Contains("playerDataList[1] = {controlType=Control_None playerID=-1", leave);
 	}
 
 	[Fact]
