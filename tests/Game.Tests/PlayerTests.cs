@@ -114,6 +114,44 @@ print Dusty(Clone)Local0/MeleeBox.BoxCollider.enabled");
 			+ P + "/MeleeBox.MeleeBox.currentMeleeAttack = null\n" + P + "/MeleeBox.BoxCollider.enabled = false", output);
 	}
 
+	// Back plus attack: within a combo the back attack takes the combo's next attacks, in the wait after an
+	// attack it goes on with the combo, and on its own it keeps its own (none here).
+	[Fact]
+	public void P2_BackAttackInTheComboTheWaitAndOnItsOwn()
+	{
+		const string Combo = @"load session.txt
+run 30
+set Dusty(Clone)Local0/MeleeBox/Ground_L1.MeleeAttackDatablock.recoveryAnimation MeleeAttack
+";
+		string wait = Host.Run(Combo + @"set Dusty(Clone)Local0/MeleeBox.MeleeBox.minWaitTime 5
+key press LeftArrow
+run 16
+key down A
+key press LeftArrow
+run 2
+print Dusty(Clone)Local0/MeleeBox.MeleeBox.currentMeleeAttack");
+		Assert.DoesNotContain("Exception", wait);
+		Assert.Contains("currentMeleeAttack = Ground_L2\n", wait);
+		string own = Host.Run(Combo + @"key press LeftArrow
+run 9
+key down A
+key press LeftArrow
+run 2
+key up A
+run 60
+key press LeftArrow
+run 16
+key down D
+key press LeftArrow
+run 2
+key up D
+print Dusty(Clone)Local0/MeleeBox.MeleeBox.currentMeleeAttack
+key press LeftArrow
+run 14
+print Dusty(Clone)Local0/MeleeBox.MeleeBox.currentMeleeAttack");
+		Assert.Contains("currentMeleeAttack = Back_L1\n" + P + "/MeleeBox.MeleeBox.currentMeleeAttack = null\n", own);
+	}
+
 	[Fact]
 	public void P3_ElementKeysSwitchTheMeleeElement()
 	{

@@ -41,6 +41,8 @@ public class MeleeBox : MonoBehaviour
     private MeleeAttackDatablock currentMeleeAttack;
     private MeleeAttackDatablock nextMeleeAttack;
     private MeleeAttackDatablock onHoldMeleeAttack;
+    // the back attacks' own next attacks: a back attack within a combo takes the combo's
+    private MeleeAttackDatablock[] backAttackNext;
 
     private MeleeAttackDatablock preMeleeAttack;
 
@@ -67,6 +69,8 @@ public class MeleeBox : MonoBehaviour
         this.transform.rotation = Quaternion.identity;
         actor = this.transform.parent.GetComponent<Actor>();
         actorBodybox = actor.GetComponentInChildren<BodyBox>().gameObject;
+        if (backAttackLight && backAttackHeavy)
+            backAttackNext = new MeleeAttackDatablock[] { backAttackLight.nextAttackLight, backAttackLight.nextAttackHeavy, backAttackHeavy.nextAttackLight, backAttackHeavy.nextAttackHeavy };
         if (effectController != null)
             effectController.SetTarget(actor.swfAnimation.transform);
     }
@@ -732,6 +736,13 @@ public class MeleeBox : MonoBehaviour
                     else if ((actor.IsFlipped() && actor.GetActorInputState(ActorInputEnum.Input_Right)) ||
                              (!actor.IsFlipped() && actor.GetActorInputState(ActorInputEnum.Input_Left)))
                     {
+                        if (backAttackNext != null)
+                        {
+                            backAttackLight.nextAttackLight = backAttackNext[0];
+                            backAttackLight.nextAttackHeavy = backAttackNext[1];
+                            backAttackHeavy.nextAttackLight = backAttackNext[2];
+                            backAttackHeavy.nextAttackHeavy = backAttackNext[3];
+                        }
                         switch (attackID)
                         {
                             case 0:
@@ -793,7 +804,7 @@ public class MeleeBox : MonoBehaviour
             }
             else
             {
-                if (actor.IsGrounded())
+                if (currentMeleeAttack && actor.IsGrounded())
                 {
                     if ((actor.IsFlipped() && actor.GetActorInputState(ActorInputEnum.Input_Right)) ||
                         (!actor.IsFlipped() && actor.GetActorInputState(ActorInputEnum.Input_Left)))
