@@ -530,6 +530,25 @@ print Dusty(Clone)Local0.CharacterMotor.externalForce");
 		Assert.Contains("Shade.MeshRenderer.material.color = 0,0,0,0.205\n" + P + ".Player.healthPoint = 43\nCrate.AttackableObject.healthPoint = 5\n"
 			+ "Crate.MeshRenderer.material.mainTextureOffset = 0.5,0\n" + P + ".CharacterMotor.externalForce = 0,0,0\n"
 			+ "collide: PlayerBodyBox\n" + P + ".CharacterMotor.externalForce = 5,5,0", output);
+		// a shot that hits once and explodes: the player it strikes takes its hit once, the Grunt beside the blast's damage
+		string shot = Host.Run(@"load session.txt
+load enemy.txt
+pos Grunt 2 0 0
+run 30
+object Boom ParticleSystem
+object Shot DamagingObject BoxCollider
+set Shot.BoxCollider.isTrigger true
+set Shot.DamagingObject.damagable [PlayerBodyBox;EnemyBodyBox]
+set Shot.DamagingObject.damageData.damage 3
+set Shot.DamagingObject.hitOnceOnly true
+set Shot.DamagingObject.explosion @Boom
+set Shot.DamagingObject.explosionRadius 3
+set Shot.DamagingObject.explosionDamage 2
+pos Shot -0.5 2 0
+run 3
+print Dusty(Clone)Local0.Player.healthPoint
+print Grunt.EnemyLite.healthPoint");
+		Assert.Contains(".Player.healthPoint = 42\nGrunt.EnemyLite.healthPoint = 28\n", shot);
 	}
 
 	// The animation controller flips the actor for a back attack, plays Dash then DashExit then the default Idle,

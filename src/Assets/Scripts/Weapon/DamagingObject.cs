@@ -105,10 +105,11 @@ public class DamagingObject : MonoBehaviour {
                 {
                     foreach (string tag in damagable)
                     {
-                        if (col.CompareTag(tag))
+                        if (col != collider && col.CompareTag(tag))
                         {
                             DamageData newData = new DamageData(damageData);
                             newData.sourcePos = transform.position;
+                            newData.damage = explosionDamage;
                             col.SendMessage("TakeDamage", newData, SendMessageOptions.DontRequireReceiver);
                         }
                     }
