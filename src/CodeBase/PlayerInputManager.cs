@@ -16,7 +16,9 @@ public class PlayerInputManager : MonoBehaviour {
 	
 	private bool isOnFocus = true;
 	
-	private OuyaSDK.KeyEnum keyCombine = OuyaSDK.KeyEnum.NONE;
+	// the combo key and its wait, one each per pad (OuyaPlayer)
+	private OuyaSDK.KeyEnum[] keyCombine = new OuyaSDK.KeyEnum[12];
+	private Coroutine[] comboWait = new Coroutine[12];
 	
     public static PlayerInputManager GetInstance() {
         return instance;
@@ -646,48 +648,48 @@ public class PlayerInputManager : MonoBehaviour {
         }
         else if (btn == joystickInput[player.playerID].attack1)
         {
-            if (keyCombine == OuyaSDK.KeyEnum.NONE)
+            if (keyCombine[(int)joyID] == OuyaSDK.KeyEnum.NONE)
             {
-                keyCombine = joystickInput[player.playerID].attack1;
+                keyCombine[(int)joyID] = joystickInput[player.playerID].attack1;
 
 				object[] param = new object[]{ NumberOfSecsToWaitForNextComboKey, player.playerID, (int)joyID, ActorInputEnum.Input_Attack1, btnPressed };
-                StartCoroutine("DelayProcessButton", param);
+                comboWait[(int)joyID] = StartCoroutine("DelayProcessButton", param);
             }
-            else if (keyCombine == joystickInput[player.playerID].attack2)
+            else if (keyCombine[(int)joyID] == joystickInput[player.playerID].attack2)
             {
-                StopCoroutine("DelayProcessButton");
-                keyCombine = OuyaSDK.KeyEnum.NONE;
+                StopCoroutine(comboWait[(int)joyID]);
+                keyCombine[(int)joyID] = OuyaSDK.KeyEnum.NONE;
                 ProcessButtonInput(player.playerID, (int)joyID, ActorInputEnum.Input_Attack3, btnPressed);
             }
-            else if (keyCombine == btn)
+            else if (keyCombine[(int)joyID] == btn)
             {
-                keyCombine = OuyaSDK.KeyEnum.NONE;
+                keyCombine[(int)joyID] = OuyaSDK.KeyEnum.NONE;
 
 				object[] param = new object[]{ NumberOfSecsToWaitForNextComboKey, player.playerID, (int)joyID, ActorInputEnum.Input_Attack1, btnPressed };
-				StartCoroutine("DelayProcessButton", param);
+				comboWait[(int)joyID] = StartCoroutine("DelayProcessButton", param);
              }
          }
         else if (btn == joystickInput[player.playerID].attack2)
         {
-            if (keyCombine == OuyaSDK.KeyEnum.NONE)
+            if (keyCombine[(int)joyID] == OuyaSDK.KeyEnum.NONE)
             {
-                keyCombine = joystickInput[player.playerID].attack2;
+                keyCombine[(int)joyID] = joystickInput[player.playerID].attack2;
 
 				object[] param = new object[]{ NumberOfSecsToWaitForNextComboKey, player.playerID, (int)joyID, ActorInputEnum.Input_Attack2, btnPressed };
-                StartCoroutine("DelayProcessButton", param);
+                comboWait[(int)joyID] = StartCoroutine("DelayProcessButton", param);
             }
-            else if (keyCombine == joystickInput[player.playerID].attack1)
+            else if (keyCombine[(int)joyID] == joystickInput[player.playerID].attack1)
             {
-                StopCoroutine("DelayProcessButton");
-                keyCombine = OuyaSDK.KeyEnum.NONE;
+                StopCoroutine(comboWait[(int)joyID]);
+                keyCombine[(int)joyID] = OuyaSDK.KeyEnum.NONE;
                 ProcessButtonInput(player.playerID, (int)joyID, ActorInputEnum.Input_Attack3, btnPressed);
             }
-            else if (keyCombine == btn)
+            else if (keyCombine[(int)joyID] == btn)
             {
-                keyCombine = OuyaSDK.KeyEnum.NONE;
+                keyCombine[(int)joyID] = OuyaSDK.KeyEnum.NONE;
 
 				object[] param = new object[]{ NumberOfSecsToWaitForNextComboKey, player.playerID, (int)joyID, ActorInputEnum.Input_Attack2, btnPressed };
-				StartCoroutine("DelayProcessButton", param);
+				comboWait[(int)joyID] = StartCoroutine("DelayProcessButton", param);
             }
         }
         else if (btn == joystickInput[player.playerID].support1)
@@ -725,32 +727,32 @@ public class PlayerInputManager : MonoBehaviour {
                 ProcessButtonInput(player.playerID, (int)joyID, ActorInputEnum.Input_Select, btnPressed);
                 break;
             case OuyaSDK.KeyEnum.BUTTON_R3:
-                if (keyCombine == OuyaSDK.KeyEnum.NONE)
+                if (keyCombine[(int)joyID] == OuyaSDK.KeyEnum.NONE)
                 {
-                    keyCombine = OuyaSDK.KeyEnum.BUTTON_R3;
+                    keyCombine[(int)joyID] = OuyaSDK.KeyEnum.BUTTON_R3;
 					
 					object[] param = new object[]{ NumberOfSecsToWaitForTestKey, player.playerID, (int)joyID, ActorInputEnum.Input_Test, btnPressed };
-					StartCoroutine("DelayProcessButton", param);
+					comboWait[(int)joyID] = StartCoroutine("DelayProcessButton", param);
                 }
-                else if (keyCombine == OuyaSDK.KeyEnum.BUTTON_L3)
+                else if (keyCombine[(int)joyID] == OuyaSDK.KeyEnum.BUTTON_L3)
                 {
-                    StopCoroutine("DelayProcessButton");
-                    keyCombine = OuyaSDK.KeyEnum.NONE;
+                    StopCoroutine(comboWait[(int)joyID]);
+                    keyCombine[(int)joyID] = OuyaSDK.KeyEnum.NONE;
                     ProcessButtonInput(player.playerID, (int)joyID, ActorInputEnum.Input_Test2, btnPressed);
                 }
                 break;
             case OuyaSDK.KeyEnum.BUTTON_L3:
-                if (keyCombine == OuyaSDK.KeyEnum.NONE)
+                if (keyCombine[(int)joyID] == OuyaSDK.KeyEnum.NONE)
                 {
-                    keyCombine = OuyaSDK.KeyEnum.BUTTON_L3;
+                    keyCombine[(int)joyID] = OuyaSDK.KeyEnum.BUTTON_L3;
 					
 					object[] param = new object[]{ NumberOfSecsToWaitForTestKey, player.playerID, (int)joyID, ActorInputEnum.Input_Test2, btnPressed };
-					StartCoroutine("DelayProcessButton", param);
+					comboWait[(int)joyID] = StartCoroutine("DelayProcessButton", param);
                 }
-                else if (keyCombine == OuyaSDK.KeyEnum.BUTTON_R3)
+                else if (keyCombine[(int)joyID] == OuyaSDK.KeyEnum.BUTTON_R3)
                 {
-                    StopCoroutine("DelayProcessButton");
-                    keyCombine = OuyaSDK.KeyEnum.NONE;
+                    StopCoroutine(comboWait[(int)joyID]);
+                    keyCombine[(int)joyID] = OuyaSDK.KeyEnum.NONE;
                     ProcessButtonInput(player.playerID, (int)joyID, ActorInputEnum.Input_Test2, btnPressed);
                 }
                 break;
@@ -788,30 +790,30 @@ public class PlayerInputManager : MonoBehaviour {
                 ProcessButtonInput(playerID, joyID, ActorInputEnum.Input_Select, btnPressed);
                 break;
             case OuyaSDK.KeyEnum.BUTTON_R3:
-                if (keyCombine == OuyaSDK.KeyEnum.NONE)
+                if (keyCombine[joyID] == OuyaSDK.KeyEnum.NONE)
                 {
-                    keyCombine = OuyaSDK.KeyEnum.BUTTON_R3;
+                    keyCombine[joyID] = OuyaSDK.KeyEnum.BUTTON_R3;
                     object[] param1 = new object[] { NumberOfSecsToWaitForTestKey, playerID, joyID, ActorInputEnum.Input_Test, btnPressed };
-                    StartCoroutine("DelayProcessButton", param1);
+                    comboWait[joyID] = StartCoroutine("DelayProcessButton", param1);
                 }
-                else if (keyCombine == OuyaSDK.KeyEnum.BUTTON_L3)
+                else if (keyCombine[joyID] == OuyaSDK.KeyEnum.BUTTON_L3)
                 {
-                    StopCoroutine("DelayProcessButton");
-                    keyCombine = OuyaSDK.KeyEnum.NONE;
+                    StopCoroutine(comboWait[joyID]);
+                    keyCombine[joyID] = OuyaSDK.KeyEnum.NONE;
                     ProcessButtonInput(playerID, joyID, ActorInputEnum.Input_Test, btnPressed);
                 }
                 break;
             case OuyaSDK.KeyEnum.BUTTON_L3:
-                if (keyCombine == OuyaSDK.KeyEnum.NONE)
+                if (keyCombine[joyID] == OuyaSDK.KeyEnum.NONE)
                 {
-                    keyCombine = OuyaSDK.KeyEnum.BUTTON_L3;
+                    keyCombine[joyID] = OuyaSDK.KeyEnum.BUTTON_L3;
                     object[] param1 = new object[] { NumberOfSecsToWaitForTestKey, playerID, joyID, ActorInputEnum.Input_Test2, btnPressed };
-                    StartCoroutine("DelayProcessButton", param1);
+                    comboWait[joyID] = StartCoroutine("DelayProcessButton", param1);
                 }
-                else if (keyCombine == OuyaSDK.KeyEnum.BUTTON_R3)
+                else if (keyCombine[joyID] == OuyaSDK.KeyEnum.BUTTON_R3)
                 {
-                    StopCoroutine("DelayProcessButton");
-                    keyCombine = OuyaSDK.KeyEnum.NONE;
+                    StopCoroutine(comboWait[joyID]);
+                    keyCombine[joyID] = OuyaSDK.KeyEnum.NONE;
                     ProcessButtonInput(playerID, joyID, ActorInputEnum.Input_Test2, btnPressed);
                 }
                 break;
@@ -826,7 +828,7 @@ public class PlayerInputManager : MonoBehaviour {
 	IEnumerator DelayProcessButton(object[] parms) {
 		float numberOfSecondsToWait = (float)parms[0];
 		yield return new WaitForSeconds(numberOfSecondsToWait);
-		keyCombine = OuyaSDK.KeyEnum.NONE;
+		keyCombine[(int)parms[2]] = OuyaSDK.KeyEnum.NONE;
 
 		int playerID = (int)parms[1];
 		int joyID = (int)parms[2];

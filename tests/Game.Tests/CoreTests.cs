@@ -191,6 +191,42 @@ print Dusty(Clone)Local0.Player.currentState");
 		Assert.NotEqual(0u, state & (uint)ActorInputEnum.Input_Attack1);
 		Assert.Contains("Dusty(Clone)Local0: active=true pos=3.6", ouya);
 		Assert.EndsWith("currentState = Jump\n", ouya);
+		// two pads in one game: one's attack1 and the other's attack2 at once reach each player as its own attack
+		string pads = Host.Run(@"load prefabs.txt
+load menu.txt
+level mylevel session_stage.txt
+run 5
+button 1 BUTTON_O down
+run 1
+button 1 BUTTON_O up
+wait 2
+button 2 BUTTON_O down
+run 1
+button 2 BUTTON_O up
+wait 1
+button 1 BUTTON_O down
+run 1
+button 1 BUTTON_O up
+wait 1
+button 2 BUTTON_DPAD_RIGHT down
+run 1
+button 2 BUTTON_DPAD_RIGHT up
+run 2
+button 2 BUTTON_O down
+run 1
+button 2 BUTTON_O up
+wait 2
+button 1 BUTTON_O down
+run 1
+button 1 BUTTON_O up
+wait 2
+run 30
+button 1 BUTTON_Y down
+button 2 BUTTON_A down
+run 10
+print Dusty(Clone)Local0.Player.actorInputState
+print Dusty(Clone)Local1.Player.actorInputState");
+		Assert.Contains("Local0.Player.actorInputState = " + (uint)ActorInputEnum.Input_Attack1 + "\nDusty(Clone)Local1.Player.actorInputState = " + (uint)ActorInputEnum.Input_Attack2 + "\n", pads);
 	}
 
 	[Fact]
