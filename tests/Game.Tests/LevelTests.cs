@@ -139,6 +139,18 @@ print Exit.BoxCollider.enabled");
 		Assert.Contains("Grunt(Clone).EnemyLite.containment = Arena\n", output);
 		Assert.Contains("Enter delay spawn enemies", output);
 		Assert.EndsWith("currentWave = 2\nArena.BattleTrigger.activeContainment = false\nMainCamera.CameraController.blockLimitMax = 0,0\nExit.BoxCollider.enabled = false\n", output);
+		// a wave that comes 3 s after the one before: the arena stays locked until its grunt dies
+		string later = Host.Run(@"load session.txt
+load enemy.txt
+load battle.txt
+set Arena.BattleTrigger.spawnInterval 3
+key down D
+run 70
+key up D
+run 240
+" + fights + "run 300\n");
+		Assert.Equal(4, later.Split("ENTER ENEMY DEAD").Length);
+		Assert.True(later.IndexOf("UnlockContainment") > later.LastIndexOf("ENTER ENEMY DEAD"));
 	}
 
 	[Fact]

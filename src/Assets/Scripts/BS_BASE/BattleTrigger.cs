@@ -504,6 +504,7 @@ public class BattleTrigger : EventInterface
 				// if there is still wave remaining, we start new wave
 				deadEffect.Clear();
 				deadEffectOffset.Clear();
+				unlocktimer = 0;
 				StartCoroutine(DelaySpawnEnemies());
 			}
 		}
