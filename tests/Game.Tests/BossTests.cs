@@ -127,6 +127,13 @@ print BoarLocal");
 		Assert.Contains("BoarLocal.BossBoar.currentState = Walk", output);
 		Assert.Contains("BoarLocal: active=true pos=71.98,0,0", output);
 		Assert.Contains("BoarLocal: active=true pos=83.08,0,0", output);
+		// a spot picked past the depth limit is held at that limit, on its own side
+		string deep = Host.Run(@"load session.txt
+load boss_boar.txt
+set Boar.BossBoar.depthMoveLimit 5
+run 60
+print BoarLocal.BossBoar._walkDestination");
+		Assert.Contains("_walkDestination = 71.335,0,-5\n", deep);
 	}
 
 	[Fact]

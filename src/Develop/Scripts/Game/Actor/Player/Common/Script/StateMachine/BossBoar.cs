@@ -229,11 +229,11 @@ public class BossBoar : BossEnemy<BossBoar>
 
         if(targetDestination.z > depthMoveLimit)
         {
-            targetDestination.z = -depthMoveLimit;   
+            targetDestination.z = depthMoveLimit;   
         }
         else if(targetDestination.z < -depthMoveLimit)
         {
-            targetDestination.z = depthMoveLimit;
+            targetDestination.z = -depthMoveLimit;
         }
 
         _walkDestination = targetDestination;
