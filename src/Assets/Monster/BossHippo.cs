@@ -358,9 +358,9 @@ public class BossHippo : BossEnemy<BossHippo> {
 		targetDestination.z = _myTransform.position.z + Random.Range( -10f, 10f );
 		
 		if( targetDestination.z > depthMoveLimit ) {
-			targetDestination.z = -depthMoveLimit;
-		} else if( targetDestination.z < -depthMoveLimit ) {
 			targetDestination.z = depthMoveLimit;
+		} else if( targetDestination.z < -depthMoveLimit ) {
+			targetDestination.z = -depthMoveLimit;
 		}
 		
 		_walkDestination = targetDestination;
