@@ -357,6 +357,14 @@ print RenderSettings.ambientLight");
 		Assert.Contains("ambientLight = 0.2,0.2,0.2,1\n", output);
 		float[] red = Regex.Matches(output, "ambientLight = ([0-9.]+),").Select(m => float.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture)).ToArray();
 		Assert.True(red[1] > 0.4f && red[2] < red[1]);
+		// a line on the support key names it
+		string support = Host.Run(@"load session.txt
+load ambient.txt
+set Hint.TutorialTrigger.buttons [Support1]
+set Hint.TutorialTrigger.strings [to call a supporter]
+run 2
+print Hint/Text.tk2dTextMesh.text");
+		Assert.Contains("text = Press Q to call a supporter\n", support);
 	}
 
 	[Fact]

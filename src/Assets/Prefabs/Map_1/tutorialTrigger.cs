@@ -244,6 +244,12 @@ public class TutorialTrigger : MonoBehaviour
             case keyChoice.Attack3:
                 builtString = "Press " + keyboard.attack3 + " " + strings[currLine];
                 break;
+			case keyChoice.Support1:
+				builtString = "Press " + keyboard.support1 + " " + strings[currLine];
+                break;
+			case keyChoice.Support2:
+				builtString = "Press " + keyboard.support2 + " " + strings[currLine];
+                break;
             case keyChoice.Element1:
                 builtString = "Press " + keyboard.element1 + " " + strings[currLine];
                 break;
