@@ -521,11 +521,11 @@ public class AnimationController : MonoBehaviour
 			id++;
 			if(value.label == label)
 			{
-				break;
+				return id;
 			}
 		}
 		
-		return id;
+		return -1;
 	}
 	
 	public string GetAnimationLabelFromList(int index)
