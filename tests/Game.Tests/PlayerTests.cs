@@ -531,9 +531,10 @@ print Dusty(Clone)Local0.CharacterMotor.externalForce");
 			+ "Crate.MeshRenderer.material.mainTextureOffset = 0.5,0\n" + P + ".CharacterMotor.externalForce = 0,0,0\n"
 			+ "collide: PlayerBodyBox\n" + P + ".CharacterMotor.externalForce = 5,5,0", output);
 		// a shot that hits once and explodes: the player it strikes takes its hit once, the Grunt beside the blast's damage
+		// (the Grunt is moved by its x alone)
 		string shot = Host.Run(@"load session.txt
 load enemy.txt
-pos Grunt 2 0 0
+set Grunt.Transform.position.x 2
 run 30
 object Boom ParticleSystem
 object Shot DamagingObject BoxCollider
