@@ -132,6 +132,17 @@ print Network.PlayerManager.playerAliveList");
 		Assert.EndsWith("playerAliveList = []\n", output);
 	}
 
+	// pad 1 starts a game from the menu of a session stage
+	const string PadStarts = @"load prefabs.txt
+load menu.txt
+level mylevel session_stage.txt
+run 5
+button 1 BUTTON_O down
+run 1
+button 1 BUTTON_O up
+wait 2
+";
+
 	[Fact]
 	public void C4_KeysAndOuyaControlsReachThePlayer()
 	{
@@ -151,15 +162,7 @@ print Dusty(Clone)Local0.Player.currentState");
 		Assert.Contains("Dusty(Clone)Local0: active=true pos=3.4", output);
 		Assert.Contains("currentState = Jump", output);
 		Assert.Contains("currentState = MeleeAttack", output);
-		string ouya = Host.Run(@"load prefabs.txt
-load menu.txt
-level mylevel session_stage.txt
-run 5
-button 1 BUTTON_O down
-run 1
-button 1 BUTTON_O up
-wait 2
-button 1 BUTTON_O down
+		string ouya = Host.Run(PadStarts + @"button 1 BUTTON_O down
 run 1
 button 1 BUTTON_O up
 wait 2
@@ -192,15 +195,7 @@ print Dusty(Clone)Local0.Player.currentState");
 		Assert.Contains("Dusty(Clone)Local0: active=true pos=3.6", ouya);
 		Assert.EndsWith("currentState = Jump\n", ouya);
 		// two pads in one game: one's attack1 and the other's attack2 at once reach each player as its own attack
-		string pads = Host.Run(@"load prefabs.txt
-load menu.txt
-level mylevel session_stage.txt
-run 5
-button 1 BUTTON_O down
-run 1
-button 1 BUTTON_O up
-wait 2
-button 2 BUTTON_O down
+		string pads = Host.Run(PadStarts + @"button 2 BUTTON_O down
 run 1
 button 2 BUTTON_O up
 wait 1
